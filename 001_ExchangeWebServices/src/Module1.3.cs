@@ -1,0 +1,1055 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Security;
+using EngineInterfaces;
+using ExchangeWebServices;
+using Microsoft.Exchange.WebServices.Data;
+using Microsoft.Identity.Client;
+using MSAL;
+using msclr;
+using std;
+
+internal partial class Module1
+{
+	internal static unsafe EngineResult CountRecipientsForItem(ItemHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
+	{
+		*(int*)count = 0;
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe PropertySet GetPropertySetForItem(ItemHandle* e)
+	{
+		return null;
+	}
+
+	internal static unsafe List<ExtendedProperty> GetExtendedPropertiesForItem(ItemHandle* e)
+	{
+		return new List<ExtendedProperty>();
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool TrySetPropertyValueForItem(ItemHandle* e, IPropertyValue* prop)
+	{
+		return false;
+	}
+
+	internal static unsafe EngineResult ApplyPropertyMapForItem(ItemHandle* e, IPropertyMap* propMap)
+	{
+		return (EngineResult)7u;
+	}
+
+	/// <summary>
+	/// The item's handle slot is at offset 4. A new item is saved into parentFolderId. An existing
+	/// item is updated in place with AutoResolve, and parentFolderId is not used. Errors from Save
+	/// or Update propagate as exceptions, so 0 is returned only after the call completes.
+	/// </summary>
+	internal static unsafe EngineResult SaveOrUpdateForItem(ItemHandle* e, FolderId parentFolderId)
+	{
+		ItemPointer* ptr = (ItemPointer*)((byte*)e + 4);
+		if (cya(ptr).IsNew)
+		{
+			cya(ptr).Save(parentFolderId);
+		}
+		else
+		{
+			cya(ptr).Update(ConflictResolutionMode.AutoResolve);
+		}
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe EngineResult CountRecipientsForTask(TaskHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
+	{
+		*(int*)count = 0;
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe PropertySet GetPropertySetForTask(TaskHandle* e)
+	{
+		return null;
+	}
+
+	internal static unsafe List<ExtendedProperty> GetExtendedPropertiesForTask(TaskHandle* e)
+	{
+		return new List<ExtendedProperty>();
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool TrySetPropertyValueForTask(TaskHandle* e, IPropertyValue* prop)
+	{
+		return false;
+	}
+
+	internal static unsafe EngineResult ApplyPropertyMapForTask(TaskHandle* e, IPropertyMap* propMap)
+	{
+		return (EngineResult)7u;
+	}
+
+	internal static unsafe EngineResult SaveOrUpdateForTask(TaskHandle* e, FolderId parentFolderId)
+	{
+		TaskPointer* ptr = (TaskPointer*)((byte*)e + 4);
+		if (GetTaskFromHandle(ptr).IsNew)
+		{
+			GetTaskFromHandle(ptr).Save(parentFolderId);
+		}
+		else
+		{
+			GetTaskFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
+		}
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe EngineResult CountRecipientsForPersona(PersonaHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
+	{
+		*(int*)count = 0;
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe PropertySet GetPropertySetForPersona(PersonaHandle* e)
+	{
+		return null;
+	}
+
+	internal static unsafe List<ExtendedProperty> GetExtendedPropertiesForPersona(PersonaHandle* e)
+	{
+		return new List<ExtendedProperty>();
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool TrySetPropertyValueForPersona(PersonaHandle* e, IPropertyValue* prop)
+	{
+		return false;
+	}
+
+	internal static unsafe EngineResult ApplyPropertyMapForPersona(PersonaHandle* e, IPropertyMap* propMap)
+	{
+		return (EngineResult)7u;
+	}
+
+	internal static unsafe EngineResult SaveOrUpdateForPersona(PersonaHandle* e, FolderId parentFolderId)
+	{
+		PersonaPointer* ptr = (PersonaPointer*)((byte*)e + 4);
+		if (GetPersonaFromHandle(ptr).IsNew)
+		{
+			GetPersonaFromHandle(ptr).Save(parentFolderId);
+		}
+		else
+		{
+			GetPersonaFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
+		}
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe EngineResult CountRecipientsForPostItem(PostItemHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
+	{
+		*(int*)count = 0;
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe PropertySet GetPropertySetForPostItem(PostItemHandle* e)
+	{
+		return null;
+	}
+
+	internal static unsafe List<ExtendedProperty> GetExtendedPropertiesForPostItem(PostItemHandle* e)
+	{
+		return new List<ExtendedProperty>();
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool TrySetPropertyValueForPostItem(PostItemHandle* e, IPropertyValue* prop)
+	{
+		return false;
+	}
+
+	internal static unsafe EngineResult ApplyPropertyMapForPostItem(PostItemHandle* e, IPropertyMap* propMap)
+	{
+		return (EngineResult)7u;
+	}
+
+	internal static unsafe EngineResult SaveOrUpdateForPostItem(PostItemHandle* e, FolderId parentFolderId)
+	{
+		PostItemPointer* ptr = (PostItemPointer*)((byte*)e + 4);
+		if (GetPostItemFromHandle(ptr).IsNew)
+		{
+			GetPostItemFromHandle(ptr).Save(parentFolderId);
+		}
+		else
+		{
+			GetPostItemFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
+		}
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe EngineResult CountRecipientsForMessage(MessageHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
+	{
+		*(int*)count = 0;
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe PropertySet GetPropertySetForMessage(MessageHandle* e)
+	{
+		return null;
+	}
+
+	internal static unsafe List<ExtendedProperty> GetExtendedPropertiesForMessage(MessageHandle* e)
+	{
+		return new List<ExtendedProperty>();
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool TrySetPropertyValueForMessage(MessageHandle* e, IPropertyValue* prop)
+	{
+		return false;
+	}
+
+	internal static unsafe EngineResult ApplyPropertyMapForMessage(MessageHandle* e, IPropertyMap* propMap)
+	{
+		return (EngineResult)7u;
+	}
+
+	internal static unsafe EngineResult SaveOrUpdateForMessage(MessageHandle* e, FolderId parentFolderId)
+	{
+		MessagePointer* ptr = (MessagePointer*)((byte*)e + 4);
+		if (dxi(ptr).IsNew)
+		{
+			dxi(ptr).Save(parentFolderId);
+		}
+		else
+		{
+			dxi(ptr).Update(ConflictResolutionMode.AutoResolve);
+		}
+		return (EngineResult)0u;
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe PostItem GetPostItemFromHandle(PostItemPointer* e)
+	{
+		// The handle is stored as a 32-bit int. The cast throws InvalidCastException if the target
+		// is another type.
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (PostItem)handle.Target;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreePostItemHandle(PostItemPointer* e)
+	{
+		// After Free the slot is zeroed, so it no longer reads as the released handle. Converting
+		// a zero value to GCHandle throws InvalidOperationException.
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe Persona GetPersonaFromHandle(PersonaPointer* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (Persona)handle.Target;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe void FreePersonaHandle(PersonaPointer* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe Task GetTaskFromHandle(TaskPointer* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (Task)handle.Target;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe void FreeTaskHandle(TaskPointer* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreeGcHandleA(dk* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreeGcHandleB(df* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	internal static unsafe void ReleaseNestedHandleA(di* e)
+	{
+		fky((dj*)((byte*)e + 4));
+	}
+
+	internal static unsafe void ReleaseNestedHandleB(dd* e)
+	{
+		fkz((de*)((byte*)e + 4));
+	}
+
+	/// <summary>
+	/// Reads the adapter pointer from the slot; zero means there is nothing to delete.
+	/// </summary>
+	internal static unsafe void DeleteMessageAdapterHandle(mq* e)
+	{
+		int num = *(int*)e;
+		if (num == 0)
+		{
+			return;
+		}
+		MessageHandle* ptr = (MessageHandle*)num;
+		if (ptr != null)
+		{
+			// The member at offset 4 is released before the 8-byte block is deleted, because
+			// deleting first would free the memory that holds it.
+			dwv((ir*)((byte*)ptr + 4));
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe void DeleteMessageAdapterPointer(mr* e)
+	{
+		int num = *(int*)e;
+		if (num != 0)
+		{
+			PostItemHandle* ptr = (PostItemHandle*)num;
+			fmj(ptr);
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe void DeletePersonaAdapter(ms* e)
+	{
+		int num = *(int*)e;
+		if (num != 0)
+		{
+			PersonaHandle* ptr = (PersonaHandle*)num;
+			if (ptr != null)
+			{
+				fkw((mj*)((byte*)ptr + 4));
+				delete(ptr, 8u);
+			}
+		}
+	}
+
+	internal static unsafe void DeleteContactGroupAdapter(mt* e)
+	{
+		int num = *(int*)e;
+		if (num == 0)
+		{
+			return;
+		}
+		ContactGroupMessageAdapter* ptr = (ContactGroupMessageAdapter*)num;
+		if (ptr != null)
+		{
+			fkz((de*)((byte*)ptr + 4));
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe void DeleteContactAdapter(mu* e)
+	{
+		int num = *(int*)e;
+		if (num == 0)
+		{
+			return;
+		}
+		ContactMessageAdapter* ptr = (ContactMessageAdapter*)num;
+		if (ptr != null)
+		{
+			fky((dj*)((byte*)ptr + 4));
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe void DeleteAppointmentAdapter(mv* e)
+	{
+		int num = *(int*)e;
+		if (num == 0)
+		{
+			return;
+		}
+		AppointmentMessageAdapter* ptr = (AppointmentMessageAdapter*)num;
+		if (ptr != null)
+		{
+			csz((ah*)((byte*)ptr + 4));
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe void DeleteTaskAdapter(mw* e)
+	{
+		int num = *(int*)e;
+		if (num == 0)
+		{
+			return;
+		}
+		TaskMessageAdapter* ptr = (TaskMessageAdapter*)num;
+		if (ptr != null)
+		{
+			fkx((mk*)((byte*)ptr + 4));
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe void DeleteEmailAdapter(mx* e)
+	{
+		int num = *(int*)e;
+		if (num == 0)
+		{
+			return;
+		}
+		EmailMessageAdapter* ptr = (EmailMessageAdapter*)num;
+		if (ptr != null)
+		{
+			cxz((ds*)((byte*)ptr + 4));
+			delete(ptr, 8u);
+		}
+	}
+
+	internal static unsafe uint AppendWideStringAtOffset(br* e, ushort* _Ptr, uint _Off)
+	{
+		ushort* ptr = _Ptr;
+		// An empty input skips the scan and gives length 0.
+		if (*(short*)_Ptr != 0)
+		{
+			do
+			{
+				ptr = (ushort*)((byte*)ptr + 2);
+			}
+			while (*(short*)ptr != 0);
+		}
+		// Halving the byte distance to the zero gives the character count. For "abc" that is 6
+		// bytes, so 3; the terminator is not counted.
+		uint num = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
+		uint num2 = (uint)*(int*)((byte*)e + 16);
+		ushort* ptr2 = (ushort*)e;
+		int num3;
+		// When the capacity word at offset 20 is 8 or more, offset 0 holds a pointer to the
+		// characters. Below that, the characters sit inline from offset 0. The length is at offset
+		// 16.
+		if (8u <= (uint)*(int*)((byte*)e + 20))
+		{
+			num3 = 1;
+		}
+		else
+		{
+			num3 = 0;
+		}
+		if ((byte)num3 != 0)
+		{
+			ptr2 = (ushort*)*(int*)e;
+		}
+		return fmt(ptr2, num2, _Off, _Ptr, num);
+	}
+
+	internal static unsafe void ReleaseTaskSlot(TaskHandle* e)
+	{
+		fkx((mk*)((byte*)e + 4));
+	}
+
+	/// <summary>
+	/// Copies the raw pointer from *p into the slot. *p is not cleared, so both places hold the
+	/// same pointer afterwards.
+	/// </summary>
+	internal static unsafe kp* AssignEmailMessageAdapter(kp* e, _One_then_variadic_args_t tag, nf* _Val, EmailMessageAdapter** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignTaskMessageAdapter(kp* e, _One_then_variadic_args_t tag, ne* _Val, TaskMessageAdapter** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignAppointmentMessageAdapter(kp* e, _One_then_variadic_args_t tag, nd* _Val, AppointmentMessageAdapter** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignContactMessageAdapter(kp* e, _One_then_variadic_args_t tag, nc* _Val, ContactMessageAdapter** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignContactGroupMessageAdapter(kp* e, _One_then_variadic_args_t tag, nb* _Val, ContactGroupMessageAdapter** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignPersonaAdapter(kp* e, _One_then_variadic_args_t tag, na* _Val, PersonaHandle** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignPostItemAdapter(kp* e, _One_then_variadic_args_t tag, mz* _Val, PostItemHandle** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	internal static unsafe kp* AssignMessageAdapter(kp* e, _One_then_variadic_args_t tag, my* _Val, MessageHandle** p)
+	{
+		*(int*)e = *(int*)p;
+		return e;
+	}
+
+	/// <summary>
+	/// The end is begin plus length × 2 bytes, so length 10 puts it 20 bytes past begin.
+	/// </summary>
+	internal static unsafe o* GetStringEndPointer(br* e, o* p)
+	{
+		ushort* ptr = (ushort*)e;
+		int num;
+		if (8u <= (uint)*(int*)((byte*)e + 20))
+		{
+			num = 1;
+		}
+		else
+		{
+			num = 0;
+		}
+		if ((byte)num != 0)
+		{
+			ptr = (ushort*)*(int*)e;
+		}
+		*(int*)p = *(int*)((byte*)e + 16) * 2 + (int)ptr;
+		return p;
+	}
+
+	internal static unsafe o* GetStringBeginPointer(br* e, o* p)
+	{
+		ushort* ptr = (ushort*)e;
+		int num;
+		if (8u <= (uint)*(int*)((byte*)e + 20))
+		{
+			num = 1;
+		}
+		else
+		{
+			num = 0;
+		}
+		if ((byte)num != 0)
+		{
+			ptr = (ushort*)*(int*)e;
+		}
+		*(int*)p = (int)ptr;
+		return p;
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe Dictionary<uint, FileAsMapping> GetFileAsMappingDictionary(FileAsMappingHandle* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (Dictionary<uint, FileAsMapping>)handle.Target;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreeFileAsMappingHandle(FileAsMappingHandle* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	/// <summary>
+	/// When the same instance is passed, nothing happens, so it is not disposed and then
+	/// reinstalled. The handle is kept and only retargeted, so copies of the handle value stay
+	/// valid.
+	/// </summary>
+	internal static unsafe void ReplaceFileAsMappingDictionary(ng* e, Dictionary<uint, FileAsMapping> _new_ptr)
+	{
+		if ((object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) != (object)_new_ptr)
+		{
+			int num = ((GetFileAsMappingDictionary((FileAsMappingHandle*)e) != null) ? 1 : 0);
+			if ((byte)num != 0 && (object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) is IDisposable disposable)
+			{
+				disposable.Dispose();
+			}
+			SetFileAsMappingDictionary((FileAsMappingHandle*)e, _new_ptr);
+		}
+	}
+
+	/// <summary>
+	/// Requires an already allocated handle in *e. It changes only the target and never allocates.
+	/// </summary>
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe FileAsMappingHandle* SetFileAsMappingDictionary(FileAsMappingHandle* e, Dictionary<uint, FileAsMapping> t)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Target = t;
+		return e;
+	}
+
+	internal static unsafe void ReleaseReferenceAttachment(ExchangeWebServices.ReferenceAttachment* e)
+	{
+		ExchangeWebServices.ReferenceAttachment* ptr = (ExchangeWebServices.ReferenceAttachment*)((byte*)e + 28);
+		fpa(ptr);
+		fwi((IBaseObject*)ptr);
+	}
+
+	internal static unsafe EngineResult ExportReferenceAttachment(ExchangeWebServices.ReferenceAttachment* e, ushort* filePath, CopyOptions exportFlags)
+	{
+		return (EngineResult)9u;
+	}
+
+	internal static unsafe IMessage* GetReferenceMessage(ExchangeWebServices.ReferenceAttachment* e)
+	{
+		return null;
+	}
+
+	internal static unsafe EngineResult GetReferenceSize(ExchangeWebServices.ReferenceAttachment* e, uint* size)
+	{
+		*(int*)size = 0;
+		return (EngineResult)0u;
+	}
+
+	internal static unsafe EngineResult ReadReferenceContent(ExchangeWebServices.ReferenceAttachment* e, byte* data, uint size)
+	{
+		return (EngineResult)6u;
+	}
+
+	/// <summary>
+	/// The attachment's handle slot is at offset 16.
+	/// </summary>
+	internal static unsafe Attachment GetAttachment(ExchangeWebServices.ReferenceAttachment* e)
+	{
+		return GetReferenceAttachmentFromHandle((ReferenceAttachmentPointer*)((byte*)e + 16));
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe Microsoft.Exchange.WebServices.Data.ReferenceAttachment GetReferenceAttachmentFromHandle(ReferenceAttachmentPointer* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (Microsoft.Exchange.WebServices.Data.ReferenceAttachment)handle.Target;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreeReferenceAttachmentHandle(ReferenceAttachmentPointer* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	internal static unsafe int AppendWideString(br* e, ushort* _Ptr)
+	{
+		ushort* ptr = _Ptr;
+		if (*(short*)_Ptr != 0)
+		{
+			do
+			{
+				ptr = (ushort*)((byte*)ptr + 2);
+			}
+			while (*(short*)ptr != 0);
+		}
+		uint num = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
+		uint num2 = (uint)*(int*)((byte*)e + 16);
+		ushort* ptr2 = (ushort*)e;
+		int num3;
+		if (8u <= (uint)*(int*)((byte*)e + 20))
+		{
+			num3 = 1;
+		}
+		else
+		{
+			num3 = 0;
+		}
+		if ((byte)num3 != 0)
+		{
+			ptr2 = (ushort*)*(int*)e;
+		}
+		return eub(ptr2, num2, _Ptr, num);
+	}
+
+	/// <summary>
+	/// Copies a held wide string into a caller buffer. *size is in-out and counts characters
+	/// including the terminator. A null or empty string returns 2 and leaves *size as it was.
+	/// </summary>
+	internal static unsafe EngineResult CopyWideStringToBuffer(br* inString, ushort* outChar, uint* size)
+	{
+		if (inString != null)
+		{
+			uint num = (uint)*(int*)((byte*)inString + 16);
+			if ((byte)((num == 0) ? 1 : 0) == 0)
+			{
+				// The room needed includes the terminator, so a 5-character string needs 6.
+				uint num2 = num + 1;
+				uint num3 = (uint)*(int*)size;
+				// If *size is too small, *size is set to the needed count and 3 is returned, so
+				// the caller can allocate that much and call again.
+				if (num2 <= num3)
+				{
+					// A null buffer with enough room returns 2 and leaves *size unchanged.
+					if (outChar != null)
+					{
+						ushort* ptr = (ushort*)inString;
+						int num4;
+						if (8u <= (uint)*(int*)((byte*)inString + 20))
+						{
+							num4 = 1;
+						}
+						else
+						{
+							num4 = 0;
+						}
+						if ((byte)num4 != 0)
+						{
+							ptr = (ushort*)*(int*)inString;
+						}
+						// wcscpy_s is bounded by the caller's stated size. The terminator is then
+						// written at index length, and *size becomes length + 1.
+						wcscpy_s(outChar, num3, ptr);
+						*(short*)((byte*)outChar + (nint)((num2 << 1) - 2)) = 0;
+						*(int*)size = (int)num2;
+						return (EngineResult)0u;
+					}
+					return (EngineResult)2u;
+				}
+				*(int*)size = (int)num2;
+				return (EngineResult)3u;
+			}
+		}
+		return (EngineResult)2u;
+	}
+
+	/// <summary>
+	/// Both string slots start at zero, so GetAccessToken and GetTokenExpiration return 2 until a
+	/// string is stored.
+	/// </summary>
+	internal static unsafe MSALHelpers* InitializeMsalHelpers(MSALHelpers* e)
+	{
+		*(int*)e = 0;
+		*(int*)((byte*)e + 4) = 0;
+		// This sets the process-wide protocol list for ServicePointManager connections and
+		// replaces any earlier setting. EnableTls11And12 does the same.
+		ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+		return e;
+	}
+
+	internal static unsafe void ResetMsalHelpers(MSALHelpers* e)
+	{
+		fqb(e);
+	}
+
+	internal static unsafe EngineResult AcquireFirstScopeToken(MSALHelpers* e, ushort* clientId, ushort* tenantId)
+	{
+		// Null IDs are rejected with 2 before any token request is made.
+		if (clientId != null && tenantId != null)
+		{
+			return fqf(e, clientId, tenantId, (Scope)1);
+		}
+		return (EngineResult)2u;
+	}
+
+	internal static unsafe EngineResult AcquireSecondScopeToken(MSALHelpers* e, ushort* clientId, ushort* tenantId)
+	{
+		if (clientId != null && tenantId != null)
+		{
+			return fqf(e, clientId, tenantId, (Scope)2);
+		}
+		return (EngineResult)2u;
+	}
+
+	internal static unsafe EngineResult GetAccessToken(MSALHelpers* e, ushort* outToken, uint* size)
+	{
+		return CopyWideStringToBuffer((br*)*(int*)e, outToken, size);
+	}
+
+	internal static unsafe EngineResult GetTokenExpiration(MSALHelpers* e, ushort* outExpiration, uint* size)
+	{
+		return CopyWideStringToBuffer((br*)*(int*)((byte*)e + 4), outExpiration, size);
+	}
+
+	internal static unsafe EngineResult GetCpuCount(MSALHelpers* e, ulong* keyIndex)
+	{
+		// keyIndex is written only when cpu is nonzero. Otherwise it is left as it was and 1 is
+		// returned.
+		if (0uL < cpu)
+		{
+			*(long*)keyIndex = (long)cpu;
+			return (EngineResult)0u;
+		}
+		return (EngineResult)1u;
+	}
+
+	internal static void EnableTls11And12()
+	{
+		ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+	}
+
+	/// <summary>
+	/// A zero first word means there are no entries to release.
+	/// </summary>
+	internal static unsafe void ClearTreeEntries(nu* e)
+	{
+		int num = *(int*)e;
+		if (num != 0)
+		{
+			fqt((ny*)e, num);
+		}
+	}
+
+	internal static unsafe void FreeTreeHead(ob* e)
+	{
+		FreeTreeNode((ok*)e, (nz*)*(int*)e);
+	}
+
+	internal static unsafe void FreeEntryTreeHead(oe* e)
+	{
+		FreeEntryNode((ol*)e, (oi*)*(int*)e);
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe IAccount GetAccountFromHandle(AccountHandle* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (IAccount)handle.Target;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreeAccountHandle(AccountHandle* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe IClientApplicationBase GetClientApplicationFromHandle(ClientApplicationHandle* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return (IClientApplicationBase)handle.Target;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void FreeClientApplicationHandle(ClientApplicationHandle* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		handle.Free();
+		*(int*)e = 0;
+	}
+
+	/// <summary>
+	/// The iterator holds only the node pointer.
+	/// </summary>
+	internal static unsafe oj* CreateTreeIterator(oj* e, nz* _Pnode, oa* _Plist)
+	{
+		*(int*)e = (int)_Pnode;
+		return e;
+	}
+
+	/// <summary>
+	/// Frees a subtree. The child at offset 8 is handled by recursion and the child at offset 0 by
+	/// the loop, so the recursion depth follows only one side.
+	/// </summary>
+	internal static unsafe void DestroyTreeNodes(nt* e, nz* _Rootnode)
+	{
+		nz* ptr = _Rootnode;
+		if (*(sbyte*)((byte*)_Rootnode + 13) == 0)
+		{
+			do
+			{
+				DestroyTreeNodes(e, (nz*)*(int*)((byte*)ptr + 8));
+				// The next node is read before the current one is freed; reading it afterwards
+				// would touch freed memory.
+				ptr = (nz*)*(int*)ptr;
+				// Flag 0 destroys only the embedded value's contents. The value lives inside the
+				// node, which FreeTreeNode releases next.
+				DestroyNodeHeader((ns*)((byte*)_Rootnode + 16), 0u);
+				FreeTreeNode((ok*)e, _Rootnode);
+				_Rootnode = ptr;
+			}
+			while (*(sbyte*)((byte*)ptr + 13) == 0);
+		}
+	}
+
+	internal static unsafe nz* AllocateTreeNodes(ok* e, uint _Count)
+	{
+		uint num = _Count * 32;
+		// 134217727 is the largest count whose 32-byte total fits in 32 bits (134217727 × 32 =
+		// 4294967264). Above it the size saturates to uint.MaxValue instead of wrapping to a small
+		// block.
+		if (_Count > 134217727)
+		{
+			num = uint.MaxValue;
+		}
+		// Requests of 4096 bytes or more go through cwr and smaller ones through new. A count of
+		// zero yields null.
+		void* result = ((num >= 4096) ? cwr(num) : ((num != 0) ? @new(num) : null));
+		return (nz*)result;
+	}
+
+	internal static unsafe om* CreateMapIterator(om* e, oi* _Pnode, oh* _Plist)
+	{
+		*(int*)e = (int)_Pnode;
+		return e;
+	}
+
+	internal static unsafe oi* AllocateMapNodes(ol* e, uint _Count)
+	{
+		uint num = _Count * 44;
+		// 97612893 × 44 = 4294967292 is the largest total that fits. One more node would wrap, so
+		// the size saturates instead.
+		if (_Count > 97612893)
+		{
+			num = uint.MaxValue;
+		}
+		void* result = ((num >= 4096) ? cwr(num) : ((num != 0) ? @new(num) : null));
+		return (oi*)result;
+	}
+
+	/// <summary>
+	/// Returns the first node whose 64-bit key at offset 16 is not less than *_Keyval, or the head
+	/// when none is. The head is at *e and the root at head + 4. The left child is at offset 0, the
+	/// right child at offset 8, and a nonzero byte at offset 13 marks the sentinel.
+	/// </summary>
+	internal static unsafe nz* FindLowerBoundNode(nt* e, ulong* _Keyval)
+	{
+		nz* ptr = (nz*)*(int*)e;
+		nz* ptr2 = (nz*)*(int*)((byte*)ptr + 4);
+		if (*(sbyte*)((byte*)ptr2 + 13) == 0)
+		{
+			ulong num = (ulong)(*(long*)_Keyval);
+			do
+			{
+				int num2;
+				// A key below the target sends the search right. Otherwise this node becomes the
+				// best candidate and the search continues left.
+				if ((ulong)(*(long*)((byte*)ptr2 + 16)) >= num)
+				{
+					num2 = 0;
+				}
+				else
+				{
+					num2 = 1;
+				}
+				if ((byte)num2 != 0)
+				{
+					ptr2 = (nz*)*(int*)((byte*)ptr2 + 8);
+					continue;
+				}
+				ptr = ptr2;
+				ptr2 = (nz*)*(int*)ptr2;
+			}
+			while (*(sbyte*)((byte*)ptr2 + 13) == 0);
+		}
+		return ptr;
+	}
+
+	internal static unsafe void FreeTreeNode(ok* _Al, nz* _Ptr)
+	{
+		delete(_Ptr, 32u);
+	}
+
+	internal static unsafe void FreeEntryNode(ol* _Al, oi* _Ptr)
+	{
+		delete(_Ptr, 44u);
+	}
+
+	internal static unsafe void* DestroyNodeHeader(ns* e, uint A_0)
+	{
+		nu* ptr = (nu*)((byte*)e + 8);
+		int num = *(int*)ptr;
+		if (num != 0)
+		{
+			fqt((ny*)ptr, num);
+		}
+		// Bit 1 also deletes the 16-byte object itself. Callers pass 0 when the object is embedded
+		// in a node.
+		if ((A_0 & 1) != 0)
+		{
+			delete(e, 16u);
+		}
+		return e;
+	}
+
+	internal static unsafe void FreeNode(ob* e, nz* _Pnode)
+	{
+		FreeTreeNode((ok*)e, _Pnode);
+	}
+
+	internal static unsafe void DetachAndFreeNode(nt* e, nz* _Newnode)
+	{
+		DestroyNodeHeader((ns*)((byte*)_Newnode + 16), 0u);
+		FreeTreeNode((ok*)e, _Newnode);
+	}
+
+	/// <summary>
+	/// This is the same lower-bound search, keyed by the int Scope at offset 16 of the 44-byte
+	/// entries.
+	/// </summary>
+	internal static unsafe oi* FindScopeLowerBound(nv* e, Scope* _Keyval)
+	{
+		oi* ptr = (oi*)*(int*)e;
+		oi* ptr2 = (oi*)*(int*)((byte*)ptr + 4);
+		if (*(sbyte*)((byte*)ptr2 + 13) == 0)
+		{
+			int num = (int)(*_Keyval);
+			do
+			{
+				if (*(int*)((byte*)ptr2 + 16) >= num)
+				{
+					ptr = ptr2;
+					ptr2 = (oi*)*(int*)ptr2;
+				}
+				else
+				{
+					ptr2 = (oi*)*(int*)((byte*)ptr2 + 8);
+				}
+			}
+			while (*(sbyte*)((byte*)ptr2 + 13) == 0);
+		}
+		return ptr;
+	}
+
+	internal static unsafe void FreeEntryNodeOwned(oe* e, oi* _Pnode)
+	{
+		FreeEntryNode((ol*)e, _Pnode);
+	}
+}

@@ -1,0 +1,855 @@
+using System;
+
+internal unsafe partial class Module1
+{
+	/// <summary>
+	/// Every static here carries FixedAddressValueType, which keeps the field at one address for
+	/// the life of the app domain. A pointer to it handed to native routines therefore stays valid;
+	/// without the attribute that address could change under native code.
+	/// </summary>
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef PrimaryPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.NameTableRef RuntimeNameTable;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef TempPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef UiPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef ViewPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.NameTableRef ExtraNameTable;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyStoreRef EngineKeyStore;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyHandleRef EngineKeyHandle;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyStoreRef ReplicaKeyStore;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.DataCollectionRef DataCollection;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyStoreRef ZoneKeyStore;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.DataCollectionRef ZoneDataCollection;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyStoreRef ExportKeyStore;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyHandleRef ExportKeyHandle;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.NameTableRef ImportNameTable;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyStoreRef ImportKeyStore;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.KeyStoreRef ImportKeyStoreAlt;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef ConfigPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef CachePropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef HeaderPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef FooterPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef StatusPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef ErrorPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef LogPropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef TracePropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.NameTableRef OutputNameTable;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static App.PropertyMapRef QueuePropertyMap;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static Native2.Progress ProgressReporter;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static int ProgressStepCount;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static Native2.Progress ProgressTracker;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static int ProgressTotalCount;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static Native2.Progress ProgressCallback;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static bool ProgressCompleted;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static Native2.Progress ProgressNotifier;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static unsafe delegate*<void>* __onexitend_app_domain;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static unsafe void* ContextHandle;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static int ContextFlags;
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static uint __exit_list_size_app_domain;
+	/// <summary>
+	/// The begin and end pointers bound a list of parameterless native function pointers, and each
+	/// entry is called with no arguments. The two bounds and __exit_list_size_app_domain describe
+	/// that one list and change together.
+	/// </summary>
+	[System.Runtime.CompilerServices.FixedAddressValueType]
+	internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+	/// <summary>
+	/// Decodes only values produced by EncodePointer in this same process; a raw pointer comes back
+	/// unusable. Each stored pointer must be read the same way it was written. The reliability
+	/// contract allows the call inside a constrained execution region.
+	/// </summary>
+	[System.Runtime.InteropServices.DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
+	[System.Security.SecurityCritical]
+	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* DecodePointer(void* _Ptr);
+
+	/// <summary>
+	/// The encoded value is not a usable address and must go back through DecodePointer before it
+	/// is called or compared with a real pointer. Encoding null need not give null, so test for
+	/// null only after decoding.
+	/// </summary>
+	[System.Runtime.InteropServices.DllImport("KERNEL32.dll", EntryPoint = "EncodePointer")]
+	[System.Security.SecurityCritical]
+	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* EncodePointer(void* _Ptr);
+
+	/// <summary>
+	/// MethodImplOptions.Unmanaged marks a body that is native code in this same image, so calls go
+	/// straight to it with no DllImport marshaling. Argument types must match the native signature
+	/// exactly. SuppressUnmanagedCodeSecurity skips the permission stack walk on each call.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleasePropertyMap(BaseEngine.PropertyMap* map);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyMap* ClonePropertyMap(BaseEngine.PropertyMap* map);
+
+
+	/// <summary>
+	/// Reached when a pure virtual function is called through an object whose derived part is not
+	/// in place, such as during construction or destruction. It ends the process.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern int _purecall();
+
+
+	/// <summary>
+	/// PreserveSig keeps the signature exactly as declared, so a failure comes back as the raw
+	/// return value and is not turned into an exception.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void* AllocateRawBlock(uint size);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void __std_exception_destroy(__std_exception_data* data);
+
+
+	/// <summary>
+	/// Each destination filled here holds its own copy and must go through __std_exception_destroy
+	/// exactly once.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void __std_exception_copy(__std_exception_data* source, __std_exception_data* destination);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void* AllocateMemory(uint size);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void ReleaseRawBlock(void* block);
+
+
+	/// <summary>
+	/// With bufferSize 0 nothing is written and the bytes needed are returned. With wideLength -1
+	/// the count includes the terminating zero: "abc" gives 4 in a single-byte code page, while
+	/// wideLength 3 gives 3 and writes no terminator. A return of 0 means failure.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int WideCharToMultiByte(uint codePage, uint flags, ushort* wideText, int wideLength, sbyte* buffer, int bufferSize, sbyte* defaultChar, int* usedDefaultChar);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void ReleaseRawBlock(void* block, uint size);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void DeleteMemory(void* block, uint size);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, ulong value);
+
+
+	/// <summary>
+	/// An int constant such as 5 binds to this uint overload rather than the ulong one. A 64-bit
+	/// value needs an explicit ulong, and an int variable or a negative constant fits neither and
+	/// does not compile.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, uint value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyTag* InitPropertyTag(BaseEngine.PropertyTag* tag, uint value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe uint GetTagValue(BaseEngine.PropertyTag* tag);
+
+
+	/// <summary>
+	/// rethrow carries what __CxxDetectRethrow reported for the same exception, so the object is
+	/// not released while it is still being rethrown.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void __CxxUnregisterExceptionObject(void* state, int rethrow);
+
+
+	/// <summary>
+	/// Gives the size in bytes of the storage that __CxxRegisterExceptionObject fills. That storage
+	/// must be at least this large, and the same storage is later handed to
+	/// __CxxUnregisterExceptionObject.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern int __CxxQueryExceptionSize();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int __CxxDetectRethrow(void* exceptionPointers);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int __CxxRegisterExceptionObject(void* exceptionPointers, void* storage);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int __CxxExceptionFilter(void* exceptionPointers, void* type, int flags, void* copy);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, Std.br* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ThrowLengthError(sbyte* message);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetTagType(BaseEngine.PropertyTag* tag, PropertyTypes type);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void _CxxThrowException(void* exceptionObject, _s__ThrowInfo* throwInfo);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.br* ConvertString(Std.br* result, sbyte* text);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe ushort GetTagId(BaseEngine.PropertyTag* tag);
+
+
+	/// <summary>
+	/// Overlapping source and destination are handled. count is in bytes, so n wide characters need
+	/// 2 * n.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* memmove(void* destination, void* source, uint count);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ThrowOutOfRange(sbyte* message);
+
+
+	/// <summary>
+	/// Never returns, so code after a call to it does not run.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void _invalid_parameter_noinfo_noreturn();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseAttachment(EngineInterfaces.IAttachment* attachment);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe int InitCriticalSection(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe Atl.CAtlComModule* InitComModule(Atl.CAtlComModule* module);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void TermComModule(Atl.CAtlComModule* module);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void ReleaseComModule(Atl.CAtlComModule* module);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IBaseObject* InitBaseObject(EngineInterfaces.IBaseObject* item);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseBaseObject(EngineInterfaces.IBaseObject* item);
+
+
+	/// <summary>
+	/// Keep the U1 return marshaling. The native result is one byte, and reading it as the default
+	/// four-byte BOOL would pick up unrelated upper bytes. The same holds for PropertyNameEquals
+	/// and TagEquals.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+	internal static extern unsafe bool CopyMessageTo(EngineInterfaces.IMessage* message, Std.br* path, EngineInterfaces.CopyOptions options);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetTraceMethod(Valnenix.Logging.Native.Global.TraceMethod* trace);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Valnenix.Logging.Native.Global.TraceMethod* ConcatTraceMethod(Valnenix.Logging.Native.Global.TraceMethod* trace, ushort* className, ushort* methodName);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* GetProcessHeap();
+
+
+	/// <summary>
+	/// bufferCount is in wide characters, so a 64-byte buffer has a count of 32. This _s form
+	/// treats a buffer too small for the output as an invalid parameter instead of quietly
+	/// truncating.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int __stdio_common_vswprintf_s(ulong options, ushort* buffer, uint bufferCount, ushort* format, __crt_locale_pointers* locale, sbyte* argList);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int __stdio_common_vswprintf(ulong options, ushort* buffer, uint bufferCount, ushort* format, __crt_locale_pointers* locale, sbyte* argList);
+
+
+	/// <summary>
+	/// Returns the usable size of a block from this same heap. Failure is reported as all bits set,
+	/// 0xFFFFFFFF in this uint, not as 0.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe uint HeapSize(void* heap, uint flags, void* memory);
+
+
+	/// <summary>
+	/// On failure it returns null and leaves the old block allocated and unchanged. Keep the old
+	/// pointer until the result is checked, or the block is lost.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* HeapReAlloc(void* heap, uint flags, void* memory, uint size);
+
+
+	/// <summary>
+	/// Nonzero means success. The block must have come from the heap passed in.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int HeapFree(void* heap, uint flags, void* memory);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* HeapAlloc(void* heap, uint flags, uint size);
+
+
+	/// <summary>
+	/// Never pass the handle from GetProcessHeap here; the process heap cannot be destroyed.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int HeapDestroy(void* heap);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe HINSTANCE__* GetResourceInstance(Atl.CAtlBaseModule* module, int index);
+
+
+	/// <summary>
+	/// The argument order differs from FindResourceW: here type comes before name. Swapping them
+	/// compiles, since both are ushort*, but looks up the wrong resource.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe HRSRC__* FindResourceExW(HINSTANCE__* module, ushort* type, ushort* name, ushort language);
+
+
+	/// <summary>
+	/// Name comes before type, the reverse of FindResourceExW.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe HRSRC__* FindResourceW(HINSTANCE__* module, ushort* name, ushort* type);
+
+
+	/// <summary>
+	/// The length is in bytes, and resource data carries no terminator, so read it by this length.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe uint SizeofResource(HINSTANCE__* module, HRSRC__* resource);
+
+
+	/// <summary>
+	/// Takes the handle returned by LoadResource, not the HRSRC from FindResourceW.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* LockResource(void* resourceData);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* LoadResource(HINSTANCE__* module, HRSRC__* resource);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int CopyWideMemory(ushort* destination, uint destinationSize, ushort* source, uint count);
+
+
+	/// <summary>
+	/// Returns the calling thread's errno slot. Set it to 0 before a call such as strtoull when a
+	/// range error has to be told apart from a genuine maximum value.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int* _errno();
+
+
+	/// <summary>
+	/// Unlike the noreturn form, this can return when the invalid-parameter handler allows it, so
+	/// the caller still needs its own error path.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void _invalid_parameter_noinfo();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void FreeMemory(void* memory);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetTagId(BaseEngine.PropertyTag* tag, ushort id);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IEngineFactory* InitEngineFactory(EngineInterfaces.IEngineFactory* factory);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseEngineFactory(EngineInterfaces.IEngineFactory* factory);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe uint WideStringLength(ushort* text, uint maxCount);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IMessage* DestroyMessage(EngineInterfaces.IMessage* message, int flags);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseMessage(EngineInterfaces.IMessage* message);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IFolder* DestroyFolder(EngineInterfaces.IFolder* folder, int flags);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseFolder(EngineInterfaces.IFolder* folder);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, uint tag, byte* data, uint size);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, Std.iu* values);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IDataStore* InitDataStore(EngineInterfaces.IDataStore* store);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseDataStore(EngineInterfaces.IDataStore* store);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.PropertyName* source);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, EngineInterfaces.IPropertyName* source);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.br* ConvertString(Std.br* result, Std.bq* text);
+
+
+	/// <summary>
+	/// Radix 0 reads the prefix: "0x1F" gives 31 and "017" gives 15. An out-of-range value returns
+	/// all bits set and sets errno to ERANGE. When no digits are read, it returns 0 and *end equals
+	/// text.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe ulong strtoull(sbyte* text, sbyte** end, int radix);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ThrowInvalidArgument(sbyte* message);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int CopyWideStringN(ushort* destination, uint destinationSize, ushort* source, uint count);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleasePropertyName(BaseEngine.PropertyName* name);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+	internal static extern unsafe bool PropertyNameEquals(BaseEngine.PropertyName* name, BaseEngine.PropertyName* other);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.MessageType GetMessageType(EngineInterfaces.IPropertyValue* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.ag* GetEntries(BaseEngine.PropertyMap* map, Std.ag* result);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.FolderType GetFolderType(EngineInterfaces.IPropertyValue* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.br* FolderTypeToString(Std.br* result, EngineInterfaces.FolderType type);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, ushort* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IAttachment* DestroyAttachment(EngineInterfaces.IAttachment* attachment, int flags);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* GetValue(BaseEngine.PropertyValue* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, BaseEngine.PropertyTag* tag, Std.lk* data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, EngineInterfaces.IPropertyValue* source);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe EngineInterfaces.IEntryId* InitEntryId(EngineInterfaces.IEntryId* entryId);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void ReleaseEntryId(EngineInterfaces.IEntryId* entryId);
+
+
+	/// <summary>
+	/// With isReference 0 a failed cast returns null. With a nonzero value it throws instead, so a
+	/// null check is meaningful only in the first form.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void* __RTDynamicCast(void* source, int offset, void* sourceType, void* targetType, int isReference);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+	internal static extern unsafe bool TagEquals(BaseEngine.PropertyTag* tag, uint value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe ushort GetTagType(BaseEngine.PropertyTag* tag);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.br* ValueToString(Std.br* result, Std.lk* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, Std.lk* value);
+
+
+	/// <summary>
+	/// bufferSize and the result both count wide characters. A result below bufferSize is the
+	/// length written, without the terminator. A larger result is the size needed including it, for
+	/// example 21 for a 20-character path in a 10-character buffer. 0 means failure.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe uint GetShortPathNameW(ushort* longPath, ushort* shortPath, uint bufferSize);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, Std.br* text);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, Std.ly* source);
+
+
+	/// <summary>
+	/// A constant argument binds to the narrowest InitValue overload that can hold it: 5 picks this
+	/// ushort overload, 70000 picks the uint one, and 5000000000 picks the ulong one.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, ushort data);
+
+
+	/// <summary>
+	/// An int variable converts implicitly only to the float and double overloads of InitValue, and
+	/// float is the better match, so passing one binds here. Cast to ushort, uint or ulong when an
+	/// integer value is meant.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, float data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, uint data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, ulong data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe Std.lk* InitValue(Std.lk* value, double data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.FlatGUID* guid, Std.br* text);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.FlatGUID* guid, uint id);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.FlatGUID* InitFlatGuid(BaseEngine.FlatGUID* guid, Std.lk* value);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void AssignValue(BaseEngine.PropertyValue* value, Std.iv* data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void AssignValue(BaseEngine.PropertyValue* value, uint data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, Std.lk* data);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe BaseEngine.PropertyTag* InitPropertyTag(BaseEngine.PropertyTag* tag, PropertyTypes type, ushort id);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, Std.lk* value, Std.iv* data);
+
+
+	/// <summary>
+	/// __std_terminate, terminate and abort do not return to the caller.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void __std_terminate();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int CopyWideString(ushort* destination, uint destinationSize, ushort* source);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* exceptionPointers);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern unsafe void* _getFiberPtrId();
+
+
+	/// <summary>
+	/// Runs exit-time cleanup and flushes streams but leaves the process running.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void _cexit();
+
+
+	/// <summary>
+	/// Sleep(0) only gives up the rest of the time slice to ready threads and may return at once.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void Sleep(uint milliseconds);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void abort();
+
+
+	/// <summary>
+	/// Must run before any function guarded by the stack cookie starts. A cookie that changes while
+	/// such a frame is live fails its check when that frame returns.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern void __security_init_cookie();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void terminate();
+
+
+	/// <summary>
+	/// Called with _Init_thread_lock held. It waits, for at most timeout milliseconds, until
+	/// _Init_thread_notify reports that another thread has finished its part of the initialization.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern void _Init_thread_wait(uint timeout);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern void _Init_thread_notify();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern void _Init_thread_unlock();
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+	internal static extern void _Init_thread_lock();
+}
