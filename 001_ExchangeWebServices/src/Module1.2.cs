@@ -334,7 +334,7 @@ partial class Module1
         int buffer = *(int*)e;
         if (buffer != 0)
         {
-            delete((void*)buffer, 4u);
+            DeleteMemory((void*)buffer, 4u);
         }
     }
 
@@ -636,5 +636,115 @@ partial class Module1
             }
             while ((byte*)ptr - 4 != (byte*)_Last);
         }
+    }
+
+    /// <summary>
+    /// PSETID_Common, the MAPI property set of the named properties that all item kinds share.
+    /// </summary>
+    internal static readonly Guid PropertySetIdCommon = new Guid("00062008-0000-0000-C000-000000000046");
+
+    /// <summary>
+    /// PS_PUBLIC_STRINGS, the MAPI property set of named properties addressed by string, such as
+    /// Keywords.
+    /// </summary>
+    internal static readonly Guid PropertySetIdPublicStrings = new Guid("00020329-0000-0000-C000-000000000046");
+
+    /// <summary>
+    /// One locker per value of the message's word at +12, made on first use and kept for the life of
+    /// the app domain, so that every message with the same value is serialised on the same object.
+    /// </summary>
+    private static readonly System.Collections.Generic.Dictionary<int, object> s_appImplLockers = new System.Collections.Generic.Dictionary<int, object>();
+
+    internal static object EWSMessage_GetAppImplLocker(int key)
+    {
+        lock (s_appImplLockers)
+        {
+            object locker;
+            if (!s_appImplLockers.TryGetValue(key, out locker))
+            {
+                locker = new object();
+                s_appImplLockers.Add(key, locker);
+            }
+            return locker;
+        }
+    }
+
+    /// <summary>
+    /// The slot's word is the GCHandle of the item. The cast throws InvalidCastException if the
+    /// target is not an Item.
+    /// </summary>
+    internal static unsafe Item EWSMessage_Value(ItemHandle2* e)
+    {
+        return (Item)GCHandleTarget(e);
+    }
+
+    internal static unsafe Folder EWSFolder_Value(FolderHandle* e)
+    {
+        return (Folder)GCHandleTarget(e);
+    }
+
+    internal static unsafe FolderId GCHandleSlot_Value(GCHandleSlot* e)
+    {
+        return (FolderId)GCHandleTarget(e);
+    }
+
+    /// <summary>
+    /// The parent of a new folder is the FolderId in the slot at +4 of the folder's handles, the
+    /// slot that SetFolderId writes.
+    /// </summary>
+    internal static unsafe FolderId EWSFolder_ParentId(FolderHandle* e)
+    {
+        return GCHandleSlot_Value((GCHandleSlot*)((byte*)e + 4));
+    }
+
+    /// <summary>
+    /// A saved item whose attachment collection was not loaded is loaded again with the attachment
+    /// property set, so that Attachments can be read. A new item keeps the collection it has.
+    /// </summary>
+    internal static unsafe void EWSMessage_HaveAttachmentProperty(ItemHandle2* e)
+    {
+        Item pItem = EWSMessage_Value(e);
+        AttachmentCollection pAttachments;
+        if (!pItem.IsNew && !pItem.TryGetProperty<AttachmentCollection>(ItemSchema.Attachments, out pAttachments))
+        {
+            pItem.Load(BuildAttachmentPropertySet());
+        }
+    }
+
+    /// <summary>
+    /// A root folder cannot be deleted itself: it is emptied instead, its items and its subfolders
+    /// hard-deleted.
+    /// </summary>
+    internal static unsafe void EWSFolder_ProcessSpecialFolder(FolderHandle* e)
+    {
+        EWSFolder_Value(e).Empty(DeleteMode.HardDelete, true);
+    }
+
+    /// <summary>
+    /// Walks the attachments in order, and the attachments of each attached item one level deeper.
+    /// opts are handed on unchanged. The engine's attachment srcAttachment is the same for every
+    /// level.
+    /// </summary>
+    internal static unsafe EngineResult MessageBase_Traverse(IAttachment* srcAttachment, AttachmentCollection pAttachments, int opts, int depthLevel)
+    {
+        if (pAttachments == null)
+        {
+            return EngineResult.EngineSuccess;
+        }
+        foreach (Attachment pAttachment in pAttachments)
+        {
+            ItemAttachment pItemAttachment = pAttachment as ItemAttachment;
+            AttachmentCollection pNested;
+            if (pItemAttachment != null && pItemAttachment.Item != null
+                && pItemAttachment.Item.TryGetProperty<AttachmentCollection>(ItemSchema.Attachments, out pNested))
+            {
+                EngineResult result = MessageBase_Traverse(srcAttachment, pNested, opts, depthLevel + 1);
+                if (result != EngineResult.EngineSuccess)
+                {
+                    return result;
+                }
+            }
+        }
+        return EngineResult.EngineSuccess;
     }
 }

@@ -328,7 +328,7 @@ internal partial class Module1
 			// The member at offset 4 is released before the 8-byte block is deleted, because
 			// deleting first would free the memory that holds it.
 			dwv((ir*)((byte*)ptr + 4));
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -339,7 +339,7 @@ internal partial class Module1
 		{
 			PostItemHandle* ptr = (PostItemHandle*)num;
 			fmj(ptr);
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -352,7 +352,7 @@ internal partial class Module1
 			if (ptr != null)
 			{
 				fkw((mj*)((byte*)ptr + 4));
-				delete(ptr, 8u);
+				DeleteMemory(ptr, 8u);
 			}
 		}
 	}
@@ -368,7 +368,7 @@ internal partial class Module1
 		if (ptr != null)
 		{
 			fkz((de*)((byte*)ptr + 4));
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -383,7 +383,7 @@ internal partial class Module1
 		if (ptr != null)
 		{
 			fky((dj*)((byte*)ptr + 4));
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -398,7 +398,7 @@ internal partial class Module1
 		if (ptr != null)
 		{
 			csz((ah*)((byte*)ptr + 4));
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -413,7 +413,7 @@ internal partial class Module1
 		if (ptr != null)
 		{
 			fkx((mk*)((byte*)ptr + 4));
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -428,7 +428,7 @@ internal partial class Module1
 		if (ptr != null)
 		{
 			cxz((ds*)((byte*)ptr + 4));
-			delete(ptr, 8u);
+			DeleteMemory(ptr, 8u);
 		}
 	}
 
@@ -621,7 +621,7 @@ internal partial class Module1
 	{
 		ExchangeWebServices.ReferenceAttachment* ptr = (ExchangeWebServices.ReferenceAttachment*)((byte*)e + 28);
 		fpa(ptr);
-		fwi((IBaseObject*)ptr);
+		ReleaseBaseObject((IBaseObject*)ptr);
 	}
 
 	internal static unsafe EngineResult ExportReferenceAttachment(ExchangeWebServices.ReferenceAttachment* e, ushort* filePath, CopyOptions exportFlags)
@@ -736,9 +736,9 @@ internal partial class Module1
 						{
 							ptr = (ushort*)*(int*)inString;
 						}
-						// wcscpy_s is bounded by the caller's stated size. The terminator is then
+						// CopyWideString is bounded by the caller's stated size. The terminator is then
 						// written at index length, and *size becomes length + 1.
-						wcscpy_s(outChar, num3, ptr);
+						CopyWideString(outChar, num3, ptr);
 						*(short*)((byte*)outChar + (nint)((num2 << 1) - 2)) = 0;
 						*(int*)size = (int)num2;
 						return (EngineResult)0u;
@@ -919,9 +919,9 @@ internal partial class Module1
 		{
 			num = uint.MaxValue;
 		}
-		// Requests of 4096 bytes or more go through cwr and smaller ones through new. A count of
-		// zero yields null.
-		void* result = ((num >= 4096) ? cwr(num) : ((num != 0) ? @new(num) : null));
+		// Requests of 4096 bytes or more go through AllocateRawBlock and smaller ones through
+		// AllocateMemory. A count of zero yields null.
+		void* result = ((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
 		return (nz*)result;
 	}
 
@@ -940,7 +940,7 @@ internal partial class Module1
 		{
 			num = uint.MaxValue;
 		}
-		void* result = ((num >= 4096) ? cwr(num) : ((num != 0) ? @new(num) : null));
+		void* result = ((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
 		return (oi*)result;
 	}
 
@@ -984,12 +984,12 @@ internal partial class Module1
 
 	internal static unsafe void FreeTreeNode(ok* _Al, nz* _Ptr)
 	{
-		delete(_Ptr, 32u);
+		DeleteMemory(_Ptr, 32u);
 	}
 
 	internal static unsafe void FreeEntryNode(ol* _Al, oi* _Ptr)
 	{
-		delete(_Ptr, 44u);
+		DeleteMemory(_Ptr, 44u);
 	}
 
 	internal static unsafe void* DestroyNodeHeader(ns* e, uint A_0)
@@ -1004,7 +1004,7 @@ internal partial class Module1
 		// in a node.
 		if ((A_0 & 1) != 0)
 		{
-			delete(e, 16u);
+			DeleteMemory(e, 16u);
 		}
 		return e;
 	}
@@ -1051,5 +1051,187 @@ internal partial class Module1
 	internal static unsafe void FreeEntryNodeOwned(oe* e, oi* _Pnode)
 	{
 		FreeEntryNode((ol*)e, _Pnode);
+	}
+
+	/// <summary>
+	/// The target of the GCHandle in the 32-bit word at e.
+	/// </summary>
+	[SecuritySafeCritical]
+	internal static unsafe object GCHandleTarget(void* e)
+	{
+		IntPtr intPtr = new IntPtr(*(int*)e);
+		GCHandle handle = (GCHandle)intPtr;
+		return handle.Target;
+	}
+
+	internal static unsafe Item cya(ItemPointer* e)
+	{
+		return (Item)GCHandleTarget(e);
+	}
+
+	internal static unsafe EmailMessage dxi(MessagePointer* e)
+	{
+		return (EmailMessage)GCHandleTarget(e);
+	}
+
+	/// <summary>
+	/// Frees the contact handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void fky(dj* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Frees the contact group handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void fkz(de* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Frees the task handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void fkx(mk* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Frees the persona handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void fkw(mj* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Frees the appointment handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void csz(ah* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Frees the e-mail message handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void cxz(ds* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Frees the message handle in the slot and zeroes the slot.
+	/// </summary>
+	internal static unsafe void dwv(ir* e)
+	{
+		FreeGcHandleA((dk*)e);
+	}
+
+	/// <summary>
+	/// Releases the post item adapter's contents: the post item handle at +4.
+	/// </summary>
+	internal static unsafe void fmj(PostItemHandle* e)
+	{
+		FreePostItemHandle((PostItemPointer*)((byte*)e + 4));
+	}
+
+	/// <summary>
+	/// Frees the GCHandle in the word at e when one is held; a zero word is left as it is.
+	/// </summary>
+	internal static unsafe void fpa(ExchangeWebServices.ReferenceAttachment* e)
+	{
+		if (*(int*)e != 0)
+		{
+			FreeReferenceAttachmentHandle((ReferenceAttachmentPointer*)e);
+		}
+	}
+
+	/// <summary>
+	/// The key of the client application that the last token was acquired through, or 0 before any.
+	/// TokenRefresher takes it as its appKey.
+	/// </summary>
+	internal static ulong cpu;
+
+	/// <summary>
+	/// Acquires a token for scope through MSAL for the application clientId in the tenant tenantId,
+	/// and keeps the token and its expiry (UTC, round-trip format) in the helper's two string slots,
+	/// replacing what they held. A refusal by the sign-in service gives 1 and leaves the slots as
+	/// they were.
+	/// </summary>
+	internal static unsafe EngineResult fqf(MSALHelpers* e, ushort* clientId, ushort* tenantId, Scope scope)
+	{
+		AuthenticationResult result;
+		ulong appKey;
+		try
+		{
+			result = MsalTokenSource.Acquire(new string((char*)clientId), new string((char*)tenantId), scope, out appKey);
+		}
+		catch (MsalException ex)
+		{
+			Trace.WriteLine("MSAL: no token for " + scope + ": " + ex.Message);
+			return (EngineResult)1u;
+		}
+		fqb(e);
+		*(int*)e = (int)NewWideString(result.AccessToken);
+		*(int*)((byte*)e + 4) = (int)NewWideString(result.ExpiresOn.UtcDateTime.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
+		cpu = appKey;
+		return (EngineResult)0u;
+	}
+
+	/// <summary>
+	/// Releases the strings in the helper's two slots and zeroes the slots; an empty slot is skipped.
+	/// </summary>
+	internal static unsafe void fqb(MSALHelpers* e)
+	{
+		DeleteWideString((br*)*(int*)e);
+		*(int*)e = 0;
+		DeleteWideString((br*)*(int*)((byte*)e + 4));
+		*(int*)((byte*)e + 4) = 0;
+	}
+
+	/// <summary>
+	/// Builds a 24-byte wide string in native memory: up to 7 characters inline with capacity 7,
+	/// longer text in its own buffer whose pointer is at +0, with capacity equal to the length.
+	/// </summary>
+	internal static unsafe br* NewWideString(string text)
+	{
+		br* e = (br*)AllocateMemory(24u);
+		uint length = (uint)text.Length;
+		ushort* chars = (ushort*)e;
+		uint capacity = 7u;
+		if (length >= 8u)
+		{
+			capacity = length;
+			chars = (ushort*)AllocateMemory((capacity + 1) * 2);
+			*(int*)e = (int)chars;
+		}
+		for (int i = 0; i < text.Length; i++)
+		{
+			chars[i] = text[i];
+		}
+		chars[length] = 0;
+		*(int*)((byte*)e + 16) = (int)length;
+		*(int*)((byte*)e + 20) = (int)capacity;
+		return e;
+	}
+
+	/// <summary>
+	/// Frees a string built by NewWideString, with its buffer when it has one. Null is skipped.
+	/// </summary>
+	internal static unsafe void DeleteWideString(br* e)
+	{
+		if (e == null)
+		{
+			return;
+		}
+		uint capacity = (uint)*(int*)((byte*)e + 20);
+		if (8u <= capacity)
+		{
+			DeleteMemory((void*)*(int*)e, (capacity + 1) * 2);
+		}
+		DeleteMemory(e, 24u);
 	}
 }

@@ -852,4 +852,89 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	internal static extern void _Init_thread_lock();
+
+
+	/// <summary>
+	/// Grows the node list and moves the handle in value into the new 8-byte node at where; returns that node.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe std.NativeHandle* NodeList_EmplaceRealloc(ExchangeWebServices.NodeList* list, int where, std.NativeHandle* value);
+
+
+	/// <summary>
+	/// Releases every node's handle, frees the storage and sets the three words to zero.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void NodeList_Tidy(ExchangeWebServices.NodeList* list);
+
+
+	/// <summary>
+	/// Grows the vector and builds a copy of value in the new 8-byte element at where; returns that element.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* CachedPropVector_EmplaceRealloc(ExchangeWebServices.CachedPropVector* vector, int where, ExchangeWebServices.EWSFolder.MsgCachedProp* value);
+
+
+	/// <summary>
+	/// Destroys every element, frees the storage and sets the three words to zero.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void CachedPropVector_Tidy(ExchangeWebServices.CachedPropVector* vector);
+
+
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void MsgCachedProp_Destroy(ExchangeWebServices.EWSFolder.MsgCachedProp* prop);
+
+
+	/// <summary>
+	/// Builds a copy of source in the uninitialised element at prop.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_ConstructFrom(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source);
+
+
+	/// <summary>
+	/// Assigns source to the live element at prop.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_Assign(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source);
+
+
+	/// <summary>
+	/// Releases a non-zero handle held in the second word of a NativeHandle.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern void NativeHandle_Release(uint handle);
+
+
+	/// <summary>
+	/// Compares two wide strings of the given lengths: negative, zero or positive, as left sorts before, equal to or after right.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe int eub(ushort* left, uint leftLength, ushort* right, uint rightLength);
+
+
+	/// <summary>
+	/// Gives the first position at or after offset where pattern occurs in text, or all bits set when it does not.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe uint fmt(ushort* text, uint length, uint offset, ushort* pattern, uint patternLength);
+
+
+	/// <summary>
+	/// Erases every node of the Scope-keyed tree whose head node is at head, then frees the head.
+	/// </summary>
+	[System.Security.SuppressUnmanagedCodeSecurity]
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+	internal static extern unsafe void fqt(std.ny* tree, int head);
 }

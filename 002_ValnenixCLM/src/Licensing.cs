@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Valnenix.BrandConfig;
 using Valnenix.BrandConfig.BrandResourceWrapper;

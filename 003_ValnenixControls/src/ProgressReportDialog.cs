@@ -351,8 +351,8 @@ namespace Valnenix.Controls
                 {
                     selectedPath = this.saveTextReportDialog.FileName;
 
-                    // Keeps the text before the last backslash. For example, "C:\Reports\job.txt"
-                    // gives "C:\Reports".
+                    // Keeps the text before the last directory separator. For example,
+                    // "C:\Reports\job.txt" gives "C:\Reports" on Windows.
                     string reportDirectory = selectedPath.Substring(0, selectedPath.LastIndexOf(@"\"));
 
                     // Raised before the write, so listeners learn the chosen directory even if

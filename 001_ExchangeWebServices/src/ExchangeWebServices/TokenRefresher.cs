@@ -1,4 +1,6 @@
 using Microsoft.Exchange.WebServices.Data;
+using Microsoft.Identity.Client;
+using MSAL;
 using System;
 using System.Threading;
 
@@ -11,6 +13,55 @@ namespace ExchangeWebServices
         private Thread m_refresherThread;
 
         private TokenData m_tokenData;
+
+        /// <summary>
+        /// Refreshes the OAuth credentials of exchangeService through the client application
+        /// registered under appKey, for the account of mailbox, before each token expires:
+        /// tokenExpirationSpan is a token's lifetime.
+        /// </summary>
+        public TokenRefresher(ExchangeService exchangeService, TimeSpan tokenExpirationSpan, string mailbox, ulong appKey)
+        {
+            m_cts = new CancellationTokenSource();
+            m_tokenData = new TokenData
+            {
+                exchangeService = exchangeService,
+                cancellationToken = m_cts.Token,
+                tokenExpirationSpan = tokenExpirationSpan,
+                mailbox = mailbox,
+                lockObj = new object(),
+                appKey = appKey,
+                running = true,
+            };
+        }
+
+        private static void ResetServiceToken(object data)
+        {
+            TokenData tokenData = (TokenData)data;
+            CancellationToken cancellationToken = (CancellationToken)tokenData.cancellationToken;
+            // A new token is fetched when nine tenths of a token's lifetime have passed, so the
+            // service never sends one that has expired.
+            TimeSpan renewAfter = TimeSpan.FromTicks(tokenData.tokenExpirationSpan.Ticks / 10 * 9);
+            while (!cancellationToken.WaitHandle.WaitOne(renewAfter))
+            {
+                lock (tokenData.lockObj)
+                {
+                    if (!tokenData.running)
+                    {
+                        return;
+                    }
+                    try
+                    {
+                        AuthenticationResult result = MsalTokenSource.Refresh(tokenData.appKey, tokenData.mailbox);
+                        tokenData.exchangeService.Credentials = new OAuthCredentials(result.AccessToken);
+                    }
+                    catch (Exception ex) when (ex is MsalException || ex is ArgumentException)
+                    {
+                        // The service keeps its credentials; the next round tries again.
+                        System.Diagnostics.Trace.WriteLine("TokenRefresher: token not renewed: " + ex.Message);
+                    }
+                }
+            }
+        }
 
         private void StopRunning()
         {

@@ -22,5 +22,14 @@ namespace MSAL
             // pass but Warning does not.
             return m_minLogLevel >= eventLogLevel;
         }
+
+        public virtual void Log(LogEntry entry)
+        {
+            // Entries below the minimum level are dropped; the rest go to the trace listeners.
+            if (entry != null && IsEnabled(entry.EventLogLevel))
+            {
+                System.Diagnostics.Trace.WriteLine("MSAL " + entry.EventLogLevel + ": " + entry.Message);
+            }
+        }
     }
 }

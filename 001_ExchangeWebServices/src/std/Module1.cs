@@ -20,7 +20,7 @@ namespace std
             uint num = (uint)handle->m_handle;
             if (num != 0)
             {
-                Module1.eud(num);
+                Module1.NativeHandle_Release(num);
             }
         }
     }

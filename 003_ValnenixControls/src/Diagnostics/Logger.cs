@@ -26,6 +26,14 @@ namespace Valnenix.Diagnostics
         }
 
         /// <summary>
+        /// Traces the exit from a method with the value it returns.
+        /// </summary>
+        public static void MethodEnd(string methodName, object result)
+        {
+            Write("Leave " + methodName + " = " + result, TraceLevel.Verbose);
+        }
+
+        /// <summary>
         /// Writes an informational message.
         /// </summary>
         public static void Write(string message)

@@ -1,0 +1,30 @@
+using System;
+using System.Threading;
+
+namespace msclr
+{
+	/// <summary>
+	/// Holds the monitor of one object from construction until Dispose, as a using block does.
+	/// </summary>
+	internal sealed class @lock : IDisposable
+	{
+		private readonly object m_object;
+
+		private bool m_locked;
+
+		public @lock(object _object)
+		{
+			m_object = _object;
+			Monitor.Enter(m_object, ref m_locked);
+		}
+
+		public void Dispose()
+		{
+			if (m_locked)
+			{
+				m_locked = false;
+				Monitor.Exit(m_object);
+			}
+		}
+	}
+}

@@ -1,0 +1,21 @@
+namespace Valnenix.AdminServer.Common.Cam
+{
+    /// <summary>
+    /// A service that an administration server offers.
+    /// </summary>
+    internal class ServiceInformation
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        internal ServiceInformation(string name)
+        {
+            Name = name;
+        }
+
+        /// <summary>
+        /// Name of the service
+        /// </summary>
+        internal string Name { get; private set; }
+    }
+}

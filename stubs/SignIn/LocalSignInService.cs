@@ -1,0 +1,234 @@
+// Stands in for the sign-in service (the OAuth 2.0 / OpenID Connect authority) that the Exchange
+// adapter asks for tokens through MSAL. It is reached only through MSAL's extension points: MSAL's
+// HTTP requests go to LocalSignInService as its IMsalHttpClientFactory and are answered in this
+// process, and the interactive sign-in page is LocalSignInService as its ICustomWebUi. Only
+// authorities on this machine (localhost, 127.0.0.1, ::1) are served; any other address fails as
+// unreachable. The adapter picks it with the settings Valnenix.SignIn.Authority=https://localhost/
+// and Valnenix.SignIn.Service=SignIn.LocalSignInService, SignInStandIn.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Net;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+using Microsoft.Identity.Client;
+using Microsoft.Identity.Client.Extensibility;
+
+namespace SignIn
+{
+	/// <summary>
+	/// A sign-in service on this machine: the sign-in page signs in the user that the request hints
+	/// at (or DefaultUser) and hands back an authorization code; the token endpoint redeems codes
+	/// (checking the PKCE verifier) and refresh tokens for new tokens. Codes and refresh tokens are
+	/// kept for the life of the process and shared by every instance.
+	/// </summary>
+	public sealed class LocalSignInService : IMsalHttpClientFactory, ICustomWebUi
+	{
+		/// <summary>The user signed in when the request names none.</summary>
+		public const string DefaultUser = "user@localhost";
+
+		/// <summary>Lifetime of the access tokens issued, in seconds.</summary>
+		public static int TokenLifetimeSeconds = 3600;
+
+		private static readonly Dictionary<string, Grant> s_codes = new Dictionary<string, Grant>();
+
+		private static readonly Dictionary<string, Grant> s_refreshTokens = new Dictionary<string, Grant>();
+
+		private static int s_tokensIssued;
+
+		/// <summary>Number of access tokens issued so far in this process.</summary>
+		public static int TokensIssued => s_tokensIssued;
+
+		private sealed class Grant
+		{
+			public string ClientId;
+			public string Tenant;
+			public string User;
+			public string Scope;
+			public string CodeChallenge;
+		}
+
+		public HttpClient GetHttpClient()
+		{
+			return new HttpClient(new Handler());
+		}
+
+		/// <summary>The sign-in page: signs the user in at once and redirects with a code.</summary>
+		public Task<Uri> AcquireAuthorizationCodeAsync(Uri authorizationUri, Uri redirectUri, CancellationToken cancellationToken)
+		{
+			RequireThisMachine(authorizationUri);
+			NameValueCollection query = HttpUtility.ParseQueryString(authorizationUri.Query);
+			Grant grant = new Grant
+			{
+				ClientId = query["client_id"],
+				Tenant = TenantOf(authorizationUri),
+				User = string.IsNullOrEmpty(query["login_hint"]) ? DefaultUser : query["login_hint"],
+				Scope = query["scope"],
+				CodeChallenge = query["code_challenge"],
+			};
+			string code = NewSecret();
+			lock (s_codes)
+			{
+				s_codes.Add(code, grant);
+			}
+			UriBuilder back = new UriBuilder(redirectUri)
+			{
+				Query = "code=" + Uri.EscapeDataString(code) + "&state=" + Uri.EscapeDataString(query["state"] ?? string.Empty),
+			};
+			return Task.FromResult(back.Uri);
+		}
+
+		private static void RequireThisMachine(Uri uri)
+		{
+			if (!uri.IsLoopback)
+			{
+				throw new HttpRequestException("The sign-in service " + uri.Host + " is not on this machine.");
+			}
+		}
+
+		/// <summary>The tenant is the first segment of the authority's path.</summary>
+		private static string TenantOf(Uri uri)
+		{
+			string[] segments = uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+			return segments.Length > 0 ? segments[0] : "common";
+		}
+
+		private static string NewSecret()
+		{
+			byte[] bytes = new byte[32];
+			using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+			{
+				random.GetBytes(bytes);
+			}
+			return Base64Url(bytes);
+		}
+
+		private static string Base64Url(byte[] bytes)
+		{
+			return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+		}
+
+		private static string Base64Url(string text)
+		{
+			return Base64Url(Encoding.UTF8.GetBytes(text));
+		}
+
+		/// <summary>The user's object id: the same for the same name, so MSAL sees one account.</summary>
+		private static Guid ObjectIdOf(string user)
+		{
+			using (MD5 md5 = MD5.Create())
+			{
+				return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(user.ToLowerInvariant())));
+			}
+		}
+
+		private static string Json(string text)
+		{
+			return HttpUtility.JavaScriptStringEncode(text ?? string.Empty, true);
+		}
+
+		private sealed class Handler : HttpMessageHandler
+		{
+			protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+			{
+				RequireThisMachine(request.RequestUri);
+				if (request.Method != HttpMethod.Post || !request.RequestUri.AbsolutePath.EndsWith("/oauth2/v2.0/token", StringComparison.Ordinal))
+				{
+					return Answer(HttpStatusCode.NotFound, "{\"error\":\"not_found\"}");
+				}
+				NameValueCollection form = HttpUtility.ParseQueryString(await request.Content.ReadAsStringAsync().ConfigureAwait(false));
+				switch (form["grant_type"])
+				{
+					case "authorization_code":
+						return RedeemCode(form);
+					case "refresh_token":
+						return Redeem(s_refreshTokens, form["refresh_token"], form);
+					default:
+						return Error("unsupported_grant_type", "Only authorization codes and refresh tokens are accepted.");
+				}
+			}
+
+			private static HttpResponseMessage RedeemCode(NameValueCollection form)
+			{
+				Grant grant;
+				lock (s_codes)
+				{
+					if (!s_codes.TryGetValue(form["code"] ?? string.Empty, out grant))
+					{
+						return Error("invalid_grant", "The authorization code is unknown or was already used.");
+					}
+					s_codes.Remove(form["code"]);
+				}
+				if (grant.CodeChallenge != null)
+				{
+					using (SHA256 sha = SHA256.Create())
+					{
+						string challenge = Base64Url(sha.ComputeHash(Encoding.ASCII.GetBytes(form["code_verifier"] ?? string.Empty)));
+						if (challenge != grant.CodeChallenge)
+						{
+							return Error("invalid_grant", "The code verifier does not match the code challenge.");
+						}
+					}
+				}
+				return Issue(grant, form);
+			}
+
+			private static HttpResponseMessage Redeem(Dictionary<string, Grant> grants, string secret, NameValueCollection form)
+			{
+				Grant grant;
+				lock (grants)
+				{
+					if (!grants.TryGetValue(secret ?? string.Empty, out grant))
+					{
+						return Error("invalid_grant", "The refresh token is unknown or was already used.");
+					}
+					grants.Remove(secret);
+				}
+				return Issue(grant, form);
+			}
+
+			private static HttpResponseMessage Issue(Grant grant, NameValueCollection form)
+			{
+				if (!string.Equals(grant.ClientId, form["client_id"], StringComparison.Ordinal))
+				{
+					return Error("invalid_client", "The grant was issued to another client.");
+				}
+				string refreshToken = NewSecret();
+				lock (s_refreshTokens)
+				{
+					s_refreshTokens.Add(refreshToken, grant);
+				}
+				Interlocked.Increment(ref s_tokensIssued);
+
+				string objectId = ObjectIdOf(grant.User).ToString();
+				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				string idToken = Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(
+					"{\"aud\":" + Json(grant.ClientId) + ",\"iss\":" + Json("https://localhost/" + grant.Tenant + "/v2.0")
+					+ ",\"iat\":" + now + ",\"nbf\":" + now + ",\"exp\":" + (now + TokenLifetimeSeconds)
+					+ ",\"name\":" + Json(grant.User) + ",\"preferred_username\":" + Json(grant.User)
+					+ ",\"oid\":" + Json(objectId) + ",\"tid\":" + Json(grant.Tenant) + ",\"ver\":\"2.0\"}") + ".";
+				string clientInfo = Base64Url("{\"uid\":" + Json(objectId) + ",\"utid\":" + Json(grant.Tenant) + "}");
+				string scope = form["scope"] ?? grant.Scope;
+				string body = "{\"token_type\":\"Bearer\",\"scope\":" + Json(scope)
+					+ ",\"expires_in\":" + TokenLifetimeSeconds + ",\"ext_expires_in\":" + TokenLifetimeSeconds
+					+ ",\"access_token\":" + Json(NewSecret()) + ",\"refresh_token\":" + Json(refreshToken)
+					+ ",\"id_token\":" + Json(idToken) + ",\"client_info\":" + Json(clientInfo) + "}";
+				return Answer(HttpStatusCode.OK, body);
+			}
+
+			private static HttpResponseMessage Error(string error, string description)
+			{
+				return Answer(HttpStatusCode.BadRequest, "{\"error\":" + Json(error) + ",\"error_description\":" + Json(description) + "}");
+			}
+
+			private static HttpResponseMessage Answer(HttpStatusCode status, string body)
+			{
+				return new HttpResponseMessage(status) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+			}
+		}
+	}
+}
