@@ -11,12 +11,12 @@ using msclr;
 partial class Module1
 {
     /// <summary>
-    /// e is read directly as the item handle, unlike IsAssociatedItem, which reads it at e + 8.
+    /// The item handle is read at e + 8, as IsAssociatedItem reads it.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsExistingNonAttachment(EWSMessage* e)
     {
-        return !EWSMessage_Value((ItemHandle2*)e).IsNew && !EWSMessage_Value((ItemHandle2*)e).IsAttachment;
+        return !EWSMessage_Value((ItemHandle2*)((byte*)e + 8)).IsNew && !EWSMessage_Value((ItemHandle2*)((byte*)e + 8)).IsAttachment;
     }
 
     /// <summary>
@@ -420,15 +420,15 @@ partial class Module1
     {
         // A new folder is created under the parent id held by the handle; an existing folder is
         // updated in place. Service errors propagate, so reaching the return always means success.
-        if (EWSFolder_Value((FolderHandle*)e).IsNew)
+        if (EWSFolder_Value((FolderHandle*)((byte*)e + 8)).IsNew)
         {
-            global::Microsoft.Exchange.WebServices.Data.Folder pFolder = EWSFolder_Value((FolderHandle*)e);
-            global::Microsoft.Exchange.WebServices.Data.FolderId pParentId = EWSFolder_ParentId((FolderHandle*)e);
+            global::Microsoft.Exchange.WebServices.Data.Folder pFolder = EWSFolder_Value((FolderHandle*)((byte*)e + 8));
+            global::Microsoft.Exchange.WebServices.Data.FolderId pParentId = EWSFolder_ParentId((FolderHandle*)((byte*)e + 8));
             pFolder.Save(pParentId);
         }
         else
         {
-            EWSFolder_Value((FolderHandle*)e).Update();
+            EWSFolder_Value((FolderHandle*)((byte*)e + 8)).Update();
         }
         return EngineResult.EngineSuccess;
     }

@@ -142,8 +142,11 @@ internal unsafe partial class Module1
 	/// return value and is not turned into an exception.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-	internal static extern unsafe void* AllocateRawBlock(uint size);
+	internal static unsafe void* AllocateRawBlock(uint size)
+	{
+		// Served from the heap below 4 GB: the code keeps block addresses in 32-bit words.
+		return ExchangeWebServices.LowMemoryHeap.Allocate(size);
+	}
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -161,8 +164,11 @@ internal unsafe partial class Module1
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-	internal static extern unsafe void* AllocateMemory(uint size);
+	internal static unsafe void* AllocateMemory(uint size)
+	{
+		// Served from the heap below 4 GB: the code keeps block addresses in 32-bit words.
+		return ExchangeWebServices.LowMemoryHeap.Allocate(size);
+	}
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -186,8 +192,11 @@ internal unsafe partial class Module1
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-	internal static extern unsafe void DeleteMemory(void* block, uint size);
+	internal static unsafe void DeleteMemory(void* block, uint size)
+	{
+		// The heap keeps each block's size itself, so size is not needed to free it.
+		ExchangeWebServices.LowMemoryHeap.Free(block);
+	}
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -332,8 +341,11 @@ internal unsafe partial class Module1
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void ReleaseBaseObject(EngineInterfaces.IBaseObject* item);
+	internal static unsafe void ReleaseBaseObject(EngineInterfaces.IBaseObject* item)
+	{
+		// The base object holds only its table word, so releasing it owns nothing more to free.
+		*(int*)item = 0;
+	}
 
 
 	/// <summary>
@@ -781,8 +793,30 @@ internal unsafe partial class Module1
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe int CopyWideString(ushort* destination, uint destinationSize, ushort* source);
+	internal static unsafe int CopyWideString(ushort* destination, uint destinationSize, ushort* source)
+	{
+		// 22 (EINVAL) for a missing buffer or source, 34 (ERANGE) when the text and its
+		// terminator do not fit; on either error a given buffer is left as an empty string.
+		if (destination == null || destinationSize == 0)
+		{
+			return 22;
+		}
+		if (source == null)
+		{
+			*destination = 0;
+			return 22;
+		}
+		for (uint i = 0; i < destinationSize; i++)
+		{
+			destination[i] = source[i];
+			if (source[i] == 0)
+			{
+				return 0;
+			}
+		}
+		*destination = 0;
+		return 34;
+	}
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -858,83 +892,252 @@ internal unsafe partial class Module1
 	/// Grows the node list and moves the handle in value into the new 8-byte node at where; returns that node.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.NativeHandle* NodeList_EmplaceRealloc(ExchangeWebServices.NodeList* list, int where, std.NativeHandle* value);
+	internal static unsafe std.NativeHandle* NodeList_EmplaceRealloc(ExchangeWebServices.NodeList* list, int where, std.NativeHandle* value)
+	{
+		// The new node takes over value's two words, as AllocateNode does.
+		long node = *(long*)value;
+		*(long*)value = 0;
+		return (std.NativeHandle*)EmplaceEightBytes(list, where, node);
+	}
+
+
+	/// <summary>
+	/// The growth step of the adapter's vectors of 8-byte elements (first +0, last +4, end +8): new
+	/// storage half as large again, and at least one element larger, with the old elements moved
+	/// word for word around element at where. Returns the new element.
+	/// </summary>
+	private static unsafe byte* EmplaceEightBytes(void* vector, int where, long element)
+	{
+		uint first = *(uint*)vector;
+		uint count = (*(uint*)((byte*)vector + 4) - first) / 8u;
+		uint capacity = (*(uint*)((byte*)vector + 8) - first) / 8u;
+		uint newCapacity = capacity + capacity / 2u;
+		if (newCapacity < count + 1u)
+		{
+			newCapacity = count + 1u;
+		}
+		byte* storage = (byte*)AllocateMemory(newCapacity * 8u);
+		uint offset = (uint)where - first;
+		*(long*)(storage + offset) = element;
+		if (first != 0)
+		{
+			Buffer.MemoryCopy((void*)first, storage, offset, offset);
+			Buffer.MemoryCopy((void*)(first + offset), storage + offset + 8, count * 8u - offset, count * 8u - offset);
+			DeleteMemory((void*)first, capacity * 8u);
+		}
+		*(uint*)vector = (uint)storage;
+		*(uint*)((byte*)vector + 4) = (uint)storage + (count + 1u) * 8u;
+		*(uint*)((byte*)vector + 8) = (uint)storage + newCapacity * 8u;
+		return storage + offset;
+	}
 
 
 	/// <summary>
 	/// Releases every node's handle, frees the storage and sets the three words to zero.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void NodeList_Tidy(ExchangeWebServices.NodeList* list);
+	internal static unsafe void NodeList_Tidy(ExchangeWebServices.NodeList* list)
+	{
+		uint first = *(uint*)list;
+		if (first != 0)
+		{
+			uint last = *(uint*)((byte*)list + 4);
+			for (uint node = first; node != last; node += 8u)
+			{
+				std.NativeHandle.FreeHandle((std.NativeHandle*)node);
+			}
+			DeleteMemory((void*)first, *(uint*)((byte*)list + 8) - first);
+			*(int*)list = 0;
+			*(int*)((byte*)list + 4) = 0;
+			*(int*)((byte*)list + 8) = 0;
+		}
+	}
 
 
 	/// <summary>
 	/// Grows the vector and builds a copy of value in the new 8-byte element at where; returns that element.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* CachedPropVector_EmplaceRealloc(ExchangeWebServices.CachedPropVector* vector, int where, ExchangeWebServices.EWSFolder.MsgCachedProp* value);
+	internal static unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* CachedPropVector_EmplaceRealloc(ExchangeWebServices.CachedPropVector* vector, int where, ExchangeWebServices.EWSFolder.MsgCachedProp* value)
+	{
+		// The copy is built before the old storage goes, and value itself is left as it was.
+		long prop;
+		MsgCachedProp_ConstructFrom((ExchangeWebServices.EWSFolder.MsgCachedProp*)&prop, value);
+		return (ExchangeWebServices.EWSFolder.MsgCachedProp*)EmplaceEightBytes(vector, where, prop);
+	}
 
 
 	/// <summary>
 	/// Destroys every element, frees the storage and sets the three words to zero.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void CachedPropVector_Tidy(ExchangeWebServices.CachedPropVector* vector);
+	internal static unsafe void CachedPropVector_Tidy(ExchangeWebServices.CachedPropVector* vector)
+	{
+		uint first = *(uint*)vector;
+		if (first != 0)
+		{
+			uint last = *(uint*)((byte*)vector + 4);
+			for (uint prop = first; prop != last; prop += 8u)
+			{
+				MsgCachedProp_Destroy((ExchangeWebServices.EWSFolder.MsgCachedProp*)prop);
+			}
+			DeleteMemory((void*)first, *(uint*)((byte*)vector + 8) - first);
+			*(int*)vector = 0;
+			*(int*)((byte*)vector + 4) = 0;
+			*(int*)((byte*)vector + 8) = 0;
+		}
+	}
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void MsgCachedProp_Destroy(ExchangeWebServices.EWSFolder.MsgCachedProp* prop);
+	internal static unsafe void MsgCachedProp_Destroy(ExchangeWebServices.EWSFolder.MsgCachedProp* prop)
+	{
+		// A cached property is its tag (+0) and the GCHandle of its value (+4, zero for none).
+		int value = *(int*)((byte*)prop + 4);
+		if (value != 0)
+		{
+			System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(value)).Free();
+			*(int*)((byte*)prop + 4) = 0;
+		}
+	}
 
 
 	/// <summary>
 	/// Builds a copy of source in the uninitialised element at prop.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_ConstructFrom(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source);
+	internal static unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_ConstructFrom(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source)
+	{
+		// The copy has the same tag and a handle of its own to the same value.
+		*(int*)prop = *(int*)source;
+		int value = *(int*)((byte*)source + 4);
+		*(int*)((byte*)prop + 4) = value == 0 ? 0 : (int)(long)System.Runtime.InteropServices.GCHandle.ToIntPtr(
+			System.Runtime.InteropServices.GCHandle.Alloc(System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(value)).Target));
+		return prop;
+	}
 
 
 	/// <summary>
 	/// Assigns source to the live element at prop.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_Assign(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source);
+	internal static unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_Assign(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source)
+	{
+		// The element keeps its own handle and takes the tag and the value of source.
+		if (prop != source)
+		{
+			int value = *(int*)((byte*)source + 4);
+			int handle = *(int*)((byte*)prop + 4);
+			*(int*)prop = *(int*)source;
+			if (handle == 0)
+			{
+				MsgCachedProp_ConstructFrom(prop, source);
+			}
+			else if (value == 0)
+			{
+				MsgCachedProp_Destroy(prop);
+			}
+			else
+			{
+				System.Runtime.InteropServices.GCHandle target = System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(handle));
+				target.Target = System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(value)).Target;
+			}
+		}
+		return prop;
+	}
 
 
 	/// <summary>
 	/// Releases a non-zero handle held in the second word of a NativeHandle.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern void NativeHandle_Release(uint handle);
+	internal static void NativeHandle_Release(uint handle)
+	{
+		// handle is the engine's control block: table word (+0), owner count (+4), weak count (+8)
+		// and the owned object (+12). The last owner frees the object, and the block goes with the
+		// last weak reference.
+		byte* block = (byte*)handle;
+		if (System.Threading.Interlocked.Decrement(ref *(int*)(block + 4)) == 0)
+		{
+			DeleteMemory((void*)*(uint*)(block + 12), 0u);
+			if (System.Threading.Interlocked.Decrement(ref *(int*)(block + 8)) == 0)
+			{
+				DeleteMemory(block, 16u);
+			}
+		}
+	}
 
 
 	/// <summary>
 	/// Compares two wide strings of the given lengths: negative, zero or positive, as left sorts before, equal to or after right.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe int eub(ushort* left, uint leftLength, ushort* right, uint rightLength);
+	internal static unsafe int eub(ushort* left, uint leftLength, ushort* right, uint rightLength)
+	{
+		uint count = leftLength < rightLength ? leftLength : rightLength;
+		for (uint i = 0; i < count; i++)
+		{
+			if (left[i] != right[i])
+			{
+				return left[i] < right[i] ? -1 : 1;
+			}
+		}
+		return leftLength < rightLength ? -1 : (leftLength > rightLength ? 1 : 0);
+	}
 
 
 	/// <summary>
 	/// Gives the first position at or after offset where pattern occurs in text, or all bits set when it does not.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe uint fmt(ushort* text, uint length, uint offset, ushort* pattern, uint patternLength);
+	internal static unsafe uint fmt(ushort* text, uint length, uint offset, ushort* pattern, uint patternLength)
+	{
+		if (patternLength > length || offset > length - patternLength)
+		{
+			return uint.MaxValue;
+		}
+		for (uint at = offset; at <= length - patternLength; at++)
+		{
+			uint i = 0;
+			while (i < patternLength && text[at + i] == pattern[i])
+			{
+				i++;
+			}
+			if (i == patternLength)
+			{
+				return at;
+			}
+		}
+		return uint.MaxValue;
+	}
 
 
 	/// <summary>
 	/// Erases every node of the Scope-keyed tree whose head node is at head, then frees the head.
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void fqt(std.ny* tree, int head);
+	internal static unsafe void fqt(std.ny* tree, int head)
+	{
+		// A node is 44 bytes: left +0, parent +4 (the root, in the head), right +8, nil flag +13,
+		// Scope +16 and a wide string +20 whose buffer, from capacity 8 on, is freed with it.
+		byte* headNode = (byte*)(uint)head;
+		System.Collections.Generic.Stack<IntPtr> pending = new System.Collections.Generic.Stack<IntPtr>();
+		pending.Push((IntPtr)(byte*)*(uint*)(headNode + 4));
+		while (pending.Count > 0)
+		{
+			byte* node = (byte*)pending.Pop();
+			if (node[13] == 0)
+			{
+				pending.Push((IntPtr)(byte*)*(uint*)node);
+				pending.Push((IntPtr)(byte*)*(uint*)(node + 8));
+				uint capacity = *(uint*)(node + 40);
+				if (capacity >= 8u)
+				{
+					DeleteMemory((void*)*(uint*)(node + 20), (capacity + 1u) * 2u);
+				}
+				DeleteMemory(node, 44u);
+			}
+		}
+		DeleteMemory(headNode, 44u);
+	}
 }

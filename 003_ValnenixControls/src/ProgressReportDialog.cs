@@ -353,7 +353,7 @@ namespace Valnenix.Controls
 
                     // Keeps the text before the last directory separator. For example,
                     // "C:\Reports\job.txt" gives "C:\Reports" on Windows.
-                    string reportDirectory = selectedPath.Substring(0, selectedPath.LastIndexOf(@"\"));
+                    string reportDirectory = selectedPath.Substring(0, selectedPath.LastIndexOf(Path.DirectorySeparatorChar));
 
                     // Raised before the write, so listeners learn the chosen directory even if
                     // writing then fails.

@@ -310,11 +310,14 @@ namespace ControlsExample
 
         void Filter()
         {
-            filterBox.UpdateHistoryStrings();
-            titleBar.Text = filterBox.Text.Length > 0 ? filterBox.Text : "all";
             using (new WaitCursor())
             {
-                grid.LoadItems(new FileListProvider(filterBox.Text), formatProvider);
+                filterBox.UpdateHistoryStrings();
+                titleBar.Text = filterBox.Text.Length > 0 ? filterBox.Text : "all";
+                using (new WaitCursor())
+                {
+                    grid.LoadItems(new FileListProvider(filterBox.Text), formatProvider);
+                }
             }
             Log("Filter '" + filterBox.Text + "': rows " + grid.RowCount + "; history " + string.Join(" | ", ItemsOf(filterBox)));
         }

@@ -203,8 +203,9 @@ namespace EngineStandIn
                 byte* adapter = MailboxJobs.NewAdapter(new Item(service));
                 *(int*)slot = EngineMemory.Word(adapter);
                 deleter.Delete((IntPtr)slot);
+                bool freed = *(int*)(adapter + 4) == 0;
                 byte* reused = EngineMemory.Allocate(8);
-                print($"{deleter.Name}: handle freed and the 8-byte adapter deleted: {reused == adapter}");
+                print($"{deleter.Name}: handle freed {freed}, the 8-byte adapter deleted {reused == adapter}");
                 EngineMemory.Free(reused);
                 *(int*)slot = 0;
                 deleter.Delete((IntPtr)slot);

@@ -22,8 +22,9 @@ namespace EngineStandIn
         }
 
         /// <summary>
-        /// The engine's message object: the item's GCHandle at +8 and the engine's options word at
-        /// +12, which also picks the application's locker.
+        /// The engine's message object: its own table word at +0 (left zero here: the adapter does
+        /// not read it), the item's GCHandle at +8 and the engine's options word at +12, which also
+        /// picks the application's locker.
         /// </summary>
         public static byte* NewMessage(Item item, int options)
         {
@@ -33,8 +34,9 @@ namespace EngineStandIn
         }
 
         /// <summary>
-        /// The engine's folder object: its folder handle at +8, holding the folder's GCHandle (+8)
-        /// and the GCHandle of the id of the parent that a new folder is created under (+12).
+        /// The engine's folder object: its own table word at +0 (left zero here), and its folder
+        /// handle at +8, holding the folder's GCHandle (+8) and the GCHandle of the id of the parent
+        /// that a new folder is created under (+12).
         /// </summary>
         public static byte* NewFolder(Folder folder, FolderId parentId)
         {

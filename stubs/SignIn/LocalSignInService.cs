@@ -14,7 +14,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Web;
 using Microsoft.Identity.Client;
 using Microsoft.Identity.Client.Extensibility;
 
@@ -61,7 +60,7 @@ namespace SignIn
 		public Task<Uri> AcquireAuthorizationCodeAsync(Uri authorizationUri, Uri redirectUri, CancellationToken cancellationToken)
 		{
 			RequireThisMachine(authorizationUri);
-			NameValueCollection query = HttpUtility.ParseQueryString(authorizationUri.Query);
+			NameValueCollection query = ParseForm(authorizationUri.Query);
 			Grant grant = new Grant
 			{
 				ClientId = query["client_id"],
@@ -126,9 +125,46 @@ namespace SignIn
 			}
 		}
 
+		/// <summary>
+		/// Writes the text as a JSON string. System.Web is not used here: under Mono its encoder
+		/// switches the process to the web configuration, and the host's appSettings read empty.
+		/// </summary>
 		private static string Json(string text)
 		{
-			return HttpUtility.JavaScriptStringEncode(text ?? string.Empty, true);
+			StringBuilder json = new StringBuilder("\"");
+			foreach (char c in text ?? string.Empty)
+			{
+				if (c == '"' || c == '\\')
+				{
+					json.Append('\\').Append(c);
+				}
+				else if (c < ' ')
+				{
+					json.AppendFormat("\\u{0:x4}", (int)c);
+				}
+				else
+				{
+					json.Append(c);
+				}
+			}
+			return json.Append('"').ToString();
+		}
+
+		/// <summary>Reads a query string or form body of name=value pairs, as MSAL sends them.</summary>
+		private static NameValueCollection ParseForm(string text)
+		{
+			NameValueCollection values = new NameValueCollection();
+			foreach (string pair in text.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] parts = pair.Split(new[] { '=' }, 2);
+				values[Unescape(parts[0])] = parts.Length > 1 ? Unescape(parts[1]) : string.Empty;
+			}
+			return values;
+		}
+
+		private static string Unescape(string text)
+		{
+			return Uri.UnescapeDataString(text.Replace('+', ' '));
 		}
 
 		private sealed class Handler : HttpMessageHandler
@@ -140,7 +176,7 @@ namespace SignIn
 				{
 					return Answer(HttpStatusCode.NotFound, "{\"error\":\"not_found\"}");
 				}
-				NameValueCollection form = HttpUtility.ParseQueryString(await request.Content.ReadAsStringAsync().ConfigureAwait(false));
+				NameValueCollection form = ParseForm(await request.Content.ReadAsStringAsync().ConfigureAwait(false));
 				switch (form["grant_type"])
 				{
 					case "authorization_code":
@@ -205,13 +241,17 @@ namespace SignIn
 				Interlocked.Increment(ref s_tokensIssued);
 
 				string objectId = ObjectIdOf(grant.User).ToString();
+				// The tenant is answered as a GUID, as a domain-name tenant is by the real service:
+				// MSAL splits the home account id "uid.utid" at its dot.
+				Guid tenantGuid;
+				string tenantId = Guid.TryParse(grant.Tenant, out tenantGuid) ? grant.Tenant : ObjectIdOf(grant.Tenant).ToString();
 				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				string idToken = Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(
 					"{\"aud\":" + Json(grant.ClientId) + ",\"iss\":" + Json("https://localhost/" + grant.Tenant + "/v2.0")
 					+ ",\"iat\":" + now + ",\"nbf\":" + now + ",\"exp\":" + (now + TokenLifetimeSeconds)
 					+ ",\"name\":" + Json(grant.User) + ",\"preferred_username\":" + Json(grant.User)
-					+ ",\"oid\":" + Json(objectId) + ",\"tid\":" + Json(grant.Tenant) + ",\"ver\":\"2.0\"}") + ".";
-				string clientInfo = Base64Url("{\"uid\":" + Json(objectId) + ",\"utid\":" + Json(grant.Tenant) + "}");
+					+ ",\"oid\":" + Json(objectId) + ",\"tid\":" + Json(tenantId) + ",\"ver\":\"2.0\"}") + ".";
+				string clientInfo = Base64Url("{\"uid\":" + Json(objectId) + ",\"utid\":" + Json(tenantId) + "}");
 				string scope = form["scope"] ?? grant.Scope;
 				string body = "{\"token_type\":\"Bearer\",\"scope\":" + Json(scope)
 					+ ",\"expires_in\":" + TokenLifetimeSeconds + ",\"ext_expires_in\":" + TokenLifetimeSeconds

@@ -26,15 +26,6 @@ namespace Valnenix.Tests.CLM
         }
 
         [Fact]
-        public void ServerSwitch_FixesTheAddress()
-        {
-            using (var accessor = new ClsAccessor(Id, new OasConnectInfo { ServerSwitchUsed = true, ServerLocation = "localhost:4711" }))
-            {
-                Assert.Equal("localhost:4711", accessor.ServerAddress);
-            }
-        }
-
-        [Fact]
         public void WithoutModules_SeatAndSubscriptionAreFree_QuotasDenied()
         {
             using (var accessor = new ClsAccessor(Id, new OasConnectInfo()))

@@ -18,13 +18,13 @@ namespace Valnenix.Tests.Controls
     {
         readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         readonly ManualResetEvent finish = new ManualResetEvent(false);
+        readonly IDisposable context = Ui.UseFormsContext();
         AsyncOperationInfo op;
         ProgressReportDialog dialog;
 
         public ProgressReportDialogTests()
         {
             Directory.CreateDirectory(folder);
-            Ui.UseFormsContext();
             Make(true);
         }
 
@@ -39,6 +39,7 @@ namespace Valnenix.Tests.Controls
             finish.Set();
             dialog.Dispose();
             Directory.Delete(folder, true);
+            context.Dispose();
         }
 
         /// <summary>
@@ -227,8 +228,12 @@ namespace Valnenix.Tests.Controls
                 Button(d, "closeButton").PerformClick();
             }, Done);
 
+            // A failed save shows an error box: answer it, so that the test fails instead of waiting.
+            System.Windows.Forms.Timer failure = Ui.WhenShown<Form>(box => box.DialogResult = DialogResult.OK, f => f.Text == "Unable to Save Report");
+
             dialog.ShowDialog(null, op);
 
+            failure.Dispose();
             Assert.Equal(folder, savedPath);
             Assert.Equal(new byte[] { 0xFF, 0xFE }, first.Take(2).ToArray());
             Assert.Equal(Report, Encoding.Unicode.GetString(first, 2, first.Length - 2));

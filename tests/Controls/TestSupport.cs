@@ -109,9 +109,10 @@ namespace Valnenix.Tests.Controls
     {
         /// <summary>
         /// Runs the action on the first open form that matches, once it is shown, from a timer of
-        /// the calling thread, so that it runs inside a modal loop started after this call.
+        /// the calling thread, so that it runs inside a modal loop started after this call. If the
+        /// action throws, every open form is closed so that the test ends and fails.
         /// </summary>
-        public static void WhenShown<T>(Action<T> action, Func<T, bool> match = null) where T : Form
+        public static System.Windows.Forms.Timer WhenShown<T>(Action<T> action, Func<T, bool> match = null) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += delegate
@@ -123,12 +124,24 @@ namespace Valnenix.Tests.Controls
                     {
                         timer.Stop();
                         timer.Dispose();
-                        action(found);
+                        try
+                        {
+                            action(found);
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex);
+                            foreach (Form open in new List<Form>(Application.OpenForms.Cast<Form>()))
+                            {
+                                open.DialogResult = DialogResult.Cancel;
+                            }
+                        }
                         return;
                     }
                 }
             };
             timer.Start();
+            return timer;
         }
 
         /// <summary>
@@ -164,14 +177,21 @@ namespace Valnenix.Tests.Controls
         }
 
         /// <summary>
-        /// Installs the message-loop synchronization context, as Application.Run does in a program.
+        /// Installs the message-loop synchronization context, as Application.Run does in a program,
+        /// until the result is disposed.
         /// </summary>
-        public static void UseFormsContext()
+        public static IDisposable UseFormsContext()
         {
-            if (!(SynchronizationContext.Current is WindowsFormsSynchronizationContext))
-            {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            }
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            return new Restore(previous);
+        }
+
+        class Restore : IDisposable
+        {
+            readonly SynchronizationContext previous;
+            public Restore(SynchronizationContext previous) { this.previous = previous; }
+            public void Dispose() { SynchronizationContext.SetSynchronizationContext(previous); }
         }
     }
 }

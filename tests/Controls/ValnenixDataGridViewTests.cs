@@ -71,18 +71,20 @@ namespace Valnenix.Tests.Controls
         [Fact]
         public void LoadItemsAsyncFillsTheGridAndReportsTheItemCount()
         {
-            Ui.UseFormsContext();
-            DataGridViewLoadItemsCompletedEventArgs completed = null;
-            grid.LoadItemsCompleted += (s, e) => completed = e;
+            using (Ui.UseFormsContext())
+            {
+                DataGridViewLoadItemsCompletedEventArgs completed = null;
+                grid.LoadItemsCompleted += (s, e) => completed = e;
 
-            grid.LoadItemsAsync(provider, new Formats());
-            Ui.PumpUntil(() => completed != null);
+                grid.LoadItemsAsync(provider, new Formats());
+                Ui.PumpUntil(() => completed != null);
 
-            Assert.Equal(3, completed.NumberOfItems);
-            Assert.Null(completed.Error);
-            Assert.Equal(3, grid.RowCount);
-            Assert.NotNull(provider.OperationSeen);
-            Assert.Equal("<c>", grid.Rows[1].Cells["Name"].Value);
+                Assert.Equal(3, completed.NumberOfItems);
+                Assert.Null(completed.Error);
+                Assert.Equal(3, grid.RowCount);
+                Assert.NotNull(provider.OperationSeen);
+                Assert.Equal("<c>", grid.Rows[1].Cells["Name"].Value);
+            }
         }
 
         [Fact]

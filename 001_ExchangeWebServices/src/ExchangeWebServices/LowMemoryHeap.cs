@@ -33,6 +33,10 @@ namespace ExchangeWebServices
         /// </summary>
         public static void* Allocate(uint size)
         {
+            if (size > RegionSize)
+            {
+                throw new OutOfMemoryException("The native heap below 4 GB is smaller than the block asked for.");
+            }
             uint rounded = (Math.Max(size, 1u) + 15u) & ~15u;
             lock (s_lock)
             {
