@@ -1135,9 +1135,9 @@ internal unsafe partial class Module1
 				{
 					DeleteMemory((void*)*(uint*)(node + 20), (capacity + 1u) * 2u);
 				}
-				DeleteMemory(node, 44u);
+				FreeEntryNode((std.ol*)tree, (std.oi*)node);
 			}
 		}
-		DeleteMemory(headNode, 44u);
+		FreeEntryNode((std.ol*)tree, (std.oi*)headNode);
 	}
 }

@@ -10,48 +10,24 @@ namespace Valnenix.CLM
     internal class AgentNameProvider : IAgentNameProvider
     {
         private readonly EncryptionDictionary _encryptionMap;
-        private readonly Dictionary<PowerControlsAgent, string> _agentNames;
-
-        /// <summary>
-        /// Constructor for an application without OEM licensees
-        /// </summary>
-        /// <param name="encryptionMap">The agents of the application and their license codes</param>
-        internal AgentNameProvider(EncryptionDictionary encryptionMap)
-            : this(encryptionMap, new Dictionary<PowerControlsAgent, string>(), new Dictionary<string, string>())
-        {
-        }
 
         /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="encryptionMap">The agents of the application and their license codes</param>
-        /// <param name="agentNames">The displayable names of the agents</param>
-        /// <param name="oemDict">The OEM licensees known to the application</param>
-        internal AgentNameProvider(EncryptionDictionary encryptionMap, Dictionary<PowerControlsAgent, string> agentNames, Dictionary<string, string> oemDict)
+        internal AgentNameProvider(EncryptionDictionary encryptionMap)
         {
             _encryptionMap = encryptionMap ?? new EncryptionDictionary();
-            _agentNames = agentNames;
-            OemDict = oemDict;
+            OemDict = new Dictionary<string, string>();
         }
 
         public Dictionary<string, string> OemDict { get; private set; }
 
         public bool TryGetAgentName(PowerControlsAgent agent, out string agentName)
         {
-            // Only agents of this application's map are known; an unnamed one is shown by its
-            // enum name.
-            agentName = "";
-            if (!_encryptionMap.ContainsKey(agent))
-            {
-                return false;
-            }
-
-            if (!_agentNames.TryGetValue(agent, out agentName))
-            {
-                agentName = agent.ToString();
-            }
-
-            return true;
+            // Only agents of this application's map are known, shown by their enum name.
+            agentName = _encryptionMap.ContainsKey(agent) ? agent.ToString() : "";
+            return agentName.Length > 0;
         }
     }
 }

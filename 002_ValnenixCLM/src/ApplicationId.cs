@@ -8,26 +8,23 @@ namespace Valnenix.CLM
     /// </summary>
     internal sealed class ApplicationId
     {
+        private readonly Guid _value;
+
         /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="value">The identifier of the application</param>
         internal ApplicationId(Guid value)
         {
-            Value = value;
+            _value = value;
         }
-
-        /// <summary>
-        /// The identifier of the application
-        /// </summary>
-        internal Guid Value { get; private set; }
 
         /// <summary>
         /// The identifier in registry form, e.g. {0c5b...}
         /// </summary>
         public override string ToString()
         {
-            return Value.ToString("B");
+            return _value.ToString("B");
         }
     }
 }

@@ -1,4 +1,3 @@
-
 namespace Valnenix.CLM
 {
     /// <summary>
@@ -33,10 +32,5 @@ namespace Valnenix.CLM
         /// Unique identifier of the application
         /// </summary>
         internal ApplicationId ApplicationId { get; private set; }
-
-        public override string ToString()
-        {
-            return ApplicationName + " " + ApplicationVersion + " " + ApplicationId;
-        }
     }
 }

@@ -10,8 +10,8 @@ namespace Valnenix.CLM
     /// </summary>
     internal class ConfigFeaturesReader : IConfigFeaturesReader
     {
-        internal const string UseLicenseKeyCodeKey = "UseLicenseKeyCode";
-        internal const string ShowLocationDropDownKey = "ShowLicensingLocationDropDown";
+        private const string UseLicenseKeyCodeKey = "UseLicenseKeyCode";
+        private const string ShowLocationDropDownKey = "ShowLicensingLocationDropDown";
 
         public bool UseLicenseKeyCode()
         {

@@ -35,7 +35,7 @@ namespace Valnenix.CLM
         /// <summary>
         /// Sends one heartbeat
         /// </summary>
-        internal void Beat()
+        private void Beat()
         {
             Logger.MethodStart("HeartBeat::Beat", _licenseId);
             bool answered;

@@ -42,10 +42,5 @@ namespace Valnenix.CLM
         /// Whether the directory service is used to find the server
         /// </summary>
         internal bool UseAdsToFindServer { get; set; }
-
-        public override string ToString()
-        {
-            return ServerSwitchUsed ? "server " + ServerLocation : "server not given";
-        }
     }
 }

@@ -26,7 +26,10 @@ namespace Valnenix.CLM
             _valueName = valueName;
         }
 
-        public DateTime? OutageStart
+        /// <summary>
+        /// Start of the current outage, or null when there is none
+        /// </summary>
+        internal DateTime? OutageStart
         {
             get
             {

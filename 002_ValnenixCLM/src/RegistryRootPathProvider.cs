@@ -10,7 +10,7 @@ namespace Valnenix.CLM
         /// <summary>
         /// Gets the registry root path
         /// </summary>
-        internal virtual string GetPath()
+        internal string GetPath()
         {
             return Expander.ExpandTokenisedString(TokenisedStrings.STR_REGISTRY_ROOT_PATH);
         }

@@ -23,7 +23,7 @@ namespace Valnenix.Controls
             }
             IListColumn column = this[index];
             RemoveAt(index);
-            Insert(System.Math.Max(0, System.Math.Min(displayIndex, Count)), column);
+            Insert(System.Math.Min(displayIndex, Count), column);
             for (int i = 0; i < Count; i++)
             {
                 this[i].DisplayIndex = i;

@@ -8,12 +8,10 @@ namespace Valnenix.Controls
     public class ProgressAddedEventArgs : EventArgs
     {
         private ProgressInfo progressInfo;
-        private bool final;
 
         public ProgressAddedEventArgs(ProgressInfo progressInfo, bool final)
         {
             this.progressInfo = progressInfo;
-            this.final = final;
         }
 
         /// <summary>
@@ -22,14 +20,6 @@ namespace Valnenix.Controls
         public ProgressInfo ProgressInfo
         {
             get { return progressInfo; }
-        }
-
-        /// <summary>
-        /// Gets a value telling whether this is the last progress item of the operation.
-        /// </summary>
-        public bool Final
-        {
-            get { return final; }
         }
     }
 }

@@ -24,11 +24,11 @@ namespace Valnenix.Controls
         }
 
         /// <summary>
-        /// Makes the status text area tall enough for the given number of lines (at least one).
+        /// Makes the status text area tall enough for the given number of lines.
         /// </summary>
         public void SetStatusLineCount(int lineCount)
         {
-            statusLabel.Height = System.Math.Max(1, lineCount) * statusLabel.Font.Height + statusLabel.Padding.Vertical;
+            statusLabel.Height = (int)System.Math.Ceiling(lineCount * Common.GetFontHeight(statusLabel));
         }
 
         /// <summary>

@@ -1,23 +1,9 @@
 namespace Valnenix.Controls
 {
     /// <summary>
-    /// The drag and drop operation a tree view was doing.
+    /// The tree view operation during which an exception occurred.
     /// </summary>
     public enum TreeViewOperation
     {
-        /// <summary>
-        /// A node started being dragged.
-        /// </summary>
-        BeginDrag,
-
-        /// <summary>
-        /// An item was dragged over a node.
-        /// </summary>
-        Dragging,
-
-        /// <summary>
-        /// An item was dropped on a node.
-        /// </summary>
-        Drop
     }
 }

@@ -16,7 +16,6 @@ namespace ControlsExample
     /// A window using the control library: a grid over a small list of files, a history combo box
     /// that filters it, a title bar, a banner, and buttons for the progress dialog, the
     /// do-not-show-again box, the server locations and the feedback address.
-    /// Each thing that happens is also written to the console.
     /// </summary>
     static class Program
     {
@@ -26,90 +25,62 @@ namespace ControlsExample
             Application.EnableVisualStyles();
             Application.Run(new MainForm());
         }
-
-        public static void Log(string text)
-        {
-            Console.WriteLine(text);
-        }
     }
 
     class Column : IListColumn
     {
-        public Column(string name, string displayName, Type valueType, ListColumnType columnType, int imageIndex, bool visible)
+        public Column(string name, Type valueType, ListColumnType columnType)
         {
             Name = name;
-            DisplayName = displayName;
             ValueType = valueType;
             ColumnType = columnType;
-            ImageIndex = imageIndex;
-            Visible = visible;
+            Visible = true;
         }
 
-        public string DisplayName { get; private set; }
+        public string DisplayName { get { return Name; } }
         public string Name { get; private set; }
         public Type ValueType { get; private set; }
         public ListColumnType ColumnType { get; private set; }
-        public int ImageIndex { get; private set; }
+        public int ImageIndex { get { return 0; } }
         public bool Visible { get; set; }
         public int? Width { get; set; }
         public int DisplayIndex { get; set; }
 
         public object Clone() { return MemberwiseClone(); }
         public bool Equals(IListColumn other) { return other != null && other.Name == Name; }
-        public override string ToString() { return DisplayName; }
+        public override string ToString() { return Name; }
     }
 
     /// <summary>
-    /// Lists made-up files whose name contains the filter text.
+    /// Lists made-up files whose name contains the filter text, as rows of (Kind, Name, Size).
     /// </summary>
     class FileListProvider : IListProvider
     {
-        static readonly string[] Names = { "report.txt", "budget.xlsx", "photo.png", "notes.txt", "archive.zip", "slides.pptx", "readme.md", "logo.png" };
+        static readonly string[] Files = { "report.txt", "budget.xlsx", "photo.png", "notes.txt", "archive.zip", "logo.png" };
+        static readonly string[] Names = { "Kind", "Name", "Size" };
         readonly string filter;
         readonly List<object[]> rows = new List<object[]>();
-        ListProviderColumns current = GetDefaults();
-        AsyncOperationInfo opInfo;
+        ListProviderColumns current;
 
-        public FileListProvider(string filter) { this.filter = filter ?? ""; }
+        public FileListProvider(string filter)
+        {
+            this.filter = filter;
+            current = GetDefaultColumns();
+        }
 
-        public AsyncOperationInfo AsyncOperationInfo { set { opInfo = value; } }
+        public AsyncOperationInfo AsyncOperationInfo { set { } }
         public string SortedColumnName { get; private set; }
         public SortOrder SortedOrder { get; private set; }
         public bool IsDataLimited { get { return false; } }
 
-        static ListProviderColumns GetDefaults()
-        {
-            ListProviderColumns columns = new ListProviderColumns();
-            columns.Add(new Column("Kind", "Kind", typeof(int), ListColumnType.Image, 0, true));
-            columns.Add(new Column("Name", "Name", typeof(string), ListColumnType.Text, 0, true));
-            columns.Add(new Column("Size", "Size", typeof(long), ListColumnType.Text, 0, true));
-            columns.Add(new Column("Modified", "Modified", typeof(DateTime), ListColumnType.Text, 0, true));
-            columns.Add(new Column("Extension", "Extension", typeof(string), ListColumnType.Text, 0, false));
-            for (int i = 0; i < columns.Count; i++)
-            {
-                columns[i].DisplayIndex = i;
-            }
-            return columns;
-        }
-
         public void Init()
         {
-            rows.Clear();
-            for (int i = 0; i < Names.Length; i++)
+            for (int i = 0; i < Files.Length; i++)
             {
-                if (opInfo != null)
+                if (Files[i].IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
-                    // Loading in the background: slow enough to see, and stops when canceled.
-                    Thread.Sleep(100);
-                    if (opInfo.Canceled)
-                    {
-                        return;
-                    }
-                }
-                if (Names[i].IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)
-                {
-                    string ext = Path.GetExtension(Names[i]);
-                    rows.Add(new object[] { ext == ".txt" || ext == ".md" ? 0 : ext == ".png" ? 1 : 2, Names[i], 1000L * (i * 37 % 11 + 1) * (i + 1), new DateTime(2024, 1, 1).AddDays(i * 13 % 40), ext });
+                    string ext = Path.GetExtension(Files[i]);
+                    rows.Add(new object[] { ext == ".txt" ? 0 : ext == ".png" ? 1 : 2, Files[i], 1500L * (i * 7 % 5 + 1) });
                 }
             }
         }
@@ -119,32 +90,29 @@ namespace ControlsExample
 
         public void Sort(string columnName, SortOrder sortOrder)
         {
-            int index = GetDefaults().IndexOf(columnName);
+            int index = Array.IndexOf(Names, columnName);
             rows.Sort((a, b) => ((IComparable)a[index]).CompareTo(b[index]) * (sortOrder == SortOrder.Descending ? -1 : 1));
             SortedColumnName = columnName;
             SortedOrder = sortOrder;
-            Program.Log("Sorted by " + columnName + " " + sortOrder);
         }
 
-        public void SetCurrentColumns(ListProviderColumns columns)
-        {
-            current = columns;
-            Program.Log("Columns: " + Describe(current));
-        }
-
-        public static string Describe(ListProviderColumns columns)
-        {
-            List<string> parts = new List<string>();
-            foreach (IListColumn c in columns)
-            {
-                parts.Add(c.Name + (c.Visible ? "" : "(hidden)") + ":" + c.DisplayIndex + ":" + c.Width);
-            }
-            return string.Join(", ", parts);
-        }
-
+        public void SetCurrentColumns(ListProviderColumns columns) { current = columns; }
         public ListProviderColumns GetCurrentColumns() { return current; }
-        public ListProviderColumns GetDefaultColumns() { return GetDefaults(); }
-        public object GetValue(int rowIndex, string columnName) { return rows[rowIndex][GetDefaults().IndexOf(columnName)]; }
+
+        public ListProviderColumns GetDefaultColumns()
+        {
+            ListProviderColumns columns = new ListProviderColumns();
+            columns.Add(new Column("Kind", typeof(int), ListColumnType.Image));
+            columns.Add(new Column("Name", typeof(string), ListColumnType.Text));
+            columns.Add(new Column("Size", typeof(long), ListColumnType.Text));
+            for (int i = 0; i < columns.Count; i++)
+            {
+                columns[i].DisplayIndex = i;
+            }
+            return columns;
+        }
+
+        public object GetValue(int rowIndex, string columnName) { return rows[rowIndex][Array.IndexOf(Names, columnName)]; }
         public object GetItem(int rowIndex) { return rows[rowIndex][1]; }
     }
 
@@ -152,15 +120,7 @@ namespace ControlsExample
     {
         public string GetFormattedValue(object data)
         {
-            if (data is DateTime)
-            {
-                return ((DateTime)data).ToString("yyyy-MM-dd");
-            }
-            if (data is long)
-            {
-                return ((long)data / 1024.0).ToString("0.0") + " KB";
-            }
-            return Convert.ToString(data);
+            return data is long ? ((long)data / 1024.0).ToString("0.0") + " KB" : Convert.ToString(data);
         }
     }
 
@@ -176,7 +136,6 @@ namespace ControlsExample
 
         public void Load()
         {
-            strings.Clear();
             if (File.Exists(file))
             {
                 strings.AddRange(File.ReadAllLines(file));
@@ -189,13 +148,11 @@ namespace ControlsExample
             string[] lines = new string[strings.Count];
             strings.CopyTo(lines, 0);
             File.WriteAllLines(file, lines);
-            Program.Log("History saved: " + string.Join(" | ", lines));
         }
     }
 
     class MainForm : Form
     {
-        readonly ApplicationBanner banner = new ApplicationBanner();
         readonly TitleBar titleBar = new TitleBar();
         readonly HistoryComboBox filterBox = new HistoryComboBox();
         readonly ValnenixDataGridView grid = new ValnenixDataGridView();
@@ -208,12 +165,11 @@ namespace ControlsExample
             Text = "Valnenix Controls Example";
             ClientSize = new Size(640, 480);
 
-            banner.Dock = DockStyle.Top;
-            banner.InitializeBanner(MakeImage(150, "v1.0", Color.SteelBlue), MakeImage(200, "Valnenix Controls", Color.Navy), MakeFill());
+            ApplicationBanner banner = new ApplicationBanner { Dock = DockStyle.Top };
+            banner.InitializeBanner(MakeImage(150, 60, Color.SteelBlue), MakeImage(200, 60, Color.Navy), MakeImage(1, 60, Color.LightSteelBlue));
 
             titleBar.Dock = DockStyle.Top;
             titleBar.Prefix = "Files: ";
-            titleBar.Text = "all";
 
             FlowLayoutPanel bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 62 };
             filterBox.Width = 120;
@@ -222,32 +178,29 @@ namespace ControlsExample
             filterBox.HistoryProvider = new HistoryProvider();
             filterBox.HistoryProvider.Load();
             filterBox.LoadStrings();
-            filterBox.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { Filter(); } };
             bar.Controls.Add(filterBox);
             AddButton(bar, "Filter", Filter);
             AddButton(bar, "Load async", () => grid.LoadItemsAsync(new FileListProvider(filterBox.Text), formatProvider));
-            AddButton(bar, "Clear", () => { grid.ClearGrid(); Program.Log("Cleared, rows " + grid.RowCount); });
+            AddButton(bar, "Clear", () => { grid.ClearGrid(); Log("Cleared, rows " + grid.RowCount); });
             AddButton(bar, "Progress", () => RunOperation(true));
             AddButton(bar, "Modeless", () => RunOperation(false));
             AddButton(bar, "Message", ShowMessage);
             AddButton(bar, "Locations", ShowLocations);
-            AddButton(bar, "Feedback", ShowFeedbackUrl);
+            AddButton(bar, "Feedback", () => Log("Feedback address: " + UserFeedbackUrlGenerator.GenerateUrl("http://localhost/feedback?lang=en&version=0", "Contrôls Example", "1.0 β", UserFeedbackUrlGenerator.OperationId.PCEXAboutBox)));
 
             grid.Dock = DockStyle.Fill;
             grid.AllowUserToAddRows = false;
-            grid.RowHeadersVisible = false;
             grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            grid.ColumnImageList = new ImageList { TransparentColor = Color.Fuchsia };
-            grid.ColumnImageList.Images.Add(MakeImage(16, "", Color.Gray));
-            grid.ColumnImageList.Images.Add(MakeImage(16, "", Color.Green));
-            grid.ColumnImageList.Images.Add(MakeImage(16, "", Color.Orange));
-            grid.LoadItemsCompleted += (s, e) => Log("Loaded " + e.NumberOfItems + " items, rows " + grid.RowCount);
-            grid.OpenSelectedItems += (s, e) => Log("Open " + SelectedNames());
+            grid.ColumnImageList = new ImageList();
+            grid.ColumnImageList.Images.Add(MakeImage(16, 16, Color.Gray));
+            grid.ColumnImageList.Images.Add(MakeImage(16, 16, Color.Green));
+            grid.ColumnImageList.Images.Add(MakeImage(16, 16, Color.Orange));
+            grid.LoadItemsCompleted += (s, e) => Log("Loaded " + e.NumberOfItems + " items");
+            grid.OpenSelectedItems += (s, e) => Log("Open " + SelectedName());
             grid.ContextMenuNeeded += (s, e) =>
             {
                 e.MenuStrip = new ContextMenuStrip();
-                e.MenuStrip.Items.Add("Open " + SelectedNames());
-                Program.Log("Context menu for " + SelectedNames());
+                e.MenuStrip.Items.Add("Open " + SelectedName());
             };
             grid.Enter += (s, e) => titleBar.SetSelection(true);
             grid.Leave += (s, e) => titleBar.SetSelection(false);
@@ -255,11 +208,7 @@ namespace ControlsExample
             status.Dock = DockStyle.Bottom;
             status.Height = 36;
 
-            Controls.Add(grid);
-            Controls.Add(status);
-            Controls.Add(bar);
-            Controls.Add(titleBar);
-            Controls.Add(banner);
+            Controls.AddRange(new Control[] { grid, status, bar, titleBar, banner });
             Load += (s, e) => Filter();
         }
 
@@ -270,24 +219,12 @@ namespace ControlsExample
             parent.Controls.Add(button);
         }
 
-        static Bitmap MakeFill()
+        static Bitmap MakeImage(int width, int height, Color color)
         {
-            Bitmap fill = new Bitmap(1, 60);
-            for (int y = 0; y < 60; y++)
-            {
-                fill.SetPixel(0, y, Color.FromArgb(180 - y, 200 - y, 255));
-            }
-            return fill;
-        }
-
-        static Bitmap MakeImage(int width, string text, Color color)
-        {
-            Bitmap bitmap = new Bitmap(width, width == 16 ? 16 : 60);
+            Bitmap bitmap = new Bitmap(width, height);
             using (Graphics g = Graphics.FromImage(bitmap))
             {
-                g.Clear(Color.Fuchsia);
-                g.FillEllipse(new SolidBrush(color), 0, 0, bitmap.Width - 1, bitmap.Height - 1);
-                g.DrawString(text, SystemFonts.DefaultFont, Brushes.White, 20, 22);
+                g.Clear(color);
             }
             return bitmap;
         }
@@ -295,17 +232,12 @@ namespace ControlsExample
         void Log(string text)
         {
             status.Text = text;
-            Program.Log(text);
+            Console.WriteLine(text);
         }
 
-        string SelectedNames()
+        string SelectedName()
         {
-            List<string> names = new List<string>();
-            foreach (DataGridViewRow row in grid.SelectedRows)
-            {
-                names.Add((string)grid.ListProvider.GetItem(row.Index));
-            }
-            return string.Join(", ", names);
+            return grid.SelectedRows.Count > 0 ? (string)grid.ListProvider.GetItem(grid.SelectedRows[0].Index) : "";
         }
 
         void Filter()
@@ -313,36 +245,25 @@ namespace ControlsExample
             using (new WaitCursor())
             {
                 filterBox.UpdateHistoryStrings();
-                titleBar.Text = filterBox.Text.Length > 0 ? filterBox.Text : "all";
+                titleBar.Text = filterBox.Text;
                 using (new WaitCursor())
                 {
                     grid.LoadItems(new FileListProvider(filterBox.Text), formatProvider);
                 }
             }
-            Log("Filter '" + filterBox.Text + "': rows " + grid.RowCount + "; history " + string.Join(" | ", ItemsOf(filterBox)));
-        }
-
-        static IEnumerable<string> ItemsOf(ComboBox box)
-        {
-            foreach (object item in box.Items)
-            {
-                yield return (string)item;
-            }
+            Log("Filter '" + filterBox.Text + "': rows " + grid.RowCount);
         }
 
         /// <summary>
-        /// Copies the listed files in the background, showing the progress dialog.
+        /// Copies made-up files in the background, showing the progress dialog.
         /// </summary>
         void RunOperation(bool modal)
         {
             AsyncOperationInfo op = new AsyncOperationInfo("Copying files", true, AsyncOperationManager.CreateOperation(null), null);
             ProgressReportDialog dialog = new ProgressReportDialog(Path.GetTempPath(), "CopyReport.txt", "Save the report");
             dialog.Modal = modal;
-            dialog.SaveReportPathChanged += (s, e) => Program.Log("Report folder " + e.SaveReportPath);
-            op.Completed += () => Program.Log(op.Canceled ? "Operation canceled" : "Operation completed");
             new Thread(() => CopyFiles(op)) { IsBackground = true }.Start();
             dialog.ShowDialog(this, op);
-            Program.Log(modal ? "Modal dialog closed" : "Modeless dialog shown");
         }
 
         static void CopyFiles(AsyncOperationInfo op)
@@ -359,10 +280,6 @@ namespace ControlsExample
                 Thread.Sleep(700);
                 progress.ReportProgress(id, "Copying file " + i + " of 10", i * 10, null, ReportProgressMethod.Post);
                 progress.ReportProgress(id, null, i * 10, new ProgressInfoDetail("Copied file " + i + Environment.NewLine), ReportProgressMethod.Send);
-            }
-            if (progress.Canceled)
-            {
-                progress.ReportProgress(id, "Canceled", 0, new ProgressInfoDetail("Canceled by the user" + Environment.NewLine), ReportProgressMethod.Send);
             }
             op.ProgressComplete();
             op.Dispose();
@@ -385,29 +302,19 @@ namespace ControlsExample
 
         void ShowLocations()
         {
-            using (Form form = new Form { Text = "Server location", ClientSize = new Size(420, 110), FormBorderStyle = FormBorderStyle.FixedDialog })
+            using (Form form = new Form { Text = "Server location", ClientSize = new Size(300, 140) })
             {
-                ComboBox locations = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(12, 12), Width = 200 };
-                Label endpoints = new Label { Location = new Point(12, 42), Size = new Size(400, 30) };
-                Button ok = new Button { Text = "OK", Location = new Point(252, 78) };
-                Button cancel = new Button { Text = "Cancel", Location = new Point(333, 78) };
-                locations.SelectedIndexChanged += (s, e) =>
+                ListBox locations = new ListBox { DataSource = LocationDetail.GetPossibleLocations(), Bounds = new Rectangle(12, 12, 276, 80) };
+                Button ok = new Button { Text = "OK", Location = new Point(132, 105) };
+                Button cancel = new Button { Text = "Cancel", Location = new Point(213, 105) };
+                form.Controls.AddRange(new Control[] { locations, ok, cancel });
+                ValnenixDefaultDlg.Setup(form, ok, cancel, false, false, FormStartPosition.CenterParent);
+                if (form.ShowDialog(this) == DialogResult.OK)
                 {
                     ServerLocation location = ((LocationDetail)locations.SelectedItem).Location;
-                    endpoints.Text = ServiceEndpointNameResolver.GetEndpointNameForService(location, false) + "\n" + ServiceEndpointNameResolver.GetEndpointNameForService(location, true);
-                };
-                locations.DataSource = LocationDetail.GetPossibleLocations();
-                form.Controls.AddRange(new Control[] { locations, endpoints, ok, cancel });
-                ValnenixDefaultDlg.Setup(form, ok, cancel, false, false, FormStartPosition.CenterParent);
-                DialogResult result = form.ShowDialog(this);
-                Log("Location " + result + ": " + locations.SelectedItem + " -> " + endpoints.Text.Replace("\n", ", "));
+                    Log(locations.SelectedItem + ": " + ServiceEndpointNameResolver.GetEndpointNameForService(location, false) + ", " + ServiceEndpointNameResolver.GetEndpointNameForService(location, true));
+                }
             }
-        }
-
-        void ShowFeedbackUrl()
-        {
-            Uri url = UserFeedbackUrlGenerator.GenerateUrl("http://localhost/feedback?lang=en&version=0", "Contrôls Example", "1.0 β", UserFeedbackUrlGenerator.OperationId.PCEXAboutBox);
-            Log("Feedback address: " + url);
         }
     }
 }

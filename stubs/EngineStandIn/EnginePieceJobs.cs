@@ -50,6 +50,15 @@ namespace EngineStandIn
             return prop;
         }
 
+        /// <summary>
+        /// The engine's 32-byte reference attachment: the attachment's GCHandle at +16 and, at +28,
+        /// the word that its release frees (zero here).
+        /// </summary>
+        public static byte* NewReferenceAttachment(object link)
+        {
+            return EngineMemory.NewHandleObject(32, 16, link);
+        }
+
         public static string CachedProps(byte* vector)
         {
             string text = "";
@@ -172,9 +181,8 @@ namespace EngineStandIn
 
         private static void FileAsMappings(Action<string> print)
         {
-            byte* slot = EngineMemory.Allocate(4);
             Dictionary<uint, FileAsMapping> first = new Dictionary<uint, FileAsMapping>();
-            EngineMemory.PutHandle(slot, first);
+            byte* slot = EngineMemory.NewHandleObject(4, 0, first);
             int handle = *(int*)slot;
             Dictionary<uint, FileAsMapping> second = new Dictionary<uint, FileAsMapping>();
             Module1.ReplaceFileAsMappingDictionary((ng*)slot, second);
@@ -217,9 +225,7 @@ namespace EngineStandIn
         {
             Item item = new Item(service);
             Microsoft.Exchange.WebServices.Data.ReferenceAttachment link = item.Attachments.AddReferenceAttachment("budget.xlsx");
-            byte* attachment = EngineMemory.Allocate(40);
-            EngineMemory.PutHandle(attachment + 16, link);
-            ExchangeWebServices.ReferenceAttachment* e = (ExchangeWebServices.ReferenceAttachment*)attachment;
+            ExchangeWebServices.ReferenceAttachment* e = (ExchangeWebServices.ReferenceAttachment*)NewReferenceAttachment(link);
             uint size = 77;
             print($"reference attachment \"{Module1.GetAttachment(e).Name}\": export {Module1.ExportReferenceAttachment(e, EngineMemory.NewCString("/tmp/budget.xlsx"), (CopyOptions)0)}, "
                 + $"message {(Module1.GetReferenceMessage(e) == null ? "null" : "an object")}, size {Module1.GetReferenceSize(e, &size)} ({size} bytes), read {Module1.ReadReferenceContent(e, null, 0)}");

@@ -152,9 +152,8 @@ namespace EngineStandIn
                 print($"HasTotalItems on {id}: {Module1.HasTotalItems((EWSFolder*)NewFolder(folder, null))} ({folder.TotalCount} items)");
             }
 
-            byte* slot = EngineMemory.Allocate(4);
             FolderId inbox = new FolderId(WellKnownFolderName.Inbox);
-            EngineMemory.PutHandle(slot, inbox);
+            byte* slot = EngineMemory.NewHandleObject(4, 0, inbox);
             int handle = *(int*)slot;
             Module1.SetFolderId((FolderIdSlot*)slot, empty.Id);
             print($"SetFolderId: slot now holds {EngineMemory.HandleTarget(slot)} (was {inbox}), same handle kept: {handle == *(int*)slot}");

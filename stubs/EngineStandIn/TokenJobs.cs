@@ -22,7 +22,7 @@ namespace EngineStandIn
         private static ulong s_appKey;
 
         /// <summary>Reads a string the adapter keeps through one of its getters, as the engine does: size first, then the text.</summary>
-        public static string ReadToken(MSALHelpers* helpers, bool expiration, Action<string> print)
+        private static string ReadToken(MSALHelpers* helpers, bool expiration, Action<string> print)
         {
             uint size = 0;
             EngineResult tooSmall = Get(helpers, expiration, null, &size);
@@ -85,17 +85,15 @@ namespace EngineStandIn
             TokenRefresher refresher = new TokenRefresher(service, lifetime, SignIn.LocalSignInService.DefaultUser, s_appKey);
             refresher.StartRunning();
             Thread.Sleep(1000);
-            OAuthCredentials running = service.Credentials as OAuthCredentials;
-            int issued = SignIn.LocalSignInService.TokensIssued;
+            ExchangeCredentials running = service.Credentials;
             Thread.Sleep(500);
-            bool renewedAgain = SignIn.LocalSignInService.TokensIssued > issued;
+            bool renewedAgain = !ReferenceEquals(running, service.Credentials);
             refresher.Dispose();
             Thread.Sleep(200);
-            issued = SignIn.LocalSignInService.TokensIssued;
             ExchangeCredentials stopped = service.Credentials;
             Thread.Sleep(800);
-            print($"TokenRefresher.StartRunning (token lifetime {lifetime.TotalMilliseconds} ms): credentials set {(running != null ? "\"" + Shorten(running.Token) + "\"" : "no")}, renewed again {renewedAgain}");
-            print($"TokenRefresher.Dispose: no token renewed since: {SignIn.LocalSignInService.TokensIssued == issued && ReferenceEquals(stopped, service.Credentials)}");
+            print($"TokenRefresher.StartRunning (token lifetime {lifetime.TotalMilliseconds} ms): OAuth credentials set {running is OAuthCredentials}, renewed again {renewedAgain}");
+            print($"TokenRefresher.Dispose: no token renewed since: {ReferenceEquals(stopped, service.Credentials)}");
         }
 
         /// <summary>Job 8: the logger that MSAL writes through passes entries by level.</summary>

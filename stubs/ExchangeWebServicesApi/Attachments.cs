@@ -18,7 +18,7 @@ namespace Microsoft.Exchange.WebServices.Data
 	/// <summary>A file held in the item.</summary>
 	public sealed class FileAttachment : Attachment
 	{
-		public byte[] Content { get; internal set; }
+		internal byte[] Content;
 
 		internal override Attachment Copy(Item owner) =>
 			new FileAttachment { Name = Name, Content = (byte[])Content?.Clone() };
@@ -72,8 +72,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		{
 			m_owner = owner;
 		}
-
-		public int Count => m_items.Count;
 
 		public FileAttachment AddFileAttachment(string name, byte[] content)
 		{

@@ -24,11 +24,11 @@ namespace Microsoft.Exchange.WebServices.Data
 			{
 				if (Url == null)
 				{
-					throw new ServiceRequestException("The Url property on the ExchangeService object must be set.");
+					throw new InvalidOperationException("The Url property on the ExchangeService object must be set.");
 				}
 				if ((Url.Scheme != Uri.UriSchemeHttp && Url.Scheme != Uri.UriSchemeHttps) || !Url.IsLoopback)
 				{
-					throw new ServiceRequestException("The request failed: " + Url + " is not an address on this machine.");
+					throw new InvalidOperationException("The request failed: " + Url + " is not an address on this machine.");
 				}
 				return MailboxStore.For(Url);
 			}
@@ -40,16 +40,12 @@ namespace Microsoft.Exchange.WebServices.Data
 	{
 	}
 
-	/// <summary>An OAuth bearer token.</summary>
+	/// <summary>An OAuth bearer token. The in-memory mailbox asks for no credentials, so it is not kept.</summary>
 	public sealed class OAuthCredentials : ExchangeCredentials
 	{
 		public OAuthCredentials(string token)
 		{
-			Token = token ?? throw new ArgumentNullException(nameof(token));
 		}
-
-		/// <summary>The bearer token.</summary>
-		public string Token { get; }
 	}
 
 	public enum WellKnownFolderName
@@ -71,14 +67,6 @@ namespace Microsoft.Exchange.WebServices.Data
 	public enum ConflictResolutionMode
 	{
 		AutoResolve,
-	}
-
-	/// <summary>The request could not be sent.</summary>
-	public class ServiceRequestException : Exception
-	{
-		public ServiceRequestException(string message) : base(message)
-		{
-		}
 	}
 
 	/// <summary>The mailbox answered with an error, such as an id that it does not hold.</summary>

@@ -197,7 +197,7 @@ namespace Microsoft.Exchange.WebServices.Data
 		{
 			obj.m_values.Clear();
 			obj.m_changed.Clear();
-			obj.m_loaded = propertySet.Resolve(obj.FirstClass);
+			obj.m_loaded = propertySet.Resolve();
 			foreach (PropertyDefinitionBase property in obj.m_loaded)
 			{
 				if (TryRead(obj, record, property, out object value))

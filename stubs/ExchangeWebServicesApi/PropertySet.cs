@@ -87,44 +87,27 @@ namespace Microsoft.Exchange.WebServices.Data
 	public enum BasePropertySet
 	{
 		IdOnly,
-		FirstClassProperties,
 	}
 
-	/// <summary>
-	/// What a load brings back: the id, the schema's first-class properties when the base set is
-	/// FirstClassProperties, and every property added.
-	/// </summary>
+	/// <summary>What a load brings back: the id and every property added.</summary>
 	public sealed class PropertySet
 	{
-		private readonly BasePropertySet m_base;
-		private readonly List<PropertyDefinitionBase> m_added = new List<PropertyDefinitionBase>();
+		private readonly HashSet<PropertyDefinitionBase> m_added = new HashSet<PropertyDefinitionBase>();
 
+		/// <summary>IdOnly, the one base set: nothing but the id until properties are added.</summary>
 		public PropertySet(BasePropertySet basePropertySet)
 		{
-			m_base = basePropertySet;
 		}
 
 		public void Add(PropertyDefinitionBase property)
 		{
-			if (property == null)
-			{
-				throw new ArgumentNullException(nameof(property));
-			}
-			if (!m_added.Contains(property))
-			{
-				m_added.Add(property);
-			}
+			m_added.Add(property);
 		}
 
-		/// <summary>The properties that this set loads from a schema with these first-class ones.</summary>
-		internal HashSet<PropertyDefinitionBase> Resolve(IEnumerable<PropertyDefinition> firstClass)
+		/// <summary>The properties that this set loads.</summary>
+		internal HashSet<PropertyDefinitionBase> Resolve()
 		{
-			HashSet<PropertyDefinitionBase> result = new HashSet<PropertyDefinitionBase>(m_added);
-			if (m_base == BasePropertySet.FirstClassProperties)
-			{
-				result.UnionWith(firstClass);
-			}
-			return result;
+			return new HashSet<PropertyDefinitionBase>(m_added);
 		}
 	}
 
@@ -134,8 +117,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		public static readonly PropertyDefinition ParentFolderId = new PropertyDefinition("ParentFolderId");
 		public static readonly PropertyDefinition IsAssociated = new PropertyDefinition("IsAssociated");
 		public static readonly PropertyDefinition Attachments = new PropertyDefinition("Attachments");
-
-		internal static readonly PropertyDefinition[] FirstClass = { ParentFolderId, IsAssociated, Attachments };
 	}
 
 	/// <summary>The first-class properties of folders.</summary>
@@ -145,7 +126,5 @@ namespace Microsoft.Exchange.WebServices.Data
 		public static readonly PropertyDefinition ParentFolderId = new PropertyDefinition("ParentFolderId");
 		public static readonly PropertyDefinition ChildFolderCount = new PropertyDefinition("ChildFolderCount");
 		public static readonly PropertyDefinition TotalCount = new PropertyDefinition("TotalCount");
-
-		internal static readonly PropertyDefinition[] FirstClass = { WellKnownFolderName, ParentFolderId, ChildFolderCount, TotalCount };
 	}
 }

@@ -65,8 +65,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		/// <summary>True until the object is saved; false for one bound or loaded from the mailbox.</summary>
 		public bool IsNew => m_new;
 
-		internal abstract PropertyDefinition[] FirstClass { get; }
-
 		/// <summary>Reloads the object from the mailbox with exactly the given properties; unsaved changes are dropped.</summary>
 		public void Load(PropertySet propertySet)
 		{
@@ -134,8 +132,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		{
 			m_values[ItemSchema.Attachments] = new AttachmentCollection(this);
 		}
-
-		internal override PropertyDefinition[] FirstClass => ItemSchema.FirstClass;
 
 		/// <summary>Null until the item is saved, and for an item inside an attachment.</summary>
 		public ItemId Id => (ItemId)m_id;
@@ -212,8 +208,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		public Folder(ExchangeService service) : base(service)
 		{
 		}
-
-		internal override PropertyDefinition[] FirstClass => FolderSchema.FirstClass;
 
 		/// <summary>Null until the folder is saved.</summary>
 		public FolderId Id => (FolderId)m_id;

@@ -22,8 +22,8 @@ namespace SignIn
 	/// <summary>
 	/// A sign-in service on this machine: the sign-in page signs in the user that the request hints
 	/// at (or DefaultUser) and hands back an authorization code; the token endpoint redeems codes
-	/// (checking the PKCE verifier) and refresh tokens for new tokens. Codes and refresh tokens are
-	/// kept for the life of the process and shared by every instance.
+	/// and refresh tokens for new tokens. Codes and refresh tokens are kept for the life of the
+	/// process and shared by every instance.
 	/// </summary>
 	public sealed class LocalSignInService : IMsalHttpClientFactory, ICustomWebUi
 	{
@@ -31,16 +31,11 @@ namespace SignIn
 		public const string DefaultUser = "user@localhost";
 
 		/// <summary>Lifetime of the access tokens issued, in seconds.</summary>
-		public static int TokenLifetimeSeconds = 3600;
+		private const int TokenLifetimeSeconds = 3600;
 
 		private static readonly Dictionary<string, Grant> s_codes = new Dictionary<string, Grant>();
 
 		private static readonly Dictionary<string, Grant> s_refreshTokens = new Dictionary<string, Grant>();
-
-		private static int s_tokensIssued;
-
-		/// <summary>Number of access tokens issued so far in this process.</summary>
-		public static int TokensIssued => s_tokensIssued;
 
 		private sealed class Grant
 		{
@@ -48,7 +43,6 @@ namespace SignIn
 			public string Tenant;
 			public string User;
 			public string Scope;
-			public string CodeChallenge;
 		}
 
 		public HttpClient GetHttpClient()
@@ -67,7 +61,6 @@ namespace SignIn
 				Tenant = TenantOf(authorizationUri),
 				User = string.IsNullOrEmpty(query["login_hint"]) ? DefaultUser : query["login_hint"],
 				Scope = query["scope"],
-				CodeChallenge = query["code_challenge"],
 			};
 			string code = NewSecret();
 			lock (s_codes)
@@ -92,8 +85,7 @@ namespace SignIn
 		/// <summary>The tenant is the first segment of the authority's path.</summary>
 		private static string TenantOf(Uri uri)
 		{
-			string[] segments = uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-			return segments.Length > 0 ? segments[0] : "common";
+			return uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)[0];
 		}
 
 		private static string NewSecret()
@@ -180,37 +172,12 @@ namespace SignIn
 				switch (form["grant_type"])
 				{
 					case "authorization_code":
-						return RedeemCode(form);
+						return Redeem(s_codes, form["code"], form);
 					case "refresh_token":
 						return Redeem(s_refreshTokens, form["refresh_token"], form);
 					default:
 						return Error("unsupported_grant_type", "Only authorization codes and refresh tokens are accepted.");
 				}
-			}
-
-			private static HttpResponseMessage RedeemCode(NameValueCollection form)
-			{
-				Grant grant;
-				lock (s_codes)
-				{
-					if (!s_codes.TryGetValue(form["code"] ?? string.Empty, out grant))
-					{
-						return Error("invalid_grant", "The authorization code is unknown or was already used.");
-					}
-					s_codes.Remove(form["code"]);
-				}
-				if (grant.CodeChallenge != null)
-				{
-					using (SHA256 sha = SHA256.Create())
-					{
-						string challenge = Base64Url(sha.ComputeHash(Encoding.ASCII.GetBytes(form["code_verifier"] ?? string.Empty)));
-						if (challenge != grant.CodeChallenge)
-						{
-							return Error("invalid_grant", "The code verifier does not match the code challenge.");
-						}
-					}
-				}
-				return Issue(grant, form);
 			}
 
 			private static HttpResponseMessage Redeem(Dictionary<string, Grant> grants, string secret, NameValueCollection form)
@@ -220,7 +187,7 @@ namespace SignIn
 				{
 					if (!grants.TryGetValue(secret ?? string.Empty, out grant))
 					{
-						return Error("invalid_grant", "The refresh token is unknown or was already used.");
+						return Error("invalid_grant", "The code or refresh token is unknown or was already used.");
 					}
 					grants.Remove(secret);
 				}
@@ -229,29 +196,20 @@ namespace SignIn
 
 			private static HttpResponseMessage Issue(Grant grant, NameValueCollection form)
 			{
-				if (!string.Equals(grant.ClientId, form["client_id"], StringComparison.Ordinal))
-				{
-					return Error("invalid_client", "The grant was issued to another client.");
-				}
 				string refreshToken = NewSecret();
 				lock (s_refreshTokens)
 				{
 					s_refreshTokens.Add(refreshToken, grant);
 				}
-				Interlocked.Increment(ref s_tokensIssued);
 
 				string objectId = ObjectIdOf(grant.User).ToString();
-				// The tenant is answered as a GUID, as a domain-name tenant is by the real service:
-				// MSAL splits the home account id "uid.utid" at its dot.
-				Guid tenantGuid;
-				string tenantId = Guid.TryParse(grant.Tenant, out tenantGuid) ? grant.Tenant : ObjectIdOf(grant.Tenant).ToString();
 				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				string idToken = Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(
 					"{\"aud\":" + Json(grant.ClientId) + ",\"iss\":" + Json("https://localhost/" + grant.Tenant + "/v2.0")
 					+ ",\"iat\":" + now + ",\"nbf\":" + now + ",\"exp\":" + (now + TokenLifetimeSeconds)
 					+ ",\"name\":" + Json(grant.User) + ",\"preferred_username\":" + Json(grant.User)
-					+ ",\"oid\":" + Json(objectId) + ",\"tid\":" + Json(tenantId) + ",\"ver\":\"2.0\"}") + ".";
-				string clientInfo = Base64Url("{\"uid\":" + Json(objectId) + ",\"utid\":" + Json(tenantId) + "}");
+					+ ",\"oid\":" + Json(objectId) + ",\"tid\":" + Json(grant.Tenant) + ",\"ver\":\"2.0\"}") + ".";
+				string clientInfo = Base64Url("{\"uid\":" + Json(objectId) + ",\"utid\":" + Json(grant.Tenant) + "}");
 				string scope = form["scope"] ?? grant.Scope;
 				string body = "{\"token_type\":\"Bearer\",\"scope\":" + Json(scope)
 					+ ",\"expires_in\":" + TokenLifetimeSeconds + ",\"ext_expires_in\":" + TokenLifetimeSeconds

@@ -48,11 +48,6 @@ namespace Valnenix.Tests.CLM
             return licensing;
         }
 
-        internal static string RootPath
-        {
-            get { return Expander.ExpandTokenisedString(TokenisedStrings.STR_REGISTRY_ROOT_PATH); }
-        }
-
         internal static void InstallLicenseString(string licenseString)
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Expander.ExpandTokenisedString(TokenisedStrings.STR_LIC_REGISTRY_PATH)))
@@ -63,7 +58,7 @@ namespace Valnenix.Tests.CLM
 
         internal static void StoreLocation(int location)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RootPath))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Expander.ExpandTokenisedString(TokenisedStrings.STR_REGISTRY_ROOT_PATH)))
             {
                 key.SetValue(Expander.ExpandTokenisedString(TokenisedStrings.STR_REGISTRY_LOCATION_KEY_NAME), location);
             }
@@ -106,8 +101,6 @@ namespace Valnenix.Tests.CLM
         }
 
         public readonly List<string> Seen = new List<string>();
-
-        public int Pending { get { return steps.Count; } }
 
         /// <summary>
         /// Plans steps, applied in order

@@ -66,10 +66,16 @@ namespace Valnenix.Tests.CLM
             decimal terabytes;
             List<Guid> unlicensed;
             SizeFormat total, current, needed;
+            double days;
+            DateTime? start, end;
+            bool unlimited, defaultLicense, online;
 
             Assert.Equal(Code.LicenseNotValid, licensing.FreeTrialModeCheck(null, out isFreeTrial));
             Assert.False(isFreeTrial);
             Assert.Equal(Code.LicenseNotValid, licensing.GeneralLicenseCheck(null));
+            Assert.Equal(Code.LicenseNotValid, licensing.GetExpirationInfo(null, out days, out start, out end, out unlimited, out defaultLicense, out online));
+            Assert.False(online);
+            Assert.Null(end);
             Assert.Equal(Code.UnknownAgent, licensing.GetAgentNameByKey(null, PowerControlsAgent.Exchange, out text));
             Assert.Equal(Code.UnknownAgent, licensing.CheckAgentKey(null, PowerControlsAgent.Exchange));
             Assert.Equal(Code.MappingError, licensing.CheckExchangeServerName(null, "EXCH01"));
@@ -88,18 +94,6 @@ namespace Valnenix.Tests.CLM
             Assert.Equal(Code.LicenseNotValid, licensing.ActivateLicense(null, false));
             Assert.Equal(Code.OEMNotAuthorised, licensing.IsAValidOemPath(null, "source-1", out text));
             Assert.Contains("source-1", text);
-        }
-
-        [Fact]
-        public void GetExpirationInfo_WithNoLicense_IsNotValidAndNotOnline()
-        {
-            double days;
-            DateTime? start, end;
-            bool unlimited, defaultLicense, online;
-
-            Assert.Equal(Code.LicenseNotValid, NewLicensing().GetExpirationInfo(null, out days, out start, out end, out unlimited, out defaultLicense, out online));
-            Assert.False(online);
-            Assert.Null(end);
         }
 
         [Fact]

@@ -15,16 +15,15 @@ namespace Valnenix.Tests.Controls
     /// </summary>
     class TestColumn : IListColumn
     {
-        public TestColumn(string name, ListColumnType columnType = ListColumnType.Text, bool visible = true, int? width = null)
+        public TestColumn(string name, ListColumnType columnType = ListColumnType.Text, int? width = null)
         {
             Name = name;
-            DisplayName = name;
             ColumnType = columnType;
-            Visible = visible;
+            Visible = true;
             Width = width;
         }
 
-        public string DisplayName { get; private set; }
+        public string DisplayName { get { return Name; } }
         public string Name { get; private set; }
         public Type ValueType { get { return typeof(object); } }
         public ListColumnType ColumnType { get; private set; }

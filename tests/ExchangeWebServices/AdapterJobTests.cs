@@ -142,8 +142,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             Saved(new Item(Service));
             Assert.True(Module1.HasTotalItems(EngineFolder(LoadFolder(Inbox))));
 
-            byte* slot = EngineMemory.Allocate(4);
-            EngineMemory.PutHandle(slot, Inbox);
+            byte* slot = EngineMemory.NewHandleObject(4, 0, Inbox);
             int handle = *(int*)slot;
             FolderId drafts = new FolderId(WellKnownFolderName.Drafts);
             Module1.SetFolderId((FolderIdSlot*)slot, drafts);
@@ -176,6 +175,11 @@ namespace Valnenix.Tests.ExchangeWebServices
             Assert.Equal(1, inbox.TotalCount);
             Assert.True(inbox.TryGetProperty(FolderSchema.ChildFolderCount, out int children));
             Assert.Equal(0, children);
+            Assert.True(inbox.TryGetProperty(FolderSchema.ParentFolderId, out FolderId _));
+            Assert.True(inbox.TryGetProperty(new ExtendedPropertyDefinition(0x360A, MapiPropertyType.Boolean), out bool subfolders));
+            Assert.False(subfolders);
+            Assert.True(inbox.TryGetProperty(new ExtendedPropertyDefinition(0x3617, MapiPropertyType.Integer), out int associated));
+            Assert.Equal(0, associated);
         }
 
         [Fact]
@@ -189,7 +193,7 @@ namespace Valnenix.Tests.ExchangeWebServices
 
             Assert.Equal(EngineResult.EngineSuccess, Module1.CopyAttachments(Message(loaded), (IAttachment*)EngineMemory.Allocate(32), 0));
             Assert.True(loaded.TryGetProperty(ItemSchema.Attachments, out AttachmentCollection attachments));
-            Assert.Equal(2, attachments.Count);
+            Assert.Equal(2, attachments.Count());
             Assert.Equal("minutes.txt", ((ItemAttachment)attachments.ElementAt(1)).Item.Attachments.Single().Name);
         }
 
@@ -314,8 +318,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             Assert.Equal(0, Module1.AppendWideString((br*)text, EngineMemory.NewCString("mailbox@contoso.example")));
             Assert.Equal(8u, Module1.AppendWideStringAtOffset((br*)text, EngineMemory.NewCString("contoso"), 0));
 
-            byte* mapping = EngineMemory.Allocate(4);
-            EngineMemory.PutHandle(mapping, new Dictionary<uint, FileAsMapping>());
+            byte* mapping = EngineMemory.NewHandleObject(4, 0, new Dictionary<uint, FileAsMapping>());
             Dictionary<uint, FileAsMapping> replacement = new Dictionary<uint, FileAsMapping>();
             Module1.ReplaceFileAsMappingDictionary((ng*)mapping, replacement);
             Assert.Same(replacement, Module1.GetFileAsMappingDictionary((FileAsMappingHandle*)mapping));
@@ -326,9 +329,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             Module1.DeleteTaskAdapter((mw*)slot);
             Assert.True(adapter == EngineMemory.Allocate(8));
 
-            byte* attachment = EngineMemory.Allocate(32);
-            EngineMemory.PutHandle(attachment + 16, new Item(Service).Attachments.AddReferenceAttachment("budget.xlsx"));
-            RefAttachment* reference = (RefAttachment*)attachment;
+            RefAttachment* reference = (RefAttachment*)EnginePieceJobs.NewReferenceAttachment(new Item(Service).Attachments.AddReferenceAttachment("budget.xlsx"));
             uint size = 5;
             Assert.Equal("budget.xlsx", Module1.GetAttachment(reference).Name);
             Assert.Equal(EngineResult.EngineExportFailed, Module1.ExportReferenceAttachment(reference, EngineMemory.NewCString("/tmp/x"), default(CopyOptions)));

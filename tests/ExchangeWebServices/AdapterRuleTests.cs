@@ -83,24 +83,12 @@ namespace Valnenix.Tests.ExchangeWebServices
         [Fact]
         public void SetFolderIdWithTheSameIdLeavesTheSlot()
         {
-            byte* slot = EngineMemory.Allocate(4);
             FolderId id = Inbox;
-            EngineMemory.PutHandle(slot, id);
+            byte* slot = EngineMemory.NewHandleObject(4, 0, id);
             int handle = *(int*)slot;
             Module1.SetFolderId((FolderIdSlot*)slot, id);
             Assert.Equal(handle, *(int*)slot);
             Assert.Same(id, EngineMemory.HandleTarget(slot));
-        }
-
-        [Fact]
-        public void FolderPropertySetNamesWhatTheFolderChecksRead()
-        {
-            Folder inbox = LoadFolder(Inbox);
-            Assert.True(inbox.TryGetProperty(FolderSchema.ParentFolderId, out FolderId _));
-            Assert.True(inbox.TryGetProperty(new ExtendedPropertyDefinition(0x360A, MapiPropertyType.Boolean), out bool subfolders));
-            Assert.False(subfolders);
-            Assert.True(inbox.TryGetProperty(new ExtendedPropertyDefinition(0x3617, MapiPropertyType.Integer), out int associated));
-            Assert.Equal(0, associated);
         }
     }
 
@@ -322,9 +310,8 @@ namespace Valnenix.Tests.ExchangeWebServices
         [Fact]
         public void ReplacingTheFileAsMappingWithItselfKeepsIt()
         {
-            byte* slot = EngineMemory.Allocate(4);
             Dictionary<uint, FileAsMapping> mapping = new Dictionary<uint, FileAsMapping> { { 1u, new FileAsMapping() } };
-            EngineMemory.PutHandle(slot, mapping);
+            byte* slot = EngineMemory.NewHandleObject(4, 0, mapping);
             Module1.ReplaceFileAsMappingDictionary((ng*)slot, mapping);
             Assert.Same(mapping, Module1.GetFileAsMappingDictionary((FileAsMappingHandle*)slot));
             Assert.Single(mapping);

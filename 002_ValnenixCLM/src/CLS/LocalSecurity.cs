@@ -58,7 +58,7 @@ namespace Valnenix.CLM.CLS
         /// <summary>
         /// A value of the license's [License] section
         /// </summary>
-        protected string Value(string key)
+        private string Value(string key)
         {
             return LicenseReader.GetValue("License", key);
         }
@@ -172,8 +172,15 @@ namespace Valnenix.CLM.CLS
 
         public bool GetHaspKeyId(bool readFromHasp, out string id)
         {
-            // The HASP key itself is hardware that is not read here; the registry keeps the id
-            // recorded when the license was installed.
+            return ReadHaspKeyId(Expander.ExpandTokenisedString(TokenisedStrings.STR_REGISTRY_ROOT_PATH), _haspIdValueName, readFromHasp, out id);
+        }
+
+        /// <summary>
+        /// Reads the HASP key id that the registry keeps from when the license was installed; the
+        /// HASP key itself is hardware that is not read here
+        /// </summary>
+        internal static bool ReadHaspKeyId(string registryRootPath, string valueName, bool readFromHasp, out string id)
+        {
             id = string.Empty;
             if (readFromHasp)
             {
@@ -181,12 +188,11 @@ namespace Valnenix.CLM.CLS
                 return false;
             }
 
-            using (RegistryKey rootKey = Registry.CurrentUser.OpenSubKey(Expander.ExpandTokenisedString(TokenisedStrings.STR_REGISTRY_ROOT_PATH)))
+            using (RegistryKey rootKey = Registry.CurrentUser.OpenSubKey(registryRootPath))
             {
-                id = rootKey == null ? null : rootKey.GetValue(_haspIdValueName) as string;
+                id = (rootKey == null ? null : rootKey.GetValue(valueName) as string) ?? string.Empty;
             }
 
-            id = id ?? string.Empty;
             return id.Length > 0;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Win32;
 using Valnenix.CLM.CLS.Exceptions;
 using Valnenix.CLM.CLS.Interfaces;
 using Valnenix.CLM.Interfaces;
@@ -101,25 +100,8 @@ namespace Valnenix.CLM.CLS
 
         public bool GetHaspKeyId(bool readFromHasp, out string id)
         {
-            // No HASP key belongs to a missing license; only the id last recorded in the
-            // registry can be given.
-            id = string.Empty;
-            if (readFromHasp)
-            {
-                return false;
-            }
-
-            using (RegistryKey rootKey = Registry.CurrentUser.OpenSubKey(_registryRootPath))
-            {
-                string value = rootKey == null ? null : rootKey.GetValue(_haspIdValueName) as string;
-                if (string.IsNullOrEmpty(value))
-                {
-                    return false;
-                }
-
-                id = value;
-                return true;
-            }
+            // Only the id last recorded in the registry can be given.
+            return LocalSecurity.ReadHaspKeyId(_registryRootPath, _haspIdValueName, readFromHasp, out id);
         }
 
         public string GetProductEdition()

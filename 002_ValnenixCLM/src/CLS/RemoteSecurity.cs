@@ -39,7 +39,6 @@ namespace Valnenix.CLM.CLS
         {
             _clsAccessor = clsAccessor;
             _connectOnDemand = connectOnDemand;
-            _clsAccessor.ParentWindow = parentWindow;
         }
 
         private IClsAccessor ReadyAccessor()

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using Valnenix.CLM.SharedTypes.ClientErrorCodes;
 using Valnenix.CLM.Tokeniser;
+using Valnenix.Controls;
 
 namespace Valnenix.CLM.GUI
 {
@@ -25,42 +26,27 @@ namespace Valnenix.CLM.GUI
         internal FreeTrialDialog(int daysRemaining, Licensing licensing, bool useLicenseKeyCode)
         {
             _licensing = licensing;
-            DaysRemaining = daysRemaining;
 
             Text = Expander.ExpandTokenisedString("%PRODUCT% Free Trial");
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(420, 120);
 
-            MessageLabel = new Label
+            Label messageLabel = new Label
             {
                 Name = "MessageLabel", Location = new Point(12, 12), Size = new Size(396, 40),
                 Text = string.Format(CultureInfo.CurrentCulture, Expander.ExpandTokenisedString("%PRODUCT% runs on a free trial license. {0} days remain."), daysRemaining),
             };
-            EnterLicenseButton = new Button { Name = "EnterLicenseButton", Text = "&License...", Location = new Point(12, 82), Size = new Size(90, 26) };
-            RequestLicenseButton = new Button { Name = "RequestLicenseButton", Text = "&Request...", Location = new Point(108, 82), Size = new Size(90, 26), Visible = useLicenseKeyCode };
-            ContinueButton = new Button { Name = "ContinueButton", Text = "&Continue", DialogResult = DialogResult.OK, Location = new Point(252, 82), Size = new Size(75, 26) };
-            CancelButtonControl = new Button { Name = "CancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(333, 82), Size = new Size(75, 26) };
-            EnterLicenseButton.Click += EnterLicenseButtonClick;
-            RequestLicenseButton.Click += RequestLicenseButtonClick;
-            Controls.AddRange(new Control[] { MessageLabel, EnterLicenseButton, RequestLicenseButton, ContinueButton, CancelButtonControl });
-            AcceptButton = ContinueButton;
-            CancelButton = CancelButtonControl;
+            Button enterLicenseButton = new Button { Name = "EnterLicenseButton", Text = "&License...", Location = new Point(12, 82), Size = new Size(90, 26) };
+            Button requestLicenseButton = new Button { Name = "RequestLicenseButton", Text = "&Request...", Location = new Point(108, 82), Size = new Size(90, 26), Visible = useLicenseKeyCode };
+            Button continueButton = new Button { Name = "ContinueButton", Text = "&Continue", Location = new Point(252, 82), Size = new Size(75, 26) };
+            Button cancelButton = new Button { Name = "CancelButton", Text = "Cancel", Location = new Point(333, 82), Size = new Size(75, 26) };
+            enterLicenseButton.Click += EnterLicenseButtonClick;
+            requestLicenseButton.Click += RequestLicenseButtonClick;
+            Controls.AddRange(new Control[] { messageLabel, enterLicenseButton, requestLicenseButton, continueButton, cancelButton });
+            ValnenixDefaultDlg.Setup(this, continueButton, cancelButton, false, true, FormStartPosition.CenterParent);
         }
-
-        internal int DaysRemaining { get; private set; }
-
-        internal Label MessageLabel { get; private set; }
-
-        internal Button EnterLicenseButton { get; private set; }
-
-        internal Button RequestLicenseButton { get; private set; }
-
-        internal Button ContinueButton { get; private set; }
-
-        internal Button CancelButtonControl { get; private set; }
 
         private void EnterLicenseButtonClick(object sender, EventArgs e)
         {

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.ObjectModel;
 using System.Windows.Forms;
-using Valnenix.CLM.SharedTypes.Rules;
 using Valnenix.PCAS.ServerInterface;
 
 namespace Valnenix.CLM.Interfaces
@@ -47,11 +45,6 @@ namespace Valnenix.CLM.Interfaces
         bool IsSharePointQuotaLicensingEnabled { get; }
 
         /// <summary>
-        /// The enforcement of the server's license
-        /// </summary>
-        Enforcements Enforcement { get; }
-
-        /// <summary>
         /// Connects and opens the license service; retries until it works or the user gives up
         /// </summary>
         void ConnectAndGetReady();
@@ -60,12 +53,6 @@ namespace Valnenix.CLM.Interfaces
         /// Drops the connection
         /// </summary>
         void Disconnect();
-
-        ReadOnlyCollection<string> GetLicenseSection(string sectionTitle, bool encrypted);
-
-        ReadOnlyCollection<string> GetLicenseSection(string sectionTitle, bool encrypted, bool performValidation);
-
-        string GetLicenseValue(string sectionTitle, string valuePrefix, bool encrypted, bool optional);
 
         void GetDaysRemaining(out double daysRemaining, out bool unlimited);
 

@@ -16,10 +16,5 @@ namespace Valnenix.CLM.Interfaces
         /// Clears the outage after an answered heartbeat
         /// </summary>
         void LogRecovery();
-
-        /// <summary>
-        /// Start of the current outage, or null when there is none
-        /// </summary>
-        DateTime? OutageStart { get; }
     }
 }

@@ -12,10 +12,5 @@ namespace Valnenix.CLM.LicensorService
         internal string Email { get; set; }
 
         internal string Country { get; set; }
-
-        public override string ToString()
-        {
-            return Name + " <" + Email + ">, " + Company + ", " + Country;
-        }
     }
 }

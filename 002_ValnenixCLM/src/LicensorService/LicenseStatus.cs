@@ -7,6 +7,5 @@ namespace Valnenix.CLM.LicensorService
     {
         NotExists = 0,
         Active,
-        Expired,
     }
 }

@@ -6,11 +6,6 @@ namespace Valnenix.OEM.CLM.OEM
     internal interface IOEMLicenseChecker
     {
         /// <summary>
-        /// The OEM licensee, or null when the license names none
-        /// </summary>
-        string Licensee { get; }
-
-        /// <summary>
         /// Whether the source may be used under the OEM license
         /// </summary>
         /// <param name="oemCheckInformation">Where the check is made</param>

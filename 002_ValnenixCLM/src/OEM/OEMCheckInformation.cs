@@ -9,18 +9,12 @@ namespace Valnenix.OEM.CLM.OEM
     /// </summary>
     internal class OEMCheckInformation
     {
+        private readonly ILicenseDataProvider _licenseDataProvider;
+
         internal OEMCheckInformation(IWin32Window parentWindow, string executableDirectoryPath, ILicenseDataProvider licenseDataProvider)
         {
-            ParentWindow = parentWindow;
-            ExecutableDirectoryPath = executableDirectoryPath;
-            LicenseDataProvider = licenseDataProvider;
+            _licenseDataProvider = licenseDataProvider;
         }
-
-        internal IWin32Window ParentWindow { get; private set; }
-
-        internal string ExecutableDirectoryPath { get; private set; }
-
-        internal ILicenseDataProvider LicenseDataProvider { get; private set; }
 
         /// <summary>
         /// Gets the checker of the OEM licensee that the license names
@@ -29,7 +23,7 @@ namespace Valnenix.OEM.CLM.OEM
         internal IOEMLicenseChecker GetOEMLicensee(Dictionary<string, string> oemDict)
         {
             string licensee = null;
-            string oemCode = LicenseDataProvider.IsHealthy ? LicenseDataProvider.GetValue("License", "Oem") : null;
+            string oemCode = _licenseDataProvider.IsHealthy ? _licenseDataProvider.GetValue("License", "Oem") : null;
             if (oemCode != null && oemDict != null)
             {
                 oemDict.TryGetValue(oemCode, out licensee);

@@ -6,16 +6,16 @@ namespace Valnenix.OEM.CLM.OEM
     /// </summary>
     internal class OEMLicenseChecker : IOEMLicenseChecker
     {
+        private readonly string _licensee;
+
         internal OEMLicenseChecker(string licensee)
         {
-            Licensee = licensee;
+            _licensee = licensee;
         }
-
-        public string Licensee { get; private set; }
 
         public bool IsAValidOEMPath(OEMCheckInformation oemCheckInformation, string sourceId, ref string errorMessage)
         {
-            if (Licensee == null)
+            if (_licensee == null)
             {
                 errorMessage = "The license names no OEM licensee, so source '" + sourceId + "' is not authorised.";
                 return false;

@@ -8,6 +8,5 @@ namespace Valnenix.PCAS.ServerInterface
         unknown = 0,
         ok,
         permissionDenied,
-        quotaExceeded,
     }
 }
