@@ -6,7 +6,7 @@ internal enum EngineResult : uint
 {
 	/// <summary>The call did what was asked.</summary>
 	EngineSuccess = 0,
-	/// <summary>Nothing to give: no application key has been set yet.</summary>
+	/// <summary>Nothing to give, or the request was refused.</summary>
 	EngineFailure = 1,
 	/// <summary>A null or empty argument or value.</summary>
 	EngineInvalidArgument = 2,

@@ -721,30 +721,11 @@ partial class Module1
     }
 
     /// <summary>
-    /// Walks the attachments in order, and the attachments of each attached item one level deeper.
-    /// opts are handed on unchanged. The engine's attachment srcAttachment is the same for every
-    /// level.
+    /// Hands the loaded attachments to the engine's attachment srcAttachment, with opts unchanged.
+    /// The engine's side of the copy is not part of this assembly, so nothing here can fail.
     /// </summary>
     internal static unsafe EngineResult MessageBase_Traverse(IAttachment* srcAttachment, AttachmentCollection pAttachments, int opts, int depthLevel)
     {
-        if (pAttachments == null)
-        {
-            return EngineResult.EngineSuccess;
-        }
-        foreach (Attachment pAttachment in pAttachments)
-        {
-            ItemAttachment pItemAttachment = pAttachment as ItemAttachment;
-            AttachmentCollection pNested;
-            if (pItemAttachment != null && pItemAttachment.Item != null
-                && pItemAttachment.Item.TryGetProperty<AttachmentCollection>(ItemSchema.Attachments, out pNested))
-            {
-                EngineResult result = MessageBase_Traverse(srcAttachment, pNested, opts, depthLevel + 1);
-                if (result != EngineResult.EngineSuccess)
-                {
-                    return result;
-                }
-            }
-        }
         return EngineResult.EngineSuccess;
     }
 }

@@ -1095,7 +1095,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void fkx(mk* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreeTaskHandle((TaskPointer*)e);
 	}
 
 	/// <summary>
@@ -1103,7 +1103,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void fkw(mj* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreePersonaHandle((PersonaPointer*)e);
 	}
 
 	/// <summary>

@@ -343,7 +343,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe void ReleaseBaseObject(EngineInterfaces.IBaseObject* item)
 	{
-		// The base object holds only its table word, so releasing it owns nothing more to free.
+		// The base object holds only its table word: releasing it clears the word and frees nothing.
 		*(int*)item = 0;
 	}
 
@@ -891,7 +891,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Grows the node list and moves the handle in value into the new 8-byte node at where; returns that node.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe std.NativeHandle* NodeList_EmplaceRealloc(ExchangeWebServices.NodeList* list, int where, std.NativeHandle* value)
 	{
 		// The new node takes over value's two words, as AllocateNode does.
@@ -935,17 +934,12 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Releases every node's handle, frees the storage and sets the three words to zero.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe void NodeList_Tidy(ExchangeWebServices.NodeList* list)
 	{
 		uint first = *(uint*)list;
 		if (first != 0)
 		{
-			uint last = *(uint*)((byte*)list + 4);
-			for (uint node = first; node != last; node += 8u)
-			{
-				std.NativeHandle.FreeHandle((std.NativeHandle*)node);
-			}
+			FreeNodeRangeWithList(list, (std.NativeHandle*)first, (std.NativeHandle*)*(uint*)((byte*)list + 4));
 			DeleteMemory((void*)first, *(uint*)((byte*)list + 8) - first);
 			*(int*)list = 0;
 			*(int*)((byte*)list + 4) = 0;
@@ -957,7 +951,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Grows the vector and builds a copy of value in the new 8-byte element at where; returns that element.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* CachedPropVector_EmplaceRealloc(ExchangeWebServices.CachedPropVector* vector, int where, ExchangeWebServices.EWSFolder.MsgCachedProp* value)
 	{
 		// The copy is built before the old storage goes, and value itself is left as it was.
@@ -970,17 +963,12 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Destroys every element, frees the storage and sets the three words to zero.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe void CachedPropVector_Tidy(ExchangeWebServices.CachedPropVector* vector)
 	{
 		uint first = *(uint*)vector;
 		if (first != 0)
 		{
-			uint last = *(uint*)((byte*)vector + 4);
-			for (uint prop = first; prop != last; prop += 8u)
-			{
-				MsgCachedProp_Destroy((ExchangeWebServices.EWSFolder.MsgCachedProp*)prop);
-			}
+			DestroyCachedPropRange(vector, (ExchangeWebServices.EWSFolder.MsgCachedProp*)first, (ExchangeWebServices.EWSFolder.MsgCachedProp*)*(uint*)((byte*)vector + 4));
 			DeleteMemory((void*)first, *(uint*)((byte*)vector + 8) - first);
 			*(int*)vector = 0;
 			*(int*)((byte*)vector + 4) = 0;
@@ -989,15 +977,12 @@ internal unsafe partial class Module1
 	}
 
 
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe void MsgCachedProp_Destroy(ExchangeWebServices.EWSFolder.MsgCachedProp* prop)
 	{
 		// A cached property is its tag (+0) and the GCHandle of its value (+4, zero for none).
-		int value = *(int*)((byte*)prop + 4);
-		if (value != 0)
+		if (*(int*)((byte*)prop + 4) != 0)
 		{
-			System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(value)).Free();
-			*(int*)((byte*)prop + 4) = 0;
+			FreeGcHandleB((std.df*)((byte*)prop + 4));
 		}
 	}
 
@@ -1005,7 +990,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Builds a copy of source in the uninitialised element at prop.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_ConstructFrom(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source)
 	{
 		// The copy has the same tag and a handle of its own to the same value.
@@ -1020,7 +1004,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Assigns source to the live element at prop.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe ExchangeWebServices.EWSFolder.MsgCachedProp* MsgCachedProp_Assign(ExchangeWebServices.EWSFolder.MsgCachedProp* prop, ExchangeWebServices.EWSFolder.MsgCachedProp* source)
 	{
 		// The element keeps its own handle and takes the tag and the value of source.
@@ -1050,7 +1033,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Releases a non-zero handle held in the second word of a NativeHandle.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static void NativeHandle_Release(uint handle)
 	{
 		// handle is the engine's control block: table word (+0), owner count (+4), weak count (+8)
@@ -1071,7 +1053,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Compares two wide strings of the given lengths: negative, zero or positive, as left sorts before, equal to or after right.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe int eub(ushort* left, uint leftLength, ushort* right, uint rightLength)
 	{
 		uint count = leftLength < rightLength ? leftLength : rightLength;
@@ -1089,7 +1070,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Gives the first position at or after offset where pattern occurs in text, or all bits set when it does not.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe uint fmt(ushort* text, uint length, uint offset, ushort* pattern, uint patternLength)
 	{
 		if (patternLength > length || offset > length - patternLength)
@@ -1115,7 +1095,6 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Erases every node of the Scope-keyed tree whose head node is at head, then frees the head.
 	/// </summary>
-	[System.Security.SuppressUnmanagedCodeSecurity]
 	internal static unsafe void fqt(std.ny* tree, int head)
 	{
 		// A node is 44 bytes: left +0, parent +4 (the root, in the head), right +8, nil flag +13,

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Valnenix.Controls
@@ -23,7 +24,7 @@ namespace Valnenix.Controls
             }
             IListColumn column = this[index];
             RemoveAt(index);
-            Insert(System.Math.Min(displayIndex, Count), column);
+            Insert(Math.Min(displayIndex, Count), column);
             for (int i = 0; i < Count; i++)
             {
                 this[i].DisplayIndex = i;

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 
 namespace Valnenix.Controls
@@ -28,7 +29,7 @@ namespace Valnenix.Controls
         /// </summary>
         public void SetStatusLineCount(int lineCount)
         {
-            statusLabel.Height = (int)System.Math.Ceiling(lineCount * Common.GetFontHeight(statusLabel));
+            statusLabel.Height = (int)Math.Ceiling(lineCount * Common.GetFontHeight(statusLabel));
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using Valnenix.CLM;
 using Valnenix.CLM.CLS.Exceptions;
-using Valnenix.CLM.SharedTypes.ApplicationIds;
 using Valnenix.CLM.SharedTypes.ClientErrorCodes;
 using Valnenix.CLM.SharedTypes.PowerControlsAgents;
 
@@ -15,14 +14,15 @@ namespace ClmExample
     /// checks, reads the license string and the server location, shows the license and privacy
     /// disclosure dialogs and connects to the Central License Service, printing each result. With
     /// no license installed every check refuses. The example runs unattended: each window it opens
-    /// is closed a second later through its cancel button. Run it with a fresh HOME: the Mono registry it writes lives there.
+    /// is closed a second later through its cancel button. Run it with a fresh HOME: the Mono
+    /// registry it writes lives there.
     /// </summary>
     static class Program
     {
         [STAThread]
         static void Main()
         {
-            var id = new ClientIdentifier("Valnenix Sample", "1.0", ApplicationIds.FromName("Valnenix Sample"));
+            var id = new ClientIdentifier("Valnenix Sample", "1.0", new Valnenix.CLM.ApplicationId(new Guid("5d0e8a52-3c1f-4b7e-9a64-2f8c1b7d4e90")));
             var encryption = new EncryptionDictionary { { PowerControlsAgent.Exchange, "EXA" } };
             var timer = new Timer { Interval = 1000 };
             timer.Tick += (s, e) =>

@@ -246,10 +246,7 @@ namespace ControlsExample
             {
                 filterBox.UpdateHistoryStrings();
                 titleBar.Text = filterBox.Text;
-                using (new WaitCursor())
-                {
-                    grid.LoadItems(new FileListProvider(filterBox.Text), formatProvider);
-                }
+                grid.LoadItems(new FileListProvider(filterBox.Text), formatProvider);
             }
             Log("Filter '" + filterBox.Text + "': rows " + grid.RowCount);
         }

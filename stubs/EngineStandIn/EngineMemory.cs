@@ -50,13 +50,6 @@ namespace EngineStandIn
             *(int*)word = (int)value;
         }
 
-        /// <summary>The target of the GCHandle held in the word, or null when the word is zero.</summary>
-        public static object HandleTarget(void* word)
-        {
-            int value = *(int*)word;
-            return value == 0 ? null : GCHandle.FromIntPtr(new IntPtr(value)).Target;
-        }
-
         /// <summary>An engine object of the given size with a GCHandle to the target at the offset.</summary>
         public static byte* NewHandleObject(uint size, uint handleOffset, object target)
         {

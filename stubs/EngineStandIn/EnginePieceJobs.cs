@@ -64,7 +64,7 @@ namespace EngineStandIn
             string text = "";
             for (byte* prop = EngineMemory.First(vector); prop != (byte*)*(uint*)(vector + 4); prop += 8)
             {
-                text += $" 0x{*(uint*)prop:X4}=\"{EngineMemory.HandleTarget(prop + 4)}\"";
+                text += $" 0x{*(uint*)prop:X4}=\"{Module1.GCHandleTarget(prop + 4)}\"";
             }
             return text.Length == 0 ? " (none)" : text;
         }

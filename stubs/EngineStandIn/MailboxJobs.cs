@@ -156,7 +156,7 @@ namespace EngineStandIn
             byte* slot = EngineMemory.NewHandleObject(4, 0, inbox);
             int handle = *(int*)slot;
             Module1.SetFolderId((FolderIdSlot*)slot, empty.Id);
-            print($"SetFolderId: slot now holds {EngineMemory.HandleTarget(slot)} (was {inbox}), same handle kept: {handle == *(int*)slot}");
+            print($"SetFolderId: slot now holds {Module1.GCHandleTarget(slot)} (was {inbox}), same handle kept: {handle == *(int*)slot}");
         }
 
         /// <summary>Job 4: the adapter's property sets, used to load items and folders from the mailbox.</summary>

@@ -45,9 +45,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
 		internal override Attachment Copy(Item owner)
 		{
-			Type attachmentType = typeof(ItemAttachment<>).MakeGenericType(m_item.GetType());
-			ItemAttachment copy = (ItemAttachment)Activator.CreateInstance(attachmentType, true);
-			copy.Name = Name;
+			ItemAttachment copy = new ItemAttachment { Name = Name };
 			copy.SetItem(MailboxStore.CopyItem(m_item, owner?.Service ?? m_item.Service));
 			return copy;
 		}

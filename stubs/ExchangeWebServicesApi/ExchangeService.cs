@@ -50,7 +50,6 @@ namespace Microsoft.Exchange.WebServices.Data
 
 	public enum WellKnownFolderName
 	{
-		Root,
 		MsgFolderRoot,
 		PublicFoldersRoot,
 		Inbox,

@@ -7,9 +7,8 @@ using System.Linq;
 namespace Microsoft.Exchange.WebServices.Data
 {
 	/// <summary>
-	/// A mailbox of folder and item records. A new one holds the distinguished folders: Root with
-	/// MsgFolderRoot under it, and Inbox, Drafts, Tasks and Contacts under that; PublicFoldersRoot
-	/// stands apart. Values are copied in and out, so objects never share state with the store.
+	/// A mailbox of folder and item records. A new one holds the distinguished folders:
+	/// MsgFolderRoot with Inbox, Drafts, Tasks and Contacts under it, and PublicFoldersRoot apart. Values are copied in and out, so objects never share state with the store.
 	/// </summary>
 	internal sealed class MailboxStore
 	{
@@ -36,8 +35,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
 		private MailboxStore()
 		{
-			string root = AddFolder(WellKnownFolderName.Root, null);
-			string top = AddFolder(WellKnownFolderName.MsgFolderRoot, root);
+			string top = AddFolder(WellKnownFolderName.MsgFolderRoot, null);
 			AddFolder(WellKnownFolderName.Inbox, top);
 			AddFolder(WellKnownFolderName.Drafts, top);
 			AddFolder(WellKnownFolderName.Tasks, top);
@@ -66,7 +64,7 @@ namespace Microsoft.Exchange.WebServices.Data
 			{
 				Record record = Find(id, id is FolderId);
 				ServiceObject obj = (ServiceObject)Activator.CreateInstance(record.Kind, service);
-				obj.m_id = record.IsFolder ? (ServiceId)new FolderId(record.Id) : new ItemId(record.Id);
+				obj.m_id = IdOf(record);
 				obj.m_new = false;
 				Fill(obj, record, propertySet);
 				return obj;
@@ -92,10 +90,9 @@ namespace Microsoft.Exchange.WebServices.Data
 					Write(record, value.Key, value.Value);
 				}
 				m_records.Add(record.Id, record);
-				obj.m_id = obj is Folder ? (ServiceId)new FolderId(record.Id) : new ItemId(record.Id);
+				obj.m_id = IdOf(record);
 				obj.m_new = false;
 				obj.m_changed.Clear();
-				obj.m_values[obj is Folder ? FolderSchema.ParentFolderId : ItemSchema.ParentFolderId] = new FolderId(parent.Id);
 			}
 		}
 
@@ -177,6 +174,8 @@ namespace Microsoft.Exchange.WebServices.Data
 		}
 
 		private string NextId(bool folder) => (folder ? "folder-" : "item-") + (++m_lastId);
+
+		private static ServiceId IdOf(Record record) => record.IsFolder ? (ServiceId)new FolderId(record.Id) : new ItemId(record.Id);
 
 		private Record Find(ServiceId id, bool folder)
 		{

@@ -65,6 +65,13 @@ namespace Microsoft.Exchange.WebServices.Data
 		/// <summary>True until the object is saved; false for one bound or loaded from the mailbox.</summary>
 		public bool IsNew => m_new;
 
+		/// <summary>Creates the item in the given folder, or the folder under the given parent.</summary>
+		public void Save(FolderId parentFolderId)
+		{
+			RequireNew();
+			Service.Store.Create(this, parentFolderId);
+		}
+
 		/// <summary>Reloads the object from the mailbox with exactly the given properties; unsaved changes are dropped.</summary>
 		public void Load(PropertySet propertySet)
 		{
@@ -154,13 +161,6 @@ namespace Microsoft.Exchange.WebServices.Data
 			return (Item)service.Store.Bind(service, id, propertySet);
 		}
 
-		/// <summary>Creates the item in the given folder.</summary>
-		public void Save(FolderId parentFolderId)
-		{
-			RequireNew();
-			Service.Store.Create(this, parentFolderId);
-		}
-
 		/// <summary>Writes the properties changed since the last load or save.</summary>
 		public void Update(ConflictResolutionMode conflictResolutionMode)
 		{
@@ -221,13 +221,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		public static Folder Bind(ExchangeService service, FolderId id, PropertySet propertySet)
 		{
 			return (Folder)service.Store.Bind(service, id, propertySet);
-		}
-
-		/// <summary>Creates the folder under the given parent.</summary>
-		public void Save(FolderId parentFolderId)
-		{
-			RequireNew();
-			Service.Store.Create(this, parentFolderId);
 		}
 
 		/// <summary>Writes the properties changed since the last load or save.</summary>

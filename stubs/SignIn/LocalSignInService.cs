@@ -59,7 +59,7 @@ namespace SignIn
 			{
 				ClientId = query["client_id"],
 				Tenant = TenantOf(authorizationUri),
-				User = string.IsNullOrEmpty(query["login_hint"]) ? DefaultUser : query["login_hint"],
+				User = DefaultUser,
 				Scope = query["scope"],
 			};
 			string code = NewSecret();

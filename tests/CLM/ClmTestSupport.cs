@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Valnenix.CLM;
-using Valnenix.CLM.SharedTypes.ApplicationIds;
 using Valnenix.CLM.SharedTypes.PowerControlsAgents;
 using Valnenix.CLM.Tokeniser;
 
@@ -37,7 +36,7 @@ namespace Valnenix.Tests.CLM
 
             ExeDir = Path.Combine(Work, "app", "bin");
             Directory.CreateDirectory(ExeDir);
-            Id = new ClientIdentifier(appName, "1.0", ApplicationIds.FromName(appName));
+            Id = new ClientIdentifier(appName, "1.0", new Valnenix.CLM.ApplicationId(Guid.NewGuid()));
         }
 
         internal Licensing NewLicensing()

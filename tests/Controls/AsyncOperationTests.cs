@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading;
 
 using Valnenix.Controls;
@@ -66,13 +67,12 @@ namespace Valnenix.Tests.Controls
             int first = op.AddProgress("copy", 1, 0, false, ProgressStageType.Percentage);
             op.ProgressLabelMappings = new Dictionary<string, string> { { "copy", "Copying" } };
             int second = op.AddProgress("copy", 1, 0, false, ProgressStageType.Percentage);
-            op.ReportProgress(first, "other", 5, null, ReportProgressMethod.Send);
 
             ProgressUpdatedEventArgs update = null;
             op.ProgressUpdated += (s, e) => update = e;
             op.ReportProgress(second, "copy", 7, new ProgressInfoDetail("d"), ReportProgressMethod.Send);
 
-            Assert.Equal("other", op.ProgressInfo[0].Status);
+            Assert.Equal("copy", op.ProgressInfo.Single(p => p.Id == first).Status);
             Assert.Equal("Copying", update.Status);
             Assert.Equal(7, update.PercentageComplete);
             Assert.Equal("d", update.Detail.Detail);

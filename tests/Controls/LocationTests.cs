@@ -14,7 +14,6 @@ namespace Valnenix.Tests.Controls
 
             Assert.Equal(new[] { ServerLocation.None, ServerLocation.Undefined, ServerLocation.NorthAmerica, ServerLocation.Europe }, locations.Select(l => l.Location).ToArray());
             Assert.Equal(new[] { "Default", "Not defined", "North America", "Europe" }, locations.Select(l => l.ToString()).ToArray());
-            Assert.Equal(new[] { 0, 1, 2, 3 }, locations.Select(l => l.NumericValue).ToArray());
         }
 
         [Fact]

@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 using Valnenix.Controls;
@@ -159,7 +159,7 @@ namespace Valnenix.Tests.Controls
             Ui.Field<ToolStripMenuItem>(grid, "arrangeColumnsToolStripMenuItem").PerformClick();
 
             Assert.NotSame(before, provider.GetCurrentColumns());
-            Assert.Equal(new[] { "Kind", "Size", "Name" }, Names(provider.GetCurrentColumns()));
+            Assert.Equal(new[] { "Kind", "Size", "Name" }, provider.GetCurrentColumns().Select(c => c.Name));
             Assert.True(grid.Columns["Size"].Visible);
             Assert.Equal("Size", grid.Columns[1].Name);
             Assert.Equal(3, grid.RowCount);
@@ -208,16 +208,6 @@ namespace Valnenix.Tests.Controls
             Assert.Equal(1, asked);
             Assert.True(grid.Rows[2].Selected);
             Assert.Equal(1, grid.SelectedRowCount);
-        }
-
-        static string[] Names(ListProviderColumns columns)
-        {
-            List<string> names = new List<string>();
-            foreach (IListColumn column in columns)
-            {
-                names.Add(column.Name);
-            }
-            return names.ToArray();
         }
     }
 }

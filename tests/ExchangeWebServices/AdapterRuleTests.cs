@@ -35,7 +35,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void DeleteSpecialFolderLeavesOtherFoldersAlone()
+        public void DeleteSpecialFolderEmptiesOnlyTheRootFolders()
         {
             Saved(new Item(Service));
             Module1.DeleteSpecialFolder(EngineFolder(LoadFolder(Inbox)));
@@ -88,7 +88,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             int handle = *(int*)slot;
             Module1.SetFolderId((FolderIdSlot*)slot, id);
             Assert.Equal(handle, *(int*)slot);
-            Assert.Same(id, EngineMemory.HandleTarget(slot));
+            Assert.Same(id, Module1.GCHandleTarget(slot));
         }
     }
 
@@ -109,10 +109,9 @@ namespace Valnenix.Tests.ExchangeWebServices
             Assert.Equal(6u, size);
             ushort* buffer = (ushort*)EngineMemory.Allocate(32);
             buffer[5] = 'x';
-            Assert.Equal(EngineResult.EngineSuccess, Module1.CopyWideStringToBuffer(text, buffer, &size));
-            Assert.Equal("abcde", new string((char*)buffer));
             size = 16;
             Assert.Equal(EngineResult.EngineSuccess, Module1.CopyWideStringToBuffer(text, buffer, &size));
+            Assert.Equal("abcde", new string((char*)buffer));
             Assert.Equal(6u, size);
         }
 
@@ -237,7 +236,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             Module1.DestroyCachedPropRange((CachedPropVector*)vector, (EWSFolder.MsgCachedProp*)first, (EWSFolder.MsgCachedProp*)(first + 8));
             Assert.Equal(0, *(int*)(first + 4));
             Assert.Equal(2, EngineMemory.Count(vector, 8));
-            Assert.Equal("subject", EngineMemory.HandleTarget(source + 4));
+            Assert.Equal("subject", Module1.GCHandleTarget(source + 4));
         }
 
         [Fact]
@@ -288,7 +287,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void WideStringHelpersInlineAndInABuffer()
+        public void WideStringHelperRules()
         {
             byte* inline = EngineMemory.NewWideString("Inbox");
             int begin, end;
@@ -327,7 +326,7 @@ namespace Valnenix.Tests.ExchangeWebServices
                 s => Module1.DeleteMessageAdapterHandle((mq*)s), s => Module1.DeleteMessageAdapterPointer((mr*)s),
                 s => Module1.DeletePersonaAdapter((ms*)s), s => Module1.DeleteContactGroupAdapter((mt*)s),
                 s => Module1.DeleteContactAdapter((mu*)s), s => Module1.DeleteAppointmentAdapter((mv*)s),
-                s => Module1.DeleteEmailAdapter((mx*)s),
+                s => Module1.DeleteEmailAdapter((mx*)s), s => Module1.DeleteTaskAdapter((mw*)s),
             };
             foreach (Action<IntPtr> delete in deleters)
             {

@@ -21,7 +21,7 @@ namespace ExchangeWebServices
         private static byte* s_region;
         private static uint s_used;
 
-        [DllImport("libc", EntryPoint = "mmap", SetLastError = true)]
+        [DllImport("libc", EntryPoint = "mmap")]
         private static extern void* MapMemory(void* address, UIntPtr length, int protection, int flags, int fd, IntPtr offset);
 
         [DllImport("libc", EntryPoint = "munmap")]

@@ -50,7 +50,7 @@ namespace MSAL
             PublicClientApplicationBuilder builder = PublicClientApplicationBuilder.Create(clientId)
                 .WithRedirectUri(RedirectUri)
                 .WithLogging(new MSALLogger(), false);
-            string authority = Setting(AuthoritySetting);
+            string authority = ConfigurationManager.AppSettings[AuthoritySetting];
             if (string.IsNullOrEmpty(authority))
             {
                 builder = builder.WithAuthority(AzureCloudInstance.AzurePublic, tenantId);
@@ -102,15 +102,9 @@ namespace MSAL
                 .ExecuteAsync().GetAwaiter().GetResult();
         }
 
-        private static string Setting(string name)
-        {
-            string value = ConfigurationManager.AppSettings[name];
-            return string.IsNullOrEmpty(value) ? Environment.GetEnvironmentVariable(name) : value;
-        }
-
         private static object CreateService()
         {
-            string typeName = Setting(ServiceSetting);
+            string typeName = ConfigurationManager.AppSettings[ServiceSetting];
             if (string.IsNullOrEmpty(typeName))
             {
                 return null;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace std
 {
     /// <summary>
-    /// A wide string: 8 inline characters or, from capacity 8 on, a pointer to them at +0; the
+    /// A wide string: up to 7 inline characters and the terminator or, from capacity 8 on, a pointer to them at +0; the
     /// length at +16 and the capacity at +20, both in characters.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 24)]

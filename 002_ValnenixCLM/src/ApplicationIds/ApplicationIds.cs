@@ -1,25 +1,10 @@
-using System;
-using System.Security.Cryptography;
-using System.Text;
-
 namespace Valnenix.CLM.SharedTypes.ApplicationIds
 {
     /// <summary>
-    /// Gives the applications of the suite their identifiers.
+    /// The identifiers of the suite's applications. Each application passes its own
+    /// <see cref="ApplicationId"/> in its <see cref="ClientIdentifier"/>.
     /// </summary>
     internal static class ApplicationIds
     {
-        /// <summary>
-        /// The identifier of an application, derived from its name so that it stays the same
-        /// from run to run
-        /// </summary>
-        /// <param name="applicationName">The application's name</param>
-        internal static ApplicationId FromName(string applicationName)
-        {
-            using (MD5 md5 = MD5.Create())
-            {
-                return new ApplicationId(new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(applicationName))));
-            }
-        }
     }
 }

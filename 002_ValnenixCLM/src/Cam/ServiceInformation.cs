@@ -6,14 +6,6 @@ namespace Valnenix.AdminServer.Common.Cam
     internal class ServiceInformation
     {
         /// <summary>
-        /// Constructor
-        /// </summary>
-        internal ServiceInformation(string name)
-        {
-            Name = name;
-        }
-
-        /// <summary>
         /// Name of the service
         /// </summary>
         internal string Name { get; private set; }

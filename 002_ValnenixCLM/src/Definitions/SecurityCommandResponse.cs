@@ -8,15 +8,6 @@ namespace Valnenix.CLM.CLS.Definitions
     internal class SecurityCommandResponse
     {
         /// <summary>
-        /// Constructor
-        /// </summary>
-        internal SecurityCommandResponse(ServerErrorCode errorCode, object results)
-        {
-            ErrorCode = errorCode;
-            Results = results;
-        }
-
-        /// <summary>
         /// ok, or why the command failed
         /// </summary>
         internal ServerErrorCode ErrorCode { get; private set; }

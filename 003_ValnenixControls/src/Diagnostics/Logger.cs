@@ -14,7 +14,7 @@ namespace Valnenix.Diagnostics
         /// </summary>
         public static void MethodStart(string methodName, params object[] args)
         {
-            Write("Enter " + methodName + "(" + string.Join(", ", args ?? new object[0]) + ")", TraceLevel.Verbose);
+            Write("Enter " + methodName + "(" + string.Join(", ", args) + ")", TraceLevel.Verbose);
         }
 
         /// <summary>
