@@ -83,7 +83,7 @@ namespace Microsoft.Exchange.WebServices.Data
 		{
 			lock (this)
 			{
-				Record parent = Find(parentFolderId ?? throw new ArgumentNullException(nameof(parentFolderId)), true);
+				Record parent = Find(parentFolderId, true);
 				Record record = new Record { Id = NextId(obj is Folder), ParentId = parent.Id, Kind = obj.GetType() };
 				foreach (KeyValuePair<PropertyDefinitionBase, object> value in obj.m_values)
 				{

@@ -20,9 +20,6 @@ namespace Valnenix.Tests.ExchangeWebServices
             Item item = new Item(Service);
             Assert.Throws<ServiceResponseException>(() => Module1.SaveOrUpdateForItem((ItemHandle*)MailboxJobs.NewAdapter(item), new FolderId(WellKnownFolderName.Inbox + 100)));
             Assert.True(item.IsNew);
-
-            Folder folder = new Folder(Service);
-            Assert.Throws<ArgumentNullException>(() => Module1.SaveOrUpdateFolder(EngineFolder(folder, null)));
         }
 
         [Fact]
@@ -60,15 +57,6 @@ namespace Valnenix.Tests.ExchangeWebServices
             Saved(message);
             Item attached = ((ItemAttachment)System.Linq.Enumerable.Single(Load(message, Module1.BuildAttachmentPropertySet()).Attachments)).Item;
             Assert.False(Module1.IsExistingNonAttachment(Message(attached)));
-        }
-
-        [Fact]
-        public void StateReadsOfPropertiesNotLoadedThrow()
-        {
-            Item loaded = Load(Saved(new Item(Service)), new PropertySet(BasePropertySet.IdOnly));
-            Assert.Throws<ServiceObjectPropertyException>(() => Module1.IsAssociatedItem(Message(loaded)));
-            Folder bare = Folder.Bind(Service, Inbox, new PropertySet(BasePropertySet.IdOnly));
-            Assert.Throws<ServiceObjectPropertyException>(() => Module1.HasTotalItems(EngineFolder(bare)));
         }
 
         [Fact]

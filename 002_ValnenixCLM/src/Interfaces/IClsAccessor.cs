@@ -54,16 +54,34 @@ namespace Valnenix.CLM.Interfaces
         /// </summary>
         void Disconnect();
 
+        /// <summary>
+        /// Days left on the server's license, or unlimited
+        /// </summary>
         void GetDaysRemaining(out double daysRemaining, out bool unlimited);
 
+        /// <summary>
+        /// Whether this client holds a seat, with the seats left and in total
+        /// </summary>
         bool DoesClientHaveSeat(out int seatsRemaining, out int totalSeats);
 
+        /// <summary>
+        /// Whether the SharePoint database is in the quota, with the vacant slots
+        /// </summary>
         QuotaErrorCode IsDatabaseQuotaLicensed(string databaseName, Guid identifier, out int vacantSlots);
 
+        /// <summary>
+        /// Adds the SharePoint database to the quota
+        /// </summary>
         QuotaErrorCode AddDatabaseToQuotaLicense(string databaseName, Guid identifier);
 
+        /// <summary>
+        /// Whether the Exchange server is in the quota, with the vacant slots
+        /// </summary>
         QuotaErrorCode IsServerQuotaLicensed(string serverName, out int vacantSlots);
 
+        /// <summary>
+        /// Adds the Exchange server to the quota
+        /// </summary>
         QuotaErrorCode AddServerToQuotaLicense(string serverName);
     }
 }
