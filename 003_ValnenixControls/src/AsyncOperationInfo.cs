@@ -58,7 +58,10 @@ namespace Valnenix.Controls
                 // Snapshot copy. It follows dictionary order, which is not guaranteed to be id
                 // order.
                 List<ProgressInfo> l = new List<ProgressInfo>();
-                l.AddRange(progressInfo.Values);
+                lock (progressInfo)
+                {
+                    l.AddRange(progressInfo.Values);
+                }
                 return l.AsReadOnly();
             }
         }
@@ -111,7 +114,10 @@ namespace Valnenix.Controls
             int id = Interlocked.Increment(ref curId);
 
             ProgressInfo info = new ProgressInfo(id, GetProgressLabel(defaultStatus), maxStatusLines, initialPercentageComplete, progressStageType);
-            progressInfo.Add(id, info);
+            lock (progressInfo)
+            {
+                progressInfo.Add(id, info);
+            }
 
             if (ProgressAdded != null && asyncOp != null)
             {
@@ -129,11 +135,15 @@ namespace Valnenix.Controls
                 throw new ArgumentOutOfRangeException("Invalid initialPercentageComplete.  Must be between 0 and 100.");
             }
 
-            if (!progressInfo.ContainsKey(id))
+            ProgressInfo info;
+            lock (progressInfo)
             {
-                throw new ArgumentException("id not found");
+                if (!progressInfo.ContainsKey(id))
+                {
+                    throw new ArgumentException("id not found");
+                }
+                info = progressInfo[id];
             }
-            ProgressInfo info = progressInfo[id];
             info.Status = GetProgressLabel(status);
             info.PercentageComplete = percentageComplete;
             info.Detail = detail;
@@ -190,9 +200,9 @@ namespace Valnenix.Controls
 
         public void Cancel()
         {
-            // Wake a held worker so it can go on and see the cancel request.
-            hold.Set();
+            // Set before waking a held worker, so that it goes on and sees the cancel request.
             this.canceled = true;
+            hold.Set();
         }
 
         public void Hold()

@@ -50,6 +50,8 @@ namespace Valnenix.Controls
             {
                 // Any icon other than None goes through Common.GetIconBitmap.
                 iconPictureBox.Image =Valnenix.Controls.Common.GetIconBitmap(icon);
+                // Shown again in case an earlier Show with no icon hid it.
+                iconPictureBox.Visible = true;
             }
 
             // Set the default button as requested

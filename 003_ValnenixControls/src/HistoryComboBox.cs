@@ -107,11 +107,14 @@ namespace Valnenix.Controls
                             {
                                 // Yes - we need to keep max history
                                 sc.Insert(0, this.Text);
-                                // This inserts first and then drops the entry at index maxCount.
+                                // This inserts first and then drops the entries from index maxCount on.
                                 // For example, with 5 entries and a max of 5 the list goes to 6,
-                                // then the oldest is removed. With maxCount 0, the new entry
-                                // itself is removed again.
-                                sc.RemoveAt(this.maxCount);
+                                // then the oldest is removed; with 7 entries and a max of 5, the
+                                // three oldest. With maxCount 0, the list ends empty.
+                                while (sc.Count > this.maxCount)
+                                {
+                                    sc.RemoveAt(this.maxCount);
+                                }
                             }
                             else
                             {
@@ -193,8 +196,9 @@ namespace Valnenix.Controls
             // DropDown was closed - if using AutoComplete mode, set it back
             if (this.initialAutoCompleteMode == AutoCompleteMode.SuggestAppend)
             {
-                // Yes - reset AutoCompleteMode
+                // Yes - reset AutoCompleteMode, once: a later drop-down that found it off leaves it off
                 this.AutoCompleteMode = this.initialAutoCompleteMode;
+                this.initialAutoCompleteMode = AutoCompleteMode.None;
             }
         }
 

@@ -51,8 +51,7 @@ namespace Valnenix.Controls
         ProgressInfo progInfo = null;
 
         /// <summary>
-        /// Defaults to Working, the first ProcessState member, so a new dialog starts in the
-        /// working state without an explicit assignment.
+        /// Set to Working by each ShowDialog call.
         /// </summary>
         private ProcessState state;
         /// <summary>
@@ -115,6 +114,9 @@ namespace Valnenix.Controls
             }
 
             this.opInfo = opInfo;
+            // A dialog shown again starts working on the new operation, with no progress item bound.
+            this.state = ProcessState.Working;
+            this.progInfo = null;
             // The handlers are attached before Set starts the operation so that no early progress
             // or completion event is missed. They are detached again in ProgressDialog_FormClosed.
             this.opInfo.ProgressAdded +=opInfo_ProgressAdded;
@@ -240,8 +242,10 @@ namespace Valnenix.Controls
                 // Instantiate cancel confirmation dialog box in response to user canceling.
                 cancelDialog = new CancelDialog();
 
-                // Ask user for confirmation of cancel.
-                if (cancelDialog.ShowDialog(this) == DialogResult.Yes)
+                // Ask user for confirmation of cancel. The prompt is disposed as soon as it answers.
+                DialogResult answer = cancelDialog.ShowDialog(this);
+                cancelDialog.Dispose();
+                if (answer == DialogResult.Yes)
                 {
                     // The wait cursor stays until the finally block restores the default cursor.
                     this.Cursor = Cursors.WaitCursor;
@@ -249,7 +253,7 @@ namespace Valnenix.Controls
                     // Re-draw this form to ensure the the "Please Wait" is displayed.
                     Application.DoEvents();
 
-                    // Cleared only on the Yes path. After a No answer the field keeps the closed
+                    // Cleared only on the Yes path. After a No answer the field keeps the disposed
                     // dialog.
                     cancelDialog = null;
 

@@ -174,9 +174,10 @@ namespace Valnenix.Controls
 			string METHOD_NAME = "ValnenixDataGridView::LoadItemsAsync";
 			Logger.MethodStart(METHOD_NAME);
 
-			// Passing false leaves the event unsignalled; LoadItemsCompleteCallBack sets it once
-			// the background worker has ended, so a later clear waits for this load.
-			this.ClearGrid(false); // we don't set the event until after asnycCompleteCall back is done
+			// With a provider, passing false leaves the event unsignalled; LoadItemsCompleteCallBack
+			// sets it once the background worker has ended, so a later clear waits for this load.
+			// With no provider no worker starts, so the clear sets it.
+			this.ClearGrid(listProvider == null); // we don't set the event until after asnycCompleteCall back is done
 			lock (this.asyncLock)
 			{
 				this.listProvider = listProvider;
@@ -304,7 +305,11 @@ namespace Valnenix.Controls
 						newCol.DefaultCellStyle = textStyle;
 						if (v.Width == null)
 						{
-							SizeF columnSize = CreateGraphics().MeasureString(v.DisplayName, this.ColumnHeadersDefaultCellStyle.Font);
+							SizeF columnSize;
+							using (Graphics graphics = CreateGraphics())
+							{
+								columnSize = graphics.MeasureString(v.DisplayName, this.ColumnHeadersDefaultCellStyle.Font);
+							}
 							// Text columns with no width get the header text width in the header
 							// font plus 30 px for the sort glyph. The computed width is written
 							// back to the column description, so the next setup keeps it.
@@ -319,7 +324,8 @@ namespace Valnenix.Controls
 					newCol.SortMode = DataGridViewColumnSortMode.Programmatic;
 					newCol.FillWeight = 1;
 					newCol.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
-					newCol.Width = v.Width.Value;
+					// A column still without a width keeps the grid's default width.
+					newCol.Width = v.Width ?? newCol.Width;
 					newCol.Visible = v.Visible;
 
 					newCol.Name = v.Name;
@@ -745,7 +751,11 @@ namespace Valnenix.Controls
 						{
 							ClearSelection();
 							Rows[hti.RowIndex].Selected = true;
-							CurrentCell = Rows[hti.RowIndex].Cells[hti.ColumnIndex];
+							// A click on the row header hits no cell, so the current cell stays.
+							if (hti.ColumnIndex >= 0)
+							{
+								CurrentCell = Rows[hti.RowIndex].Cells[hti.ColumnIndex];
+							}
 						}
 						DisplayContextMenu(e.Location);
 					}
@@ -780,7 +790,7 @@ namespace Valnenix.Controls
 					// header painting.
 					if (indexOfColumn >= 0 && columns[indexOfColumn].ColumnType == ListColumnType.Image && columnImageList != null)
 					{
-						e.Graphics.FillRectangle(new SolidBrush(SystemColors.ButtonFace), e.CellBounds);
+						e.Graphics.FillRectangle(SystemBrushes.ButtonFace, e.CellBounds);
 
 						using (Pen borderPen = new Pen(SystemColors.ButtonShadow))
 						{

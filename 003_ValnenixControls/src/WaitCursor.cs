@@ -14,7 +14,7 @@ namespace Valnenix.Controls
 		/// </summary>
 		private static int ourWaitCursorCount = 0;
 		private bool disposed = false;
-		private Cursor ourPreviousCursor;
+		private static Cursor ourPreviousCursor;
 
 		public WaitCursor()
 		{

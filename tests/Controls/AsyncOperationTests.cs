@@ -53,6 +53,31 @@ namespace Valnenix.Tests.Controls
         }
 
         [Fact]
+        public void WorkersAddingProgressAtOnceWhileTheListIsReadKeepEveryItem()
+        {
+            ManualResetEvent go = new ManualResetEvent(false);
+            Thread[] workers = Enumerable.Range(0, 4).Select(n => new Thread(() =>
+            {
+                go.WaitOne();
+                for (int i = 0; i < 10000; i++)
+                {
+                    op.AddProgress("s", 1, 0, false, ProgressStageType.Percentage);
+                }
+            })).ToArray();
+            foreach (Thread worker in workers)
+            {
+                worker.Start();
+            }
+            go.Set();
+            while (workers.Any(worker => worker.IsAlive))
+            {
+                Assert.NotNull(op.ProgressInfo);
+            }
+
+            Assert.Equal(40000, op.ProgressInfo.Select(info => info.Id).Distinct().Count());
+        }
+
+        [Fact]
         public void PercentagesOutsideZeroToHundredAndUnknownIdsAreRejected()
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => op.AddProgress("s", 1, 101, false, ProgressStageType.Percentage));

@@ -139,6 +139,29 @@ namespace Valnenix.Tests.Controls
         }
 
         [Fact]
+        public void TheSameDialogShownAgainAsksBeforeClosingOnTheNewOperation()
+        {
+            StartWorker(1);
+            Ui.WhenShown<ProgressReportDialog>(d => { finish.Set(); Ui.WhenShown<ProgressReportDialog>(d2 => d2.Close(), Done); });
+            dialog.ShowDialog(null, op);
+            AsyncOperationInfo first = op;
+            op = new AsyncOperationInfo("Moving", true, AsyncOperationManager.CreateOperation(null), null);
+            finish.Reset();
+            StartWorker(1);
+            Ui.WhenShown<ProgressReportDialog>(d =>
+            {
+                Ui.WhenShown<CancelDialog>(c => Button(c, "button1").PerformClick());
+                Button(d, "closeButton").PerformClick();
+                Ui.WhenShown<ProgressReportDialog>(d2 => Button(d2, "closeButton").PerformClick(), Done);
+            }, d => d.Text == "Moving");
+
+            dialog.ShowDialog(null, op);
+
+            Assert.False(first.Canceled);
+            Assert.True(op.Canceled);
+        }
+
+        [Fact]
         public void ANonCancelableOperationKeepsTheDialogOpenUntilDone()
         {
             dialog.Dispose();

@@ -61,6 +61,18 @@ namespace Valnenix.Tests.Controls
         }
 
         [Fact]
+        public void AnImageColumnWithNoWidthAndNoImageListGetsTheGridsDefaultWidth()
+        {
+            grid.ColumnImageList = null;
+
+            grid.LoadItems(provider, new Formats());
+
+            Assert.Equal(3, grid.Columns.Count);
+            Assert.Equal(new DataGridViewColumn().Width, grid.Columns["Kind"].Width);
+            Assert.Null(provider.GetCurrentColumns()[0].Width);
+        }
+
+        [Fact]
         public void TextCellsAreBlankWithoutAFormatProvider()
         {
             grid.LoadItems(provider, null);
@@ -85,6 +97,19 @@ namespace Valnenix.Tests.Controls
                 Assert.NotNull(provider.OperationSeen);
                 Assert.Equal("<c>", grid.Rows[1].Cells["Name"].Value);
             }
+        }
+
+        [Fact]
+        public void LoadItemsAsyncWithNoProviderLeavesTheGridFreeToClear()
+        {
+            grid.LoadItems(provider, new Formats());
+
+            grid.LoadItemsAsync(null, null);
+
+            // ClearGrid waits on this event before it clears.
+            Assert.True(Ui.Field<System.Threading.ManualResetEvent>(grid, "resetEvent").WaitOne(0));
+            grid.ClearGrid();
+            Assert.Equal(0, grid.Columns.Count);
         }
 
         [Fact]
@@ -207,6 +232,14 @@ namespace Valnenix.Tests.Controls
 
             Assert.Equal(1, asked);
             Assert.True(grid.Rows[2].Selected);
+            Assert.Equal(1, grid.SelectedRowCount);
+
+            // A right click on the row header of another row selects that row.
+            Rectangle header = grid.GetCellDisplayRectangle(-1, 0, false);
+            grid.RightClick(new Point(header.X + 3, header.Y + 3));
+
+            Assert.Equal(2, asked);
+            Assert.True(grid.Rows[0].Selected);
             Assert.Equal(1, grid.SelectedRowCount);
         }
     }

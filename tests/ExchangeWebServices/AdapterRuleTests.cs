@@ -295,6 +295,17 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
+        public void UnmanagedStringHolderCopiesTheTextAndFreesItOnce()
+        {
+            ushort* copy;
+            msclr.interop.UnmanagedStringHolder holder = new msclr.interop.UnmanagedStringHolder(&copy, "Inbox");
+            Assert.Equal("Inbox", new string((char*)copy));
+
+            holder.Dispose();
+            holder.Dispose();
+        }
+
+        [Fact]
         public void ReplacingTheFileAsMappingWithItselfKeepsIt()
         {
             Dictionary<uint, FileAsMapping> mapping = new Dictionary<uint, FileAsMapping> { { 1u, new FileAsMapping() } };

@@ -57,6 +57,8 @@ namespace msclr.interop
             if (_ip != System.IntPtr.Zero)
             {
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(_ip);
+                // Cleared so that a second Dispose finds nothing to free.
+                _ip = System.IntPtr.Zero;
             }
         }
 
