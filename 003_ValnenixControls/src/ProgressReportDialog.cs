@@ -65,7 +65,7 @@ namespace Valnenix.Controls
         CancelDialog cancelDialog;
 
         // Reader over the report text being printed.
-        private StringReader myStringReader;
+        private StringReader reportReader;
 
         // Current page number of the printed report.
         private int pageNumber = 1;
@@ -413,7 +413,7 @@ namespace Valnenix.Controls
             String logText = this.reportTextBox.Text;
 
             // Create a new text report with the contents of the log.
-            myStringReader = new StringReader(logText);
+            reportReader = new StringReader(logText);
 
             // Invoke the print dialog.
             if (printDialog1.ShowDialog() == DialogResult.OK)
@@ -731,7 +731,7 @@ namespace Valnenix.Controls
             // Calculate the starting point and bounding areas for the page header and footer.
 
             // Start here at top.
-            float linesPerPage = topPrintPagePosition;
+            float yPosition = topPrintPagePosition;
 
             // Layout for header and footer.
             float headerHeight = verticalClearance;
@@ -760,7 +760,7 @@ namespace Valnenix.Controls
                 printFont, brush, footerRect, paperStringFormat);
 
             //Print each line of the report
-            while ((linesPerPage < bottomPagePrintPosition) && ((line = myStringReader.ReadLine()) != null))
+            while ((yPosition < bottomPagePrintPosition) && ((line = reportReader.ReadLine()) != null))
             {
                 // The width is bounded by the margins, so a long line wraps and its measured
                 // height covers every wrapped row. Blank lines are measured from sample text so
@@ -782,11 +782,11 @@ namespace Valnenix.Controls
                 }
 
                 // Print the line to the page.
-                e.Graphics.DrawString(line, printFont, brush, new RectangleF(new PointF(leftMargin, linesPerPage), measure));
+                e.Graphics.DrawString(line, printFont, brush, new RectangleF(new PointF(leftMargin, yPosition), measure));
 
-                // linesPerPage is the y coordinate of the next line. The loop checks it before
+                // The next line is drawn at yPosition. The loop checks it before
                 // ReadLine, so no line is consumed once the page is full.
-                linesPerPage += measure.Height;
+                yPosition += measure.Height;
             }
 
             // If there are more lines, print another page; reset the detail page number.

@@ -270,7 +270,7 @@ namespace Valnenix.Tests.Controls
             TextBox report = Ui.Find<TextBox>(dialog, "reportTextBox");
             report.Text = string.Join(Environment.NewLine, Enumerable.Range(1, 150).Select(i => "line " + i));
             PrintDocument document = Ui.Field<PrintDocument>(dialog, "printDocument1");
-            FieldInfo reader = typeof(ProgressReportDialog).GetField("myStringReader", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo reader = typeof(ProgressReportDialog).GetField("reportReader", BindingFlags.Instance | BindingFlags.NonPublic);
             MethodInfo printPage = typeof(ProgressReportDialog).GetMethod("printDocument1_PrintPage", BindingFlags.Instance | BindingFlags.NonPublic);
 
             for (int run = 0; run < 2; run++)
