@@ -51,11 +51,11 @@ namespace Valnenix.Controls.Licensing
 
             // One entry per declared ServerLocation member, in the order Enum.GetValues returns
             // them.
-            Array array = Enum.GetValues(typeof(ServerLocation));
+            Array values = Enum.GetValues(typeof(ServerLocation));
             // An enum with no members yields an empty list, never null.
-            if (array.Length > 0)
+            if (values.Length > 0)
             {
-                foreach (var locationValue in array)
+                foreach (var locationValue in values)
                 {
                     locations.Add(new LocationDetail((ServerLocation)locationValue));
                 }
