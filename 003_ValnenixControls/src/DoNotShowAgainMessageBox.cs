@@ -110,10 +110,10 @@ namespace Valnenix.Controls
                     // This value is needed for EM_GETLINECOUNT that only returns
                     // strings (not pixels) using value 186 (not defined in Windows.Forms)
                     int stringHeight = (int)g.MeasureString("M", this.helperTextBox.Font).Height;						
-                    // 186 is the same value as EM_GETLINECOUNT below. Lines times the height of
-                    // "M" gives pixels. For example, 4 lines × 15 px = 60 px needed.
+                    // Lines times the height of "M" gives pixels. For example, 4 lines × 15 px =
+                    // 60 px needed.
                     int neededHeight = 
-                        SendMessage(this.helperTextBox.Handle, 186, 0, 0) * stringHeight;
+                        SendMessage(this.helperTextBox.Handle, EM_GETLINECOUNT, 0, 0) * stringHeight;
 
                     // Resize label and entire window if needed
                     if (neededHeight > originalHeight)
