@@ -60,8 +60,8 @@ namespace Valnenix.Controls
             {
                 g.PageUnit = GraphicsUnit.Pixel;
                 SizeF text_size = g.MeasureString(label.Text, label.Font, label.Width, StringFormat.GenericTypographic);
-                float pixel_height = (float)label.Font.GetHeight(g);
-                int lines = (int)(text_size.Height / (float)pixel_height);
+                float pixel_height = label.Font.GetHeight(g);
+                int lines = (int)(text_size.Height / pixel_height);
                 height = text_size.Height + (lines * LINE_PADDING);
             }
             return (int)(Math.Ceiling(height)

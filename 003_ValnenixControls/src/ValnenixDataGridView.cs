@@ -806,10 +806,10 @@ namespace Valnenix.Controls
 
 						// Centres the image. For example, a 46 px wide cell at Left 100 with a 16
 						// px image gives x = 100 + 23 - 8 = 115.
-						int x = (int)(e.CellBounds.Left + e.CellBounds.Width / 2 - columnImageList.ImageSize.Width / 2);
-						int y = (int)(e.CellBounds.Top + e.CellBounds.Height / 2 - columnImageList.ImageSize.Height / 2);
+						int x = e.CellBounds.Left + e.CellBounds.Width / 2 - columnImageList.ImageSize.Width / 2;
+						int y = e.CellBounds.Top + e.CellBounds.Height / 2 - columnImageList.ImageSize.Height / 2;
 
-						e.Graphics.DrawImage(columnImageList.Images[(int)columns[(indexOfColumn)].ImageIndex], x, y);
+						e.Graphics.DrawImage(columnImageList.Images[columns[indexOfColumn].ImageIndex], x, y);
 						e.Handled = true;
 					}
 				}
