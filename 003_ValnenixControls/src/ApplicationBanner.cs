@@ -22,14 +22,12 @@ namespace Valnenix.Controls
 
 		public void InitializeBanner(Bitmap right, Bitmap left, Bitmap fill)
 		{
-            Bitmap r = right;
             // MakeTransparent changes the caller's bitmap in place, so Fuchsia pixels become
             // transparent in the passed object too.
-            r.MakeTransparent(Color.Fuchsia);
-            rightImage.Image = r;
-            Bitmap l = left;
-            l.MakeTransparent(Color.Fuchsia);
-            leftImage.Image = l;
+            right.MakeTransparent(Color.Fuchsia);
+            rightImage.Image = right;
+            left.MakeTransparent(Color.Fuchsia);
+            leftImage.Image = left;
 			this.BackgroundImage = fill;
 			// Left 200x60 and right 150x60 give a minimum of 350x60, so the two images never
 			// overlap.
