@@ -275,11 +275,11 @@ namespace Valnenix.Controls
 					Logger.Write(String.Format("{0}: {1}", METHOD_NAME, "there are no listColumns to setup"), TraceLevel.Error);
 					return;
 				}
-				foreach (IListColumn v in listColumns)
+				foreach (IListColumn listColumn in listColumns)
 				{
 					DataGridViewColumn newCol;
 
-					if (ListColumnType.Image == v.ColumnType)
+					if (ListColumnType.Image == listColumn.ColumnType)
 					{
 						newCol = new DataGridViewColumn(new DataGridViewImageCell());
 						DataGridViewCellStyle imageStyle = new DataGridViewCellStyle();
@@ -291,11 +291,11 @@ namespace Valnenix.Controls
 						newCol.DefaultCellStyle.NullValue = null;
 
 						// if we didn't already assign a width and we have an image list calculate the best width for the column
-						if (v.Width == null && columnImageList != null)
+						if (listColumn.Width == null && columnImageList != null)
 						{
 							// Image columns with no width get the image width plus room for the
 							// sort glyph; for example, 16 px images give 16 + 30 = 46.
-							v.Width = columnImageList.ImageSize.Width + SORT_GLYPH_WIDTH;
+							listColumn.Width = columnImageList.ImageSize.Width + SORT_GLYPH_WIDTH;
 						}
 					}
 					else
@@ -303,17 +303,17 @@ namespace Valnenix.Controls
 						newCol = new DataGridViewColumn(new DataGridViewTextBoxCell());
 						DataGridViewCellStyle textStyle = new DataGridViewCellStyle();
 						newCol.DefaultCellStyle = textStyle;
-						if (v.Width == null)
+						if (listColumn.Width == null)
 						{
 							SizeF columnSize;
 							using (Graphics graphics = CreateGraphics())
 							{
-								columnSize = graphics.MeasureString(v.DisplayName, this.ColumnHeadersDefaultCellStyle.Font);
+								columnSize = graphics.MeasureString(listColumn.DisplayName, this.ColumnHeadersDefaultCellStyle.Font);
 							}
 							// Text columns with no width get the header text width in the header
 							// font plus 30 px for the sort glyph. The computed width is written
 							// back to the column description, so the next setup keeps it.
-							v.Width = (int)(columnSize.Width) + SORT_GLYPH_WIDTH;
+							listColumn.Width = (int)(columnSize.Width) + SORT_GLYPH_WIDTH;
 						}
 					}
 
@@ -325,11 +325,11 @@ namespace Valnenix.Controls
 					newCol.FillWeight = 1;
 					newCol.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
 					// A column still without a width keeps the grid's default width.
-					newCol.Width = v.Width ?? newCol.Width;
-					newCol.Visible = v.Visible;
+					newCol.Width = listColumn.Width ?? newCol.Width;
+					newCol.Visible = listColumn.Visible;
 
-					newCol.Name = v.Name;
-					newCol.HeaderText = v.DisplayName;
+					newCol.Name = listColumn.Name;
+					newCol.HeaderText = listColumn.DisplayName;
 					this.Columns.Add(newCol);
 				}
 
