@@ -261,17 +261,17 @@ namespace Valnenix.Controls
             {
                 // Grab item
                 int selectedIndex = listBoxCurrent.SelectedIndices[0];
-                IListColumn otherCol = listBoxCurrent.Items[selectedIndex] as IListColumn;
+                IListColumn column = listBoxCurrent.Items[selectedIndex] as IListColumn;
 
                 // Add item to the available list
-                otherCol.Visible = false;
-                listBoxAvailable.Items.Add(otherCol);
+                column.Visible = false;
+                listBoxAvailable.Items.Add(column);
                 // An excluded column is sent to DisplayIndex equal to Count, past the end. With 8
                 // columns it gets index 8.
-                this.currentListColumns.ColumnOrderChanged(otherCol.Name, this.currentListColumns.Count);
+                this.currentListColumns.ColumnOrderChanged(column.Name, this.currentListColumns.Count);
 
                 // Move the item from one display list to the other
-                listBoxCurrent.Items.Remove(otherCol);
+                listBoxCurrent.Items.Remove(column);
             }
             UpdateUI();
             Logger.MethodEnd(methodName);
@@ -282,12 +282,12 @@ namespace Valnenix.Controls
             string methodName = "ArrangeColumnsDialog::buttonExcludeAll_Click";
             Logger.MethodStart(methodName);
             // Loop through all current items
-            foreach(IListColumn otherCol in listBoxCurrent.Items)
+            foreach(IListColumn column in listBoxCurrent.Items)
             {
                 // Add item to the available list
-                otherCol.Visible = false;
-                listBoxAvailable.Items.Add(otherCol);
-                this.currentListColumns.ColumnOrderChanged(otherCol.Name, this.currentListColumns.Count);
+                column.Visible = false;
+                listBoxAvailable.Items.Add(column);
+                this.currentListColumns.ColumnOrderChanged(column.Name, this.currentListColumns.Count);
             }
             listBoxCurrent.Items.Clear();
             UpdateUI();
@@ -304,10 +304,10 @@ namespace Valnenix.Controls
             {
                 // Grab item
                 int selectedIndex = listBoxAvailable.SelectedIndices[0];
-                IListColumn otherCol = listBoxAvailable.Items[selectedIndex] as IListColumn;
+                IListColumn column = listBoxAvailable.Items[selectedIndex] as IListColumn;
 
                 // Add item to the current list
-                otherCol.Visible = true;
+                column.Visible = true;
                 int newIndex = 0;
                 if (this.listBoxCurrent.Items.Count > 0)
                 {
@@ -316,12 +316,12 @@ namespace Valnenix.Controls
                     // gets 5.
                     newIndex = ((IListColumn) listBoxCurrent.Items[listBoxCurrent.Items.Count - 1]).DisplayIndex + 1; ;
                 }
-                this.currentListColumns.ColumnOrderChanged(otherCol.Name, newIndex);
+                this.currentListColumns.ColumnOrderChanged(column.Name, newIndex);
 
 
                 // Move the item from one display list to the other
-                listBoxCurrent.Items.Add(otherCol);
-                listBoxAvailable.Items.Remove(otherCol);
+                listBoxCurrent.Items.Add(column);
+                listBoxAvailable.Items.Remove(column);
             }
             UpdateUI();
             Logger.MethodEnd(methodName);
@@ -334,20 +334,20 @@ namespace Valnenix.Controls
             Logger.MethodStart(methodName);
 
             // Loop through items to move
-            foreach(IListColumn otherCol in listBoxAvailable.Items)
+            foreach(IListColumn column in listBoxAvailable.Items)
             {
                 // Each column is placed after the one added before it, so they keep the order of
                 // the available list.
-                otherCol.Visible = true;
+                column.Visible = true;
                 int newIndex = 0;
                 if (this.listBoxCurrent.Items.Count > 0)
                 {
                     newIndex = ((IListColumn) listBoxCurrent.Items[listBoxCurrent.Items.Count - 1]).DisplayIndex + 1;
                 }
-                this.currentListColumns.ColumnOrderChanged(otherCol.Name, newIndex);
+                this.currentListColumns.ColumnOrderChanged(column.Name, newIndex);
 
                 // Move the item from one display list to the other
-                listBoxCurrent.Items.Add(otherCol);
+                listBoxCurrent.Items.Add(column);
             }
             listBoxAvailable.Items.Clear();
             UpdateUI();
