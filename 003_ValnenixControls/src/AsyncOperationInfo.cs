@@ -57,12 +57,12 @@ namespace Valnenix.Controls
             {
                 // Snapshot copy. It follows dictionary order, which is not guaranteed to be id
                 // order.
-                List<ProgressInfo> l = new List<ProgressInfo>();
+                List<ProgressInfo> snapshot = new List<ProgressInfo>();
                 lock (progressInfo)
                 {
-                    l.AddRange(progressInfo.Values);
+                    snapshot.AddRange(progressInfo.Values);
                 }
-                return l.AsReadOnly();
+                return snapshot.AsReadOnly();
             }
         }
 
