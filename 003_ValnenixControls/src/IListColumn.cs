@@ -10,7 +10,7 @@ namespace Valnenix.Controls
     /// first opening such a control. 
     /// </summary>
     /// <remarks>
-    /// See <see cref="ListColumnCollection"/> for more information.
+    /// See <see cref="ListProviderColumns"/> for more information.
     /// </remarks>
     public interface IListColumn: ICloneable, IEquatable<IListColumn>
     {
