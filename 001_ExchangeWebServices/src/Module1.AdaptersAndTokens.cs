@@ -49,13 +49,13 @@ internal partial class Module1
 	internal static unsafe EngineResult SaveOrUpdateForItem(ItemHandle* e, FolderId parentFolderId)
 	{
 		ItemPointer* ptr = (ItemPointer*)((byte*)e + 4);
-		if (cya(ptr).IsNew)
+		if (GetItemFromHandle(ptr).IsNew)
 		{
-			cya(ptr).Save(parentFolderId);
+			GetItemFromHandle(ptr).Save(parentFolderId);
 		}
 		else
 		{
-			cya(ptr).Update(ConflictResolutionMode.AutoResolve);
+			GetItemFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
 		return (EngineResult)0u;
 	}
@@ -213,13 +213,13 @@ internal partial class Module1
 	internal static unsafe EngineResult SaveOrUpdateForMessage(MessageHandle* e, FolderId parentFolderId)
 	{
 		MessagePointer* ptr = (MessagePointer*)((byte*)e + 4);
-		if (dxi(ptr).IsNew)
+		if (GetMessageFromHandle(ptr).IsNew)
 		{
-			dxi(ptr).Save(parentFolderId);
+			GetMessageFromHandle(ptr).Save(parentFolderId);
 		}
 		else
 		{
-			dxi(ptr).Update(ConflictResolutionMode.AutoResolve);
+			GetMessageFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
 		return (EngineResult)0u;
 	}
@@ -304,12 +304,12 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseNestedHandleA(di* e)
 	{
-		fky((dj*)((byte*)e + 4));
+		ReleaseContactHandle((dj*)((byte*)e + 4));
 	}
 
 	internal static unsafe void ReleaseNestedHandleB(dd* e)
 	{
-		fkz((de*)((byte*)e + 4));
+		ReleaseContactGroupHandle((de*)((byte*)e + 4));
 	}
 
 	/// <summary>
@@ -327,7 +327,7 @@ internal partial class Module1
 		{
 			// The member at offset 4 is released before the 8-byte block is deleted, because
 			// deleting first would free the memory that holds it.
-			dwv((ir*)((byte*)ptr + 4));
+			ReleaseMessageHandle((ir*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
@@ -338,7 +338,7 @@ internal partial class Module1
 		if (num != 0)
 		{
 			PostItemHandle* ptr = (PostItemHandle*)num;
-			fmj(ptr);
+			ReleasePostItemSlot(ptr);
 			DeleteMemory(ptr, 8u);
 		}
 	}
@@ -351,7 +351,7 @@ internal partial class Module1
 			PersonaHandle* ptr = (PersonaHandle*)num;
 			if (ptr != null)
 			{
-				fkw((mj*)((byte*)ptr + 4));
+				ReleasePersonaHandle((mj*)((byte*)ptr + 4));
 				DeleteMemory(ptr, 8u);
 			}
 		}
@@ -367,7 +367,7 @@ internal partial class Module1
 		ContactGroupMessageAdapter* ptr = (ContactGroupMessageAdapter*)num;
 		if (ptr != null)
 		{
-			fkz((de*)((byte*)ptr + 4));
+			ReleaseContactGroupHandle((de*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
@@ -382,7 +382,7 @@ internal partial class Module1
 		ContactMessageAdapter* ptr = (ContactMessageAdapter*)num;
 		if (ptr != null)
 		{
-			fky((dj*)((byte*)ptr + 4));
+			ReleaseContactHandle((dj*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
@@ -397,7 +397,7 @@ internal partial class Module1
 		AppointmentMessageAdapter* ptr = (AppointmentMessageAdapter*)num;
 		if (ptr != null)
 		{
-			csz((ah*)((byte*)ptr + 4));
+			ReleaseAppointmentHandle((ah*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
@@ -412,7 +412,7 @@ internal partial class Module1
 		TaskMessageAdapter* ptr = (TaskMessageAdapter*)num;
 		if (ptr != null)
 		{
-			fkx((mk*)((byte*)ptr + 4));
+			ReleaseTaskHandle((mk*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
@@ -427,12 +427,12 @@ internal partial class Module1
 		EmailMessageAdapter* ptr = (EmailMessageAdapter*)num;
 		if (ptr != null)
 		{
-			cxz((ds*)((byte*)ptr + 4));
+			ReleaseEmailMessageHandle((ds*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe uint AppendWideStringAtOffset(br* e, ushort* _Ptr, uint _Off)
+	internal static unsafe uint FindWideString(br* e, ushort* _Ptr, uint _Off)
 	{
 		ushort* ptr = _Ptr;
 		// An empty input skips the scan and gives length 0.
@@ -465,12 +465,12 @@ internal partial class Module1
 		{
 			ptr2 = (ushort*)*(int*)e;
 		}
-		return fmt(ptr2, num2, _Off, _Ptr, num);
+		return FindWideCharacters(ptr2, num2, _Off, _Ptr, num);
 	}
 
 	internal static unsafe void ReleaseTaskSlot(TaskHandle* e)
 	{
-		fkx((mk*)((byte*)e + 4));
+		ReleaseTaskHandle((mk*)((byte*)e + 4));
 	}
 
 	/// <summary>
@@ -620,7 +620,7 @@ internal partial class Module1
 	internal static unsafe void ReleaseReferenceAttachment(ExchangeWebServices.ReferenceAttachment* e)
 	{
 		ExchangeWebServices.ReferenceAttachment* ptr = (ExchangeWebServices.ReferenceAttachment*)((byte*)e + 28);
-		fpa(ptr);
+		FreeHandleIfSet(ptr);
 		ReleaseBaseObject((IBaseObject*)ptr);
 	}
 
@@ -671,7 +671,7 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal static unsafe int AppendWideString(br* e, ushort* _Ptr)
+	internal static unsafe int CompareWideString(br* e, ushort* _Ptr)
 	{
 		ushort* ptr = _Ptr;
 		if (*(short*)_Ptr != 0)
@@ -698,7 +698,7 @@ internal partial class Module1
 		{
 			ptr2 = (ushort*)*(int*)e;
 		}
-		return eub(ptr2, num2, _Ptr, num);
+		return CompareWideCharacters(ptr2, num2, _Ptr, num);
 	}
 
 	/// <summary>
@@ -768,7 +768,7 @@ internal partial class Module1
 
 	internal static unsafe void ResetMsalHelpers(MSALHelpers* e)
 	{
-		fqb(e);
+		ReleaseTokenStrings(e);
 	}
 
 	internal static unsafe EngineResult AcquireFirstScopeToken(MSALHelpers* e, ushort* clientId, ushort* tenantId)
@@ -776,7 +776,7 @@ internal partial class Module1
 		// Null IDs are rejected with 2 before any token request is made.
 		if (clientId != null && tenantId != null)
 		{
-			return fqf(e, clientId, tenantId, (Scope)1);
+			return AcquireScopeToken(e, clientId, tenantId, (Scope)1);
 		}
 		return (EngineResult)2u;
 	}
@@ -785,7 +785,7 @@ internal partial class Module1
 	{
 		if (clientId != null && tenantId != null)
 		{
-			return fqf(e, clientId, tenantId, (Scope)2);
+			return AcquireScopeToken(e, clientId, tenantId, (Scope)2);
 		}
 		return (EngineResult)2u;
 	}
@@ -802,11 +802,11 @@ internal partial class Module1
 
 	internal static unsafe EngineResult GetCpuCount(MSALHelpers* e, ulong* keyIndex)
 	{
-		// keyIndex is written only when cpu is nonzero. Otherwise it is left as it was and 1 is
+		// keyIndex is written only when LastAppKey is nonzero. Otherwise it is left as it was and 1 is
 		// returned.
-		if (0uL < cpu)
+		if (0uL < LastAppKey)
 		{
-			*(long*)keyIndex = (long)cpu;
+			*(long*)keyIndex = (long)LastAppKey;
 			return (EngineResult)0u;
 		}
 		return (EngineResult)1u;
@@ -825,7 +825,7 @@ internal partial class Module1
 		int num = *(int*)e;
 		if (num != 0)
 		{
-			fqt((ny*)e, num);
+			EraseScopeTree((ny*)e, num);
 		}
 	}
 
@@ -998,7 +998,7 @@ internal partial class Module1
 		int num = *(int*)ptr;
 		if (num != 0)
 		{
-			fqt((ny*)ptr, num);
+			EraseScopeTree((ny*)ptr, num);
 		}
 		// Bit 1 also deletes the 16-byte object itself. Callers pass 0 when the object is embedded
 		// in a node.
@@ -1064,12 +1064,12 @@ internal partial class Module1
 		return handle.Target;
 	}
 
-	internal static unsafe Item cya(ItemPointer* e)
+	internal static unsafe Item GetItemFromHandle(ItemPointer* e)
 	{
 		return (Item)GCHandleTarget(e);
 	}
 
-	internal static unsafe EmailMessage dxi(MessagePointer* e)
+	internal static unsafe EmailMessage GetMessageFromHandle(MessagePointer* e)
 	{
 		return (EmailMessage)GCHandleTarget(e);
 	}
@@ -1077,7 +1077,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the contact handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void fky(dj* e)
+	internal static unsafe void ReleaseContactHandle(dj* e)
 	{
 		FreeGcHandleA((dk*)e);
 	}
@@ -1085,7 +1085,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the contact group handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void fkz(de* e)
+	internal static unsafe void ReleaseContactGroupHandle(de* e)
 	{
 		FreeGcHandleA((dk*)e);
 	}
@@ -1093,7 +1093,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the task handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void fkx(mk* e)
+	internal static unsafe void ReleaseTaskHandle(mk* e)
 	{
 		FreeTaskHandle((TaskPointer*)e);
 	}
@@ -1101,7 +1101,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the persona handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void fkw(mj* e)
+	internal static unsafe void ReleasePersonaHandle(mj* e)
 	{
 		FreePersonaHandle((PersonaPointer*)e);
 	}
@@ -1109,7 +1109,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the appointment handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void csz(ah* e)
+	internal static unsafe void ReleaseAppointmentHandle(ah* e)
 	{
 		FreeGcHandleA((dk*)e);
 	}
@@ -1117,7 +1117,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the e-mail message handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void cxz(ds* e)
+	internal static unsafe void ReleaseEmailMessageHandle(ds* e)
 	{
 		FreeGcHandleA((dk*)e);
 	}
@@ -1125,7 +1125,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the message handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void dwv(ir* e)
+	internal static unsafe void ReleaseMessageHandle(ir* e)
 	{
 		FreeGcHandleA((dk*)e);
 	}
@@ -1133,7 +1133,7 @@ internal partial class Module1
 	/// <summary>
 	/// Releases the post item adapter's contents: the post item handle at +4.
 	/// </summary>
-	internal static unsafe void fmj(PostItemHandle* e)
+	internal static unsafe void ReleasePostItemSlot(PostItemHandle* e)
 	{
 		FreePostItemHandle((PostItemPointer*)((byte*)e + 4));
 	}
@@ -1141,7 +1141,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the GCHandle in the word at e when one is held; a zero word is left as it is.
 	/// </summary>
-	internal static unsafe void fpa(ExchangeWebServices.ReferenceAttachment* e)
+	internal static unsafe void FreeHandleIfSet(ExchangeWebServices.ReferenceAttachment* e)
 	{
 		if (*(int*)e != 0)
 		{
@@ -1153,7 +1153,7 @@ internal partial class Module1
 	/// The key of the client application that the last token was acquired through, or 0 before any.
 	/// TokenRefresher takes it as its appKey.
 	/// </summary>
-	internal static ulong cpu;
+	internal static ulong LastAppKey;
 
 	/// <summary>
 	/// Acquires a token for scope through MSAL for the application clientId in the tenant tenantId,
@@ -1161,7 +1161,7 @@ internal partial class Module1
 	/// replacing what they held. A refusal by the sign-in service gives 1 and leaves the slots as
 	/// they were.
 	/// </summary>
-	internal static unsafe EngineResult fqf(MSALHelpers* e, ushort* clientId, ushort* tenantId, Scope scope)
+	internal static unsafe EngineResult AcquireScopeToken(MSALHelpers* e, ushort* clientId, ushort* tenantId, Scope scope)
 	{
 		AuthenticationResult result;
 		ulong appKey;
@@ -1174,17 +1174,17 @@ internal partial class Module1
 			Trace.WriteLine("MSAL: no token for " + scope + ": " + ex.Message);
 			return (EngineResult)1u;
 		}
-		fqb(e);
+		ReleaseTokenStrings(e);
 		*(int*)e = (int)NewWideString(result.AccessToken);
 		*(int*)((byte*)e + 4) = (int)NewWideString(result.ExpiresOn.UtcDateTime.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
-		cpu = appKey;
+		LastAppKey = appKey;
 		return (EngineResult)0u;
 	}
 
 	/// <summary>
 	/// Releases the strings in the helper's two slots and zeroes the slots; an empty slot is skipped.
 	/// </summary>
-	internal static unsafe void fqb(MSALHelpers* e)
+	internal static unsafe void ReleaseTokenStrings(MSALHelpers* e)
 	{
 		DeleteWideString((br*)*(int*)e);
 		*(int*)e = 0;

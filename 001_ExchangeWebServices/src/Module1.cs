@@ -1053,7 +1053,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Compares two wide strings of the given lengths: negative, zero or positive, as left sorts before, equal to or after right.
 	/// </summary>
-	internal static unsafe int eub(ushort* left, uint leftLength, ushort* right, uint rightLength)
+	internal static unsafe int CompareWideCharacters(ushort* left, uint leftLength, ushort* right, uint rightLength)
 	{
 		uint count = leftLength < rightLength ? leftLength : rightLength;
 		for (uint i = 0; i < count; i++)
@@ -1070,7 +1070,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Gives the first position at or after offset where pattern occurs in text, or all bits set when it does not.
 	/// </summary>
-	internal static unsafe uint fmt(ushort* text, uint length, uint offset, ushort* pattern, uint patternLength)
+	internal static unsafe uint FindWideCharacters(ushort* text, uint length, uint offset, ushort* pattern, uint patternLength)
 	{
 		if (patternLength > length || offset > length - patternLength)
 		{
@@ -1095,7 +1095,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Erases every node of the Scope-keyed tree whose head node is at head, then frees the head.
 	/// </summary>
-	internal static unsafe void fqt(std.ny* tree, int head)
+	internal static unsafe void EraseScopeTree(std.ny* tree, int head)
 	{
 		// A node is 44 bytes: left +0, parent +4 (the root, in the head), right +8, nil flag +13,
 		// Scope +16 and a wide string +20 whose buffer, from capacity 8 on, is freed with it.

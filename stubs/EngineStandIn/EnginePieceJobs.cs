@@ -167,11 +167,11 @@ namespace EngineStandIn
                 Module1.GetStringEndPointer((br*)text, (o*)&end);
                 print($"wide string \"{EngineMemory.ReadWideString((byte*)text)}\": begin {(begin == (int)text ? "inline" : "in its buffer")}, end - begin = {end - begin} bytes");
             }
-            int same = Module1.AppendWideString((br*)shortText, EngineMemory.NewCString("Inbox"));
-            int before = Module1.AppendWideString((br*)shortText, EngineMemory.NewCString("Outbox"));
+            int same = Module1.CompareWideString((br*)shortText, EngineMemory.NewCString("Inbox"));
+            int before = Module1.CompareWideString((br*)shortText, EngineMemory.NewCString("Outbox"));
             print($"compare \"Inbox\" with \"Inbox\": {same}; with \"Outbox\": {before}");
-            uint at = Module1.AppendWideStringAtOffset((br*)longText, EngineMemory.NewCString("contoso"), 0);
-            uint missing = Module1.AppendWideStringAtOffset((br*)longText, EngineMemory.NewCString("fabrikam"), 0);
+            uint at = Module1.FindWideString((br*)longText, EngineMemory.NewCString("contoso"), 0);
+            uint missing = Module1.FindWideString((br*)longText, EngineMemory.NewCString("fabrikam"), 0);
             print($"find \"contoso\" in \"mailbox@contoso.example\": {at}; \"fabrikam\": {(missing == uint.MaxValue ? "npos" : missing.ToString())}");
             ushort* buffer = (ushort*)EngineMemory.Allocate(64);
             uint size = 32;

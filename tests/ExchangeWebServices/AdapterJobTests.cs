@@ -222,7 +222,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         public void Job7_TokenRefresherKeepsCredentialsFreshUntilDisposed()
         {
             SignedIn();
-            ulong key = Module1.cpu;
+            ulong key = Module1.LastAppKey;
             TokenRefresher refresher = new TokenRefresher(Service, TimeSpan.FromMilliseconds(200), SignIn.LocalSignInService.DefaultUser, key);
             refresher.StartRunning();
             DateTime until = DateTime.UtcNow.AddSeconds(10);
@@ -297,7 +297,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             Module1.GetStringBeginPointer((br*)text, (o*)&begin);
             Module1.GetStringEndPointer((br*)text, (o*)&end);
             Assert.Equal(46, end - begin);
-            Assert.Equal(0, Module1.AppendWideString((br*)text, EngineMemory.NewCString("mailbox@contoso.example")));
+            Assert.Equal(0, Module1.CompareWideString((br*)text, EngineMemory.NewCString("mailbox@contoso.example")));
 
             byte* mapping = EngineMemory.NewHandleObject(4, 0, new Dictionary<uint, FileAsMapping>());
             Dictionary<uint, FileAsMapping> replacement = new Dictionary<uint, FileAsMapping>();

@@ -106,17 +106,17 @@ namespace Valnenix.Tests.ExchangeWebServices
         [Fact]
         public void GetCpuCountLeavesTheKeyWithoutAnApplication()
         {
-            ulong saved = Module1.cpu;
+            ulong saved = Module1.LastAppKey;
             try
             {
-                Module1.cpu = 0;
+                Module1.LastAppKey = 0;
                 ulong key = 77;
                 Assert.Equal(EngineResult.EngineFailure, Module1.GetCpuCount(null, &key));
                 Assert.Equal(77uL, key);
             }
             finally
             {
-                Module1.cpu = saved;
+                Module1.LastAppKey = saved;
             }
         }
 
@@ -284,14 +284,14 @@ namespace Valnenix.Tests.ExchangeWebServices
             Assert.Equal(EngineMemory.Word(inline), begin);
             Assert.Equal(10, end - begin);
 
-            Assert.True(Module1.AppendWideString((br*)inline, EngineMemory.NewCString("Inbox2")) < 0);
-            Assert.True(Module1.AppendWideString((br*)inline, EngineMemory.NewCString("Inb")) > 0);
-            Assert.True(Module1.AppendWideString((br*)inline, EngineMemory.NewCString("Junk")) < 0);
+            Assert.True(Module1.CompareWideString((br*)inline, EngineMemory.NewCString("Inbox2")) < 0);
+            Assert.True(Module1.CompareWideString((br*)inline, EngineMemory.NewCString("Inb")) > 0);
+            Assert.True(Module1.CompareWideString((br*)inline, EngineMemory.NewCString("Junk")) < 0);
 
             byte* text = EngineMemory.NewWideString("abcabcabc");
-            Assert.Equal(3u, Module1.AppendWideStringAtOffset((br*)text, EngineMemory.NewCString("abc"), 1));
-            Assert.Equal(uint.MaxValue, Module1.AppendWideStringAtOffset((br*)text, EngineMemory.NewCString("abc"), 7));
-            Assert.Equal(4u, Module1.AppendWideStringAtOffset((br*)text, EngineMemory.NewCString(""), 4));
+            Assert.Equal(3u, Module1.FindWideString((br*)text, EngineMemory.NewCString("abc"), 1));
+            Assert.Equal(uint.MaxValue, Module1.FindWideString((br*)text, EngineMemory.NewCString("abc"), 7));
+            Assert.Equal(4u, Module1.FindWideString((br*)text, EngineMemory.NewCString(""), 4));
         }
 
         [Fact]
