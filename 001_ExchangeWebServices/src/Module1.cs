@@ -260,7 +260,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, Std.br* value);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.br* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -280,7 +280,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.br* ConvertString(Std.br* result, sbyte* text);
+	internal static extern unsafe std.br* ConvertString(std.br* result, sbyte* text);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -356,7 +356,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static extern unsafe bool CopyMessageTo(EngineInterfaces.IMessage* message, Std.br* path, EngineInterfaces.CopyOptions options);
+	internal static extern unsafe bool CopyMessageTo(EngineInterfaces.IMessage* message, std.br* path, EngineInterfaces.CopyOptions options);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -546,7 +546,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, Std.iu* values);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, std.iu* values);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -571,7 +571,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.br* ConvertString(Std.br* result, Std.bq* text);
+	internal static extern unsafe std.br* ConvertString(std.br* result, std.bq* text);
 
 
 	/// <summary>
@@ -612,7 +612,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.ag* GetEntries(BaseEngine.PropertyMap* map, Std.ag* result);
+	internal static extern unsafe std.ag* GetEntries(BaseEngine.PropertyMap* map, std.ag* result);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -622,7 +622,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.br* FolderTypeToString(Std.br* result, EngineInterfaces.FolderType type);
+	internal static extern unsafe std.br* FolderTypeToString(std.br* result, EngineInterfaces.FolderType type);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -637,12 +637,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* GetValue(BaseEngine.PropertyValue* value);
+	internal static extern unsafe std.lk* GetValue(BaseEngine.PropertyValue* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, BaseEngine.PropertyTag* tag, Std.lk* data);
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, BaseEngine.PropertyTag* tag, std.lk* data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -682,12 +682,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.br* ValueToString(Std.br* result, Std.lk* value);
+	internal static extern unsafe std.br* ValueToString(std.br* result, std.lk* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, Std.lk* value);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.lk* value);
 
 
 	/// <summary>
@@ -702,12 +702,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, Std.br* text);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, std.br* text);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, Std.ly* source);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, std.ly* source);
 
 
 	/// <summary>
@@ -716,7 +716,7 @@ internal unsafe partial class Module1
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, ushort data);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, ushort data);
 
 
 	/// <summary>
@@ -726,27 +726,27 @@ internal unsafe partial class Module1
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, float data);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, float data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, uint data);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, uint data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, ulong data);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, ulong data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe Std.lk* InitValue(Std.lk* value, double data);
+	internal static extern unsafe std.lk* InitValue(std.lk* value, double data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.FlatGUID* guid, Std.br* text);
+	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.FlatGUID* guid, std.br* text);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -756,12 +756,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.FlatGUID* InitFlatGuid(BaseEngine.FlatGUID* guid, Std.lk* value);
+	internal static extern unsafe BaseEngine.FlatGUID* InitFlatGuid(BaseEngine.FlatGUID* guid, std.lk* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void AssignValue(BaseEngine.PropertyValue* value, Std.iv* data);
+	internal static extern unsafe void AssignValue(BaseEngine.PropertyValue* value, std.iv* data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -771,7 +771,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, Std.lk* data);
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, std.lk* data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -781,7 +781,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, Std.lk* value, Std.iv* data);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.lk* value, std.iv* data);
 
 
 	/// <summary>
