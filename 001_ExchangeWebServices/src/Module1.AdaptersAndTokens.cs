@@ -284,7 +284,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal static unsafe void FreeGcHandleA(dk* e)
+	internal static unsafe void FreeGcHandleA(AdapterGCHandle* e)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)e);
 		GCHandle handle = (GCHandle)intPtr;
@@ -294,7 +294,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal static unsafe void FreeGcHandleB(df* e)
+	internal static unsafe void FreeGcHandleB(CachedValueGCHandle* e)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)e);
 		GCHandle handle = (GCHandle)intPtr;
@@ -302,20 +302,20 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal static unsafe void ReleaseNestedHandleA(di* e)
+	internal static unsafe void ReleaseNestedHandleA(ContactHandleHolder* e)
 	{
-		ReleaseContactHandle((dj*)((byte*)e + 4));
+		ReleaseContactHandle((ContactGCHandle*)((byte*)e + 4));
 	}
 
-	internal static unsafe void ReleaseNestedHandleB(dd* e)
+	internal static unsafe void ReleaseNestedHandleB(ContactGroupHandleHolder* e)
 	{
-		ReleaseContactGroupHandle((de*)((byte*)e + 4));
+		ReleaseContactGroupHandle((ContactGroupGCHandle*)((byte*)e + 4));
 	}
 
 	/// <summary>
 	/// Reads the adapter pointer from the slot; zero means there is nothing to delete.
 	/// </summary>
-	internal static unsafe void DeleteMessageAdapterHandle(mq* e)
+	internal static unsafe void DeleteMessageAdapterHandle(MessageHandleOwner* e)
 	{
 		int num = *(int*)e;
 		if (num == 0)
@@ -327,12 +327,12 @@ internal partial class Module1
 		{
 			// The member at offset 4 is released before the 8-byte block is deleted, because
 			// deleting first would free the memory that holds it.
-			ReleaseMessageHandle((ir*)((byte*)ptr + 4));
+			ReleaseMessageHandle((MessageGCHandle*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe void DeleteMessageAdapterPointer(mr* e)
+	internal static unsafe void DeleteMessageAdapterPointer(PostItemHandleOwner* e)
 	{
 		int num = *(int*)e;
 		if (num != 0)
@@ -343,7 +343,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void DeletePersonaAdapter(ms* e)
+	internal static unsafe void DeletePersonaAdapter(PersonaHandleOwner* e)
 	{
 		int num = *(int*)e;
 		if (num != 0)
@@ -351,13 +351,13 @@ internal partial class Module1
 			PersonaHandle* ptr = (PersonaHandle*)num;
 			if (ptr != null)
 			{
-				ReleasePersonaHandle((mj*)((byte*)ptr + 4));
+				ReleasePersonaHandle((PersonaGCHandle*)((byte*)ptr + 4));
 				DeleteMemory(ptr, 8u);
 			}
 		}
 	}
 
-	internal static unsafe void DeleteContactGroupAdapter(mt* e)
+	internal static unsafe void DeleteContactGroupAdapter(ContactGroupAdapterOwner* e)
 	{
 		int num = *(int*)e;
 		if (num == 0)
@@ -367,12 +367,12 @@ internal partial class Module1
 		ContactGroupMessageAdapter* ptr = (ContactGroupMessageAdapter*)num;
 		if (ptr != null)
 		{
-			ReleaseContactGroupHandle((de*)((byte*)ptr + 4));
+			ReleaseContactGroupHandle((ContactGroupGCHandle*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe void DeleteContactAdapter(mu* e)
+	internal static unsafe void DeleteContactAdapter(ContactAdapterOwner* e)
 	{
 		int num = *(int*)e;
 		if (num == 0)
@@ -382,12 +382,12 @@ internal partial class Module1
 		ContactMessageAdapter* ptr = (ContactMessageAdapter*)num;
 		if (ptr != null)
 		{
-			ReleaseContactHandle((dj*)((byte*)ptr + 4));
+			ReleaseContactHandle((ContactGCHandle*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe void DeleteAppointmentAdapter(mv* e)
+	internal static unsafe void DeleteAppointmentAdapter(AppointmentAdapterOwner* e)
 	{
 		int num = *(int*)e;
 		if (num == 0)
@@ -397,12 +397,12 @@ internal partial class Module1
 		AppointmentMessageAdapter* ptr = (AppointmentMessageAdapter*)num;
 		if (ptr != null)
 		{
-			ReleaseAppointmentHandle((ah*)((byte*)ptr + 4));
+			ReleaseAppointmentHandle((AppointmentGCHandle*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe void DeleteTaskAdapter(mw* e)
+	internal static unsafe void DeleteTaskAdapter(TaskAdapterOwner* e)
 	{
 		int num = *(int*)e;
 		if (num == 0)
@@ -412,12 +412,12 @@ internal partial class Module1
 		TaskMessageAdapter* ptr = (TaskMessageAdapter*)num;
 		if (ptr != null)
 		{
-			ReleaseTaskHandle((mk*)((byte*)ptr + 4));
+			ReleaseTaskHandle((TaskGCHandle*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe void DeleteEmailAdapter(mx* e)
+	internal static unsafe void DeleteEmailAdapter(EmailAdapterOwner* e)
 	{
 		int num = *(int*)e;
 		if (num == 0)
@@ -427,12 +427,12 @@ internal partial class Module1
 		EmailMessageAdapter* ptr = (EmailMessageAdapter*)num;
 		if (ptr != null)
 		{
-			ReleaseEmailMessageHandle((ds*)((byte*)ptr + 4));
+			ReleaseEmailMessageHandle((EmailMessageGCHandle*)((byte*)ptr + 4));
 			DeleteMemory(ptr, 8u);
 		}
 	}
 
-	internal static unsafe uint FindWideString(br* e, ushort* _Ptr, uint _Off)
+	internal static unsafe uint FindWideString(WideString* e, ushort* _Ptr, uint _Off)
 	{
 		ushort* ptr = _Ptr;
 		// An empty input skips the scan and gives length 0.
@@ -470,56 +470,56 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseTaskSlot(TaskHandle* e)
 	{
-		ReleaseTaskHandle((mk*)((byte*)e + 4));
+		ReleaseTaskHandle((TaskGCHandle*)((byte*)e + 4));
 	}
 
 	/// <summary>
 	/// Copies the raw pointer from *p into the slot. *p is not cleared, so both places hold the
 	/// same pointer afterwards.
 	/// </summary>
-	internal static unsafe kp* AssignEmailMessageAdapter(kp* e, _One_then_variadic_args_t tag, nf* _Val, EmailMessageAdapter** p)
+	internal static unsafe AdapterOwner* AssignEmailMessageAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, EmailAdapterDeleter* _Val, EmailMessageAdapter** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignTaskMessageAdapter(kp* e, _One_then_variadic_args_t tag, ne* _Val, TaskMessageAdapter** p)
+	internal static unsafe AdapterOwner* AssignTaskMessageAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, TaskAdapterDeleter* _Val, TaskMessageAdapter** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignAppointmentMessageAdapter(kp* e, _One_then_variadic_args_t tag, nd* _Val, AppointmentMessageAdapter** p)
+	internal static unsafe AdapterOwner* AssignAppointmentMessageAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, AppointmentAdapterDeleter* _Val, AppointmentMessageAdapter** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignContactMessageAdapter(kp* e, _One_then_variadic_args_t tag, nc* _Val, ContactMessageAdapter** p)
+	internal static unsafe AdapterOwner* AssignContactMessageAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, ContactAdapterDeleter* _Val, ContactMessageAdapter** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignContactGroupMessageAdapter(kp* e, _One_then_variadic_args_t tag, nb* _Val, ContactGroupMessageAdapter** p)
+	internal static unsafe AdapterOwner* AssignContactGroupMessageAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, ContactGroupAdapterDeleter* _Val, ContactGroupMessageAdapter** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignPersonaAdapter(kp* e, _One_then_variadic_args_t tag, na* _Val, PersonaHandle** p)
+	internal static unsafe AdapterOwner* AssignPersonaAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, PersonaHandleDeleter* _Val, PersonaHandle** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignPostItemAdapter(kp* e, _One_then_variadic_args_t tag, mz* _Val, PostItemHandle** p)
+	internal static unsafe AdapterOwner* AssignPostItemAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, PostItemHandleDeleter* _Val, PostItemHandle** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
 	}
 
-	internal static unsafe kp* AssignMessageAdapter(kp* e, _One_then_variadic_args_t tag, my* _Val, MessageHandle** p)
+	internal static unsafe AdapterOwner* AssignMessageAdapter(AdapterOwner* e, _One_then_variadic_args_t tag, MessageHandleDeleter* _Val, MessageHandle** p)
 	{
 		*(int*)e = *(int*)p;
 		return e;
@@ -528,7 +528,7 @@ internal partial class Module1
 	/// <summary>
 	/// The end is begin plus length × 2 bytes, so length 10 puts it 20 bytes past begin.
 	/// </summary>
-	internal static unsafe o* GetStringEndPointer(br* e, o* p)
+	internal static unsafe WideStringIterator* GetStringEndPointer(WideString* e, WideStringIterator* p)
 	{
 		ushort* ptr = (ushort*)e;
 		int num;
@@ -548,7 +548,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal static unsafe o* GetStringBeginPointer(br* e, o* p)
+	internal static unsafe WideStringIterator* GetStringBeginPointer(WideString* e, WideStringIterator* p)
 	{
 		ushort* ptr = (ushort*)e;
 		int num;
@@ -591,7 +591,7 @@ internal partial class Module1
 	/// reinstalled. The handle is kept and only retargeted, so copies of the handle value stay
 	/// valid.
 	/// </summary>
-	internal static unsafe void ReplaceFileAsMappingDictionary(ng* e, Dictionary<uint, FileAsMapping> _new_ptr)
+	internal static unsafe void ReplaceFileAsMappingDictionary(FileAsMappingSlot* e, Dictionary<uint, FileAsMapping> _new_ptr)
 	{
 		if ((object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) != (object)_new_ptr)
 		{
@@ -671,7 +671,7 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal static unsafe int CompareWideString(br* e, ushort* _Ptr)
+	internal static unsafe int CompareWideString(WideString* e, ushort* _Ptr)
 	{
 		ushort* ptr = _Ptr;
 		if (*(short*)_Ptr != 0)
@@ -705,7 +705,7 @@ internal partial class Module1
 	/// Copies a held wide string into a caller buffer. *size is in-out and counts characters
 	/// including the terminator. A null or empty string returns 2 and leaves *size as it was.
 	/// </summary>
-	internal static unsafe EngineResult CopyWideStringToBuffer(br* inString, ushort* outChar, uint* size)
+	internal static unsafe EngineResult CopyWideStringToBuffer(WideString* inString, ushort* outChar, uint* size)
 	{
 		if (inString != null)
 		{
@@ -792,12 +792,12 @@ internal partial class Module1
 
 	internal static unsafe EngineResult GetAccessToken(MSALHelpers* e, ushort* outToken, uint* size)
 	{
-		return CopyWideStringToBuffer((br*)*(int*)e, outToken, size);
+		return CopyWideStringToBuffer((WideString*)*(int*)e, outToken, size);
 	}
 
 	internal static unsafe EngineResult GetTokenExpiration(MSALHelpers* e, ushort* outExpiration, uint* size)
 	{
-		return CopyWideStringToBuffer((br*)*(int*)((byte*)e + 4), outExpiration, size);
+		return CopyWideStringToBuffer((WideString*)*(int*)((byte*)e + 4), outExpiration, size);
 	}
 
 	internal static unsafe EngineResult GetCpuCount(MSALHelpers* e, ulong* keyIndex)
@@ -820,23 +820,23 @@ internal partial class Module1
 	/// <summary>
 	/// A zero first word means there are no entries to release.
 	/// </summary>
-	internal static unsafe void ClearTreeEntries(nu* e)
+	internal static unsafe void ClearTreeEntries(ScopeMap* e)
 	{
 		int num = *(int*)e;
 		if (num != 0)
 		{
-			EraseScopeTree((ny*)e, num);
+			EraseScopeTree((ScopeTreeNodes*)e, num);
 		}
 	}
 
-	internal static unsafe void FreeTreeHead(ob* e)
+	internal static unsafe void FreeTreeHead(IdTreeHead* e)
 	{
-		FreeTreeNode((ok*)e, (nz*)*(int*)e);
+		FreeTreeNode((IdTreeNodeAllocator*)e, (IdTreeNode*)*(int*)e);
 	}
 
-	internal static unsafe void FreeEntryTreeHead(oe* e)
+	internal static unsafe void FreeEntryTreeHead(ScopeTreeHead* e)
 	{
-		FreeEntryNode((ol*)e, (oi*)*(int*)e);
+		FreeEntryNode((ScopeTreeNodeAllocator*)e, (ScopeTreeNode*)*(int*)e);
 	}
 
 	[SecuritySafeCritical]
@@ -878,7 +878,7 @@ internal partial class Module1
 	/// <summary>
 	/// The iterator holds only the node pointer.
 	/// </summary>
-	internal static unsafe oj* CreateTreeIterator(oj* e, nz* _Pnode, oa* _Plist)
+	internal static unsafe IdTreeIterator* CreateTreeIterator(IdTreeIterator* e, IdTreeNode* _Pnode, IdTreeContainer* _Plist)
 	{
 		*(int*)e = (int)_Pnode;
 		return e;
@@ -888,28 +888,28 @@ internal partial class Module1
 	/// Frees a subtree. The child at offset 8 is handled by recursion and the child at offset 0 by
 	/// the loop, so the recursion depth follows only one side.
 	/// </summary>
-	internal static unsafe void DestroyTreeNodes(nt* e, nz* _Rootnode)
+	internal static unsafe void DestroyTreeNodes(IdTree* e, IdTreeNode* _Rootnode)
 	{
-		nz* ptr = _Rootnode;
+		IdTreeNode* ptr = _Rootnode;
 		if (*(sbyte*)((byte*)_Rootnode + 13) == 0)
 		{
 			do
 			{
-				DestroyTreeNodes(e, (nz*)*(int*)((byte*)ptr + 8));
+				DestroyTreeNodes(e, (IdTreeNode*)*(int*)((byte*)ptr + 8));
 				// The next node is read before the current one is freed; reading it afterwards
 				// would touch freed memory.
-				ptr = (nz*)*(int*)ptr;
+				ptr = (IdTreeNode*)*(int*)ptr;
 				// Flag 0 destroys only the embedded value's contents. The value lives inside the
 				// node, which FreeTreeNode releases next.
-				DestroyNodeHeader((ns*)((byte*)_Rootnode + 16), 0u);
-				FreeTreeNode((ok*)e, _Rootnode);
+				DestroyNodeHeader((IdTreeValue*)((byte*)_Rootnode + 16), 0u);
+				FreeTreeNode((IdTreeNodeAllocator*)e, _Rootnode);
 				_Rootnode = ptr;
 			}
 			while (*(sbyte*)((byte*)ptr + 13) == 0);
 		}
 	}
 
-	internal static unsafe nz* AllocateTreeNodes(ok* e, uint _Count)
+	internal static unsafe IdTreeNode* AllocateTreeNodes(IdTreeNodeAllocator* e, uint _Count)
 	{
 		uint num = _Count * 32;
 		// 134217727 is the largest count whose 32-byte total fits in 32 bits (134217727 × 32 =
@@ -922,16 +922,16 @@ internal partial class Module1
 		// Requests of 4096 bytes or more go through AllocateRawBlock and smaller ones through
 		// AllocateMemory. A count of zero yields null.
 		void* result = ((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
-		return (nz*)result;
+		return (IdTreeNode*)result;
 	}
 
-	internal static unsafe om* CreateMapIterator(om* e, oi* _Pnode, oh* _Plist)
+	internal static unsafe ScopeTreeIterator* CreateMapIterator(ScopeTreeIterator* e, ScopeTreeNode* _Pnode, ScopeTreeContainer* _Plist)
 	{
 		*(int*)e = (int)_Pnode;
 		return e;
 	}
 
-	internal static unsafe oi* AllocateMapNodes(ol* e, uint _Count)
+	internal static unsafe ScopeTreeNode* AllocateMapNodes(ScopeTreeNodeAllocator* e, uint _Count)
 	{
 		uint num = _Count * 44;
 		// 97612893 × 44 = 4294967292 is the largest total that fits. One more node would wrap, so
@@ -941,7 +941,7 @@ internal partial class Module1
 			num = uint.MaxValue;
 		}
 		void* result = ((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
-		return (oi*)result;
+		return (ScopeTreeNode*)result;
 	}
 
 	/// <summary>
@@ -949,10 +949,10 @@ internal partial class Module1
 	/// when none is. The head is at *e and the root at head + 4. The left child is at offset 0, the
 	/// right child at offset 8, and a nonzero byte at offset 13 marks the sentinel.
 	/// </summary>
-	internal static unsafe nz* FindLowerBoundNode(nt* e, ulong* _Keyval)
+	internal static unsafe IdTreeNode* FindLowerBoundNode(IdTree* e, ulong* _Keyval)
 	{
-		nz* ptr = (nz*)*(int*)e;
-		nz* ptr2 = (nz*)*(int*)((byte*)ptr + 4);
+		IdTreeNode* ptr = (IdTreeNode*)*(int*)e;
+		IdTreeNode* ptr2 = (IdTreeNode*)*(int*)((byte*)ptr + 4);
 		if (*(sbyte*)((byte*)ptr2 + 13) == 0)
 		{
 			ulong num = (ulong)(*(long*)_Keyval);
@@ -971,34 +971,34 @@ internal partial class Module1
 				}
 				if ((byte)num2 != 0)
 				{
-					ptr2 = (nz*)*(int*)((byte*)ptr2 + 8);
+					ptr2 = (IdTreeNode*)*(int*)((byte*)ptr2 + 8);
 					continue;
 				}
 				ptr = ptr2;
-				ptr2 = (nz*)*(int*)ptr2;
+				ptr2 = (IdTreeNode*)*(int*)ptr2;
 			}
 			while (*(sbyte*)((byte*)ptr2 + 13) == 0);
 		}
 		return ptr;
 	}
 
-	internal static unsafe void FreeTreeNode(ok* _Al, nz* _Ptr)
+	internal static unsafe void FreeTreeNode(IdTreeNodeAllocator* _Al, IdTreeNode* _Ptr)
 	{
 		DeleteMemory(_Ptr, 32u);
 	}
 
-	internal static unsafe void FreeEntryNode(ol* _Al, oi* _Ptr)
+	internal static unsafe void FreeEntryNode(ScopeTreeNodeAllocator* _Al, ScopeTreeNode* _Ptr)
 	{
 		DeleteMemory(_Ptr, 44u);
 	}
 
-	internal static unsafe void* DestroyNodeHeader(ns* e, uint A_0)
+	internal static unsafe void* DestroyNodeHeader(IdTreeValue* e, uint A_0)
 	{
-		nu* ptr = (nu*)((byte*)e + 8);
+		ScopeMap* ptr = (ScopeMap*)((byte*)e + 8);
 		int num = *(int*)ptr;
 		if (num != 0)
 		{
-			EraseScopeTree((ny*)ptr, num);
+			EraseScopeTree((ScopeTreeNodes*)ptr, num);
 		}
 		// Bit 1 also deletes the 16-byte object itself. Callers pass 0 when the object is embedded
 		// in a node.
@@ -1009,25 +1009,25 @@ internal partial class Module1
 		return e;
 	}
 
-	internal static unsafe void FreeNode(ob* e, nz* _Pnode)
+	internal static unsafe void FreeNode(IdTreeHead* e, IdTreeNode* _Pnode)
 	{
-		FreeTreeNode((ok*)e, _Pnode);
+		FreeTreeNode((IdTreeNodeAllocator*)e, _Pnode);
 	}
 
-	internal static unsafe void DetachAndFreeNode(nt* e, nz* _Newnode)
+	internal static unsafe void DetachAndFreeNode(IdTree* e, IdTreeNode* _Newnode)
 	{
-		DestroyNodeHeader((ns*)((byte*)_Newnode + 16), 0u);
-		FreeTreeNode((ok*)e, _Newnode);
+		DestroyNodeHeader((IdTreeValue*)((byte*)_Newnode + 16), 0u);
+		FreeTreeNode((IdTreeNodeAllocator*)e, _Newnode);
 	}
 
 	/// <summary>
 	/// This is the same lower-bound search, keyed by the int Scope at offset 16 of the 44-byte
 	/// entries.
 	/// </summary>
-	internal static unsafe oi* FindScopeLowerBound(nv* e, Scope* _Keyval)
+	internal static unsafe ScopeTreeNode* FindScopeLowerBound(ScopeTree* e, Scope* _Keyval)
 	{
-		oi* ptr = (oi*)*(int*)e;
-		oi* ptr2 = (oi*)*(int*)((byte*)ptr + 4);
+		ScopeTreeNode* ptr = (ScopeTreeNode*)*(int*)e;
+		ScopeTreeNode* ptr2 = (ScopeTreeNode*)*(int*)((byte*)ptr + 4);
 		if (*(sbyte*)((byte*)ptr2 + 13) == 0)
 		{
 			int num = (int)(*_Keyval);
@@ -1036,11 +1036,11 @@ internal partial class Module1
 				if (*(int*)((byte*)ptr2 + 16) >= num)
 				{
 					ptr = ptr2;
-					ptr2 = (oi*)*(int*)ptr2;
+					ptr2 = (ScopeTreeNode*)*(int*)ptr2;
 				}
 				else
 				{
-					ptr2 = (oi*)*(int*)((byte*)ptr2 + 8);
+					ptr2 = (ScopeTreeNode*)*(int*)((byte*)ptr2 + 8);
 				}
 			}
 			while (*(sbyte*)((byte*)ptr2 + 13) == 0);
@@ -1048,9 +1048,9 @@ internal partial class Module1
 		return ptr;
 	}
 
-	internal static unsafe void FreeEntryNodeOwned(oe* e, oi* _Pnode)
+	internal static unsafe void FreeEntryNodeOwned(ScopeTreeHead* e, ScopeTreeNode* _Pnode)
 	{
-		FreeEntryNode((ol*)e, _Pnode);
+		FreeEntryNode((ScopeTreeNodeAllocator*)e, _Pnode);
 	}
 
 	/// <summary>
@@ -1077,23 +1077,23 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the contact handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleaseContactHandle(dj* e)
+	internal static unsafe void ReleaseContactHandle(ContactGCHandle* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreeGcHandleA((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
 	/// Frees the contact group handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleaseContactGroupHandle(de* e)
+	internal static unsafe void ReleaseContactGroupHandle(ContactGroupGCHandle* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreeGcHandleA((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
 	/// Frees the task handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleaseTaskHandle(mk* e)
+	internal static unsafe void ReleaseTaskHandle(TaskGCHandle* e)
 	{
 		FreeTaskHandle((TaskPointer*)e);
 	}
@@ -1101,7 +1101,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the persona handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleasePersonaHandle(mj* e)
+	internal static unsafe void ReleasePersonaHandle(PersonaGCHandle* e)
 	{
 		FreePersonaHandle((PersonaPointer*)e);
 	}
@@ -1109,25 +1109,25 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the appointment handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleaseAppointmentHandle(ah* e)
+	internal static unsafe void ReleaseAppointmentHandle(AppointmentGCHandle* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreeGcHandleA((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
 	/// Frees the e-mail message handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleaseEmailMessageHandle(ds* e)
+	internal static unsafe void ReleaseEmailMessageHandle(EmailMessageGCHandle* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreeGcHandleA((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
 	/// Frees the message handle in the slot and zeroes the slot.
 	/// </summary>
-	internal static unsafe void ReleaseMessageHandle(ir* e)
+	internal static unsafe void ReleaseMessageHandle(MessageGCHandle* e)
 	{
-		FreeGcHandleA((dk*)e);
+		FreeGcHandleA((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
@@ -1186,9 +1186,9 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseTokenStrings(MSALHelpers* e)
 	{
-		DeleteWideString((br*)*(int*)e);
+		DeleteWideString((WideString*)*(int*)e);
 		*(int*)e = 0;
-		DeleteWideString((br*)*(int*)((byte*)e + 4));
+		DeleteWideString((WideString*)*(int*)((byte*)e + 4));
 		*(int*)((byte*)e + 4) = 0;
 	}
 
@@ -1196,9 +1196,9 @@ internal partial class Module1
 	/// Builds a 24-byte wide string in native memory: up to 7 characters inline with capacity 7,
 	/// longer text in its own buffer whose pointer is at +0, with capacity equal to the length.
 	/// </summary>
-	internal static unsafe br* NewWideString(string text)
+	internal static unsafe WideString* NewWideString(string text)
 	{
-		br* e = (br*)AllocateMemory(24u);
+		WideString* e = (WideString*)AllocateMemory(24u);
 		uint length = (uint)text.Length;
 		ushort* chars = (ushort*)e;
 		uint capacity = 7u;
@@ -1221,7 +1221,7 @@ internal partial class Module1
 	/// <summary>
 	/// Frees a string built by NewWideString, with its buffer when it has one. Null is skipped.
 	/// </summary>
-	internal static unsafe void DeleteWideString(br* e)
+	internal static unsafe void DeleteWideString(WideString* e)
 	{
 		if (e == null)
 		{

@@ -260,7 +260,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.br* value);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.WideString* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -280,7 +280,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.br* ConvertString(std.br* result, sbyte* text);
+	internal static extern unsafe std.WideString* ConvertString(std.WideString* result, sbyte* text);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -356,7 +356,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static extern unsafe bool CopyMessageTo(EngineInterfaces.IMessage* message, std.br* path, EngineInterfaces.CopyOptions options);
+	internal static extern unsafe bool CopyMessageTo(EngineInterfaces.IMessage* message, std.WideString* path, EngineInterfaces.CopyOptions options);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -571,7 +571,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.br* ConvertString(std.br* result, std.bq* text);
+	internal static extern unsafe std.WideString* ConvertString(std.WideString* result, std.bq* text);
 
 
 	/// <summary>
@@ -622,7 +622,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.br* FolderTypeToString(std.br* result, EngineInterfaces.FolderType type);
+	internal static extern unsafe std.WideString* FolderTypeToString(std.WideString* result, EngineInterfaces.FolderType type);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -637,12 +637,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* GetValue(BaseEngine.PropertyValue* value);
+	internal static extern unsafe std.PropertyData* GetValue(BaseEngine.PropertyValue* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, BaseEngine.PropertyTag* tag, std.lk* data);
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, BaseEngine.PropertyTag* tag, std.PropertyData* data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -682,12 +682,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.br* ValueToString(std.br* result, std.lk* value);
+	internal static extern unsafe std.WideString* ValueToString(std.WideString* result, std.PropertyData* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.lk* value);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.PropertyData* value);
 
 
 	/// <summary>
@@ -702,12 +702,12 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, std.br* text);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, std.WideString* text);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, std.ly* source);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, std.ly* source);
 
 
 	/// <summary>
@@ -716,7 +716,7 @@ internal unsafe partial class Module1
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, ushort data);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, ushort data);
 
 
 	/// <summary>
@@ -726,27 +726,27 @@ internal unsafe partial class Module1
 	/// </summary>
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, float data);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, float data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, uint data);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, uint data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, ulong data);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, ulong data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe std.lk* InitValue(std.lk* value, double data);
+	internal static extern unsafe std.PropertyData* InitValue(std.PropertyData* value, double data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.FlatGUID* guid, std.br* text);
+	internal static extern unsafe BaseEngine.PropertyName* InitPropertyName(BaseEngine.PropertyName* name, BaseEngine.FlatGUID* guid, std.WideString* text);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -756,7 +756,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.FlatGUID* InitFlatGuid(BaseEngine.FlatGUID* guid, std.lk* value);
+	internal static extern unsafe BaseEngine.FlatGUID* InitFlatGuid(BaseEngine.FlatGUID* guid, std.PropertyData* value);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -771,7 +771,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, std.lk* data);
+	internal static extern unsafe BaseEngine.PropertyValue* InitPropertyValue(BaseEngine.PropertyValue* value, std.PropertyData* data);
 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
@@ -781,7 +781,7 @@ internal unsafe partial class Module1
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.lk* value, std.iv* data);
+	internal static extern unsafe void SetProperty(BaseEngine.PropertyMap* map, BaseEngine.PropertyTag tag, std.PropertyData* value, std.iv* data);
 
 
 	/// <summary>
@@ -982,7 +982,7 @@ internal unsafe partial class Module1
 		// A cached property is its tag (+0) and the GCHandle of its value (+4, zero for none).
 		if (*(int*)((byte*)prop + 4) != 0)
 		{
-			FreeGcHandleB((std.df*)((byte*)prop + 4));
+			FreeGcHandleB((std.CachedValueGCHandle*)((byte*)prop + 4));
 		}
 	}
 
@@ -1095,7 +1095,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Erases every node of the Scope-keyed tree whose head node is at head, then frees the head.
 	/// </summary>
-	internal static unsafe void EraseScopeTree(std.ny* tree, int head)
+	internal static unsafe void EraseScopeTree(std.ScopeTreeNodes* tree, int head)
 	{
 		// A node is 44 bytes: left +0, parent +4 (the root, in the head), right +8, nil flag +13,
 		// Scope +16 and a wide string +20 whose buffer, from capacity 8 on, is freed with it.
@@ -1114,9 +1114,9 @@ internal unsafe partial class Module1
 				{
 					DeleteMemory((void*)*(uint*)(node + 20), (capacity + 1u) * 2u);
 				}
-				FreeEntryNode((std.ol*)tree, (std.oi*)node);
+				FreeEntryNode((std.ScopeTreeNodeAllocator*)tree, (std.ScopeTreeNode*)node);
 			}
 		}
-		FreeEntryNode((std.ol*)tree, (std.oi*)headNode);
+		FreeEntryNode((std.ScopeTreeNodeAllocator*)tree, (std.ScopeTreeNode*)headNode);
 	}
 }

@@ -124,35 +124,35 @@ namespace EngineStandIn
             }
             byte* head = (byte*)*(uint*)tree;
             ulong key = 15;
-            byte* found = (byte*)Module1.FindLowerBoundNode((nt*)tree, &key);
+            byte* found = (byte*)Module1.FindLowerBoundNode((IdTree*)tree, &key);
             ulong past = 31;
-            byte* none = (byte*)Module1.FindLowerBoundNode((nt*)tree, &past);
+            byte* none = (byte*)Module1.FindLowerBoundNode((IdTree*)tree, &past);
             print($"id tree: lower bound of 15 is {*(ulong*)(found + 16)}; lower bound of 31 is {(none == head ? "the head (none)" : "a node")}");
 
             Scope scope = (Scope)2;
-            byte* entry = (byte*)Module1.FindScopeLowerBound((nv*)(found + 24), &scope);
+            byte* entry = (byte*)Module1.FindScopeLowerBound((ScopeTree*)(found + 24), &scope);
             print($"scope tree of id 20: lower bound of Scope 2 holds \"{EngineMemory.ReadWideString(entry + 20)}\"");
 
-            byte* small = (byte*)Module1.AllocateTreeNodes((ok*)tree, 1);
-            byte* large = (byte*)Module1.AllocateTreeNodes((ok*)tree, 200);
-            byte* empty = (byte*)Module1.AllocateTreeNodes((ok*)tree, 0);
-            byte* entries = (byte*)Module1.AllocateMapNodes((ol*)tree, 2);
+            byte* small = (byte*)Module1.AllocateTreeNodes((IdTreeNodeAllocator*)tree, 1);
+            byte* large = (byte*)Module1.AllocateTreeNodes((IdTreeNodeAllocator*)tree, 200);
+            byte* empty = (byte*)Module1.AllocateTreeNodes((IdTreeNodeAllocator*)tree, 0);
+            byte* entries = (byte*)Module1.AllocateMapNodes((ScopeTreeNodeAllocator*)tree, 2);
             print($"allocate: 1 id node {(small != null ? "ok" : "null")}, 200 id nodes (6400 bytes) {(large != null ? "ok" : "null")}, 0 nodes {(empty == null ? "null" : "a block")}, 2 scope nodes {(entries != null ? "ok" : "null")}, all below 4 GB: {(ulong)large < 0x100000000uL}");
-            Module1.FreeTreeNode((ok*)tree, (nz*)small);
-            Module1.FreeEntryNode((ol*)tree, (oi*)entries);
+            Module1.FreeTreeNode((IdTreeNodeAllocator*)tree, (IdTreeNode*)small);
+            Module1.FreeEntryNode((ScopeTreeNodeAllocator*)tree, (ScopeTreeNode*)entries);
             EngineMemory.Free(large);
 
             byte* inner = EngineMemory.NewTree(44);
             EngineMemory.InsertScopeNode(inner, 1, "a token that is long enough to sit in its own buffer");
-            Module1.ClearTreeEntries((nu*)inner);
+            Module1.ClearTreeEntries((ScopeMap*)inner);
             print($"scope tree: cleared");
 
-            Module1.DestroyTreeNodes((nt*)tree, (nz*)*(uint*)(head + 4));
+            Module1.DestroyTreeNodes((IdTree*)tree, (IdTreeNode*)*(uint*)(head + 4));
             *(int*)(head + 4) = EngineMemory.Word(head);
             *(int*)head = EngineMemory.Word(head);
             *(int*)(head + 8) = EngineMemory.Word(head);
             *(int*)(tree + 4) = 0;
-            Module1.FreeTreeHead((ob*)tree);
+            Module1.FreeTreeHead((IdTreeHead*)tree);
             print($"id tree: destroyed its 3 nodes with their scope trees, then freed the head");
         }
 
@@ -163,19 +163,19 @@ namespace EngineStandIn
             foreach (IntPtr text in new[] { (IntPtr)shortText, (IntPtr)longText })
             {
                 int begin, end;
-                Module1.GetStringBeginPointer((br*)text, (o*)&begin);
-                Module1.GetStringEndPointer((br*)text, (o*)&end);
+                Module1.GetStringBeginPointer((WideString*)text, (WideStringIterator*)&begin);
+                Module1.GetStringEndPointer((WideString*)text, (WideStringIterator*)&end);
                 print($"wide string \"{EngineMemory.ReadWideString((byte*)text)}\": begin {(begin == (int)text ? "inline" : "in its buffer")}, end - begin = {end - begin} bytes");
             }
-            int same = Module1.CompareWideString((br*)shortText, EngineMemory.NewCString("Inbox"));
-            int before = Module1.CompareWideString((br*)shortText, EngineMemory.NewCString("Outbox"));
+            int same = Module1.CompareWideString((WideString*)shortText, EngineMemory.NewCString("Inbox"));
+            int before = Module1.CompareWideString((WideString*)shortText, EngineMemory.NewCString("Outbox"));
             print($"compare \"Inbox\" with \"Inbox\": {same}; with \"Outbox\": {before}");
-            uint at = Module1.FindWideString((br*)longText, EngineMemory.NewCString("contoso"), 0);
-            uint missing = Module1.FindWideString((br*)longText, EngineMemory.NewCString("fabrikam"), 0);
+            uint at = Module1.FindWideString((WideString*)longText, EngineMemory.NewCString("contoso"), 0);
+            uint missing = Module1.FindWideString((WideString*)longText, EngineMemory.NewCString("fabrikam"), 0);
             print($"find \"contoso\" in \"mailbox@contoso.example\": {at}; \"fabrikam\": {(missing == uint.MaxValue ? "npos" : missing.ToString())}");
             ushort* buffer = (ushort*)EngineMemory.Allocate(64);
             uint size = 32;
-            EngineResult copied = Module1.CopyWideStringToBuffer((br*)longText, buffer, &size);
+            EngineResult copied = Module1.CopyWideStringToBuffer((WideString*)longText, buffer, &size);
             print($"copy into a 32-character buffer: {copied}, \"{new string((char*)buffer)}\", size {size}");
         }
 
@@ -185,7 +185,7 @@ namespace EngineStandIn
             byte* slot = EngineMemory.NewHandleObject(4, 0, first);
             int handle = *(int*)slot;
             Dictionary<uint, FileAsMapping> second = new Dictionary<uint, FileAsMapping>();
-            Module1.ReplaceFileAsMappingDictionary((ng*)slot, second);
+            Module1.ReplaceFileAsMappingDictionary((FileAsMappingSlot*)slot, second);
             bool replaced = Module1.GetFileAsMappingDictionary((FileAsMappingHandle*)slot) == second;
             print($"FileAsMapping handle: replaced the dictionary: {replaced}, same handle kept: {handle == *(int*)slot}");
             Module1.FreeFileAsMappingHandle((FileAsMappingHandle*)slot);
@@ -196,14 +196,14 @@ namespace EngineStandIn
         {
             var deleters = new (string Name, Action<IntPtr> Delete)[]
             {
-                ("DeleteMessageAdapterHandle", s => Module1.DeleteMessageAdapterHandle((mq*)s)),
-                ("DeleteMessageAdapterPointer", s => Module1.DeleteMessageAdapterPointer((mr*)s)),
-                ("DeletePersonaAdapter", s => Module1.DeletePersonaAdapter((ms*)s)),
-                ("DeleteContactGroupAdapter", s => Module1.DeleteContactGroupAdapter((mt*)s)),
-                ("DeleteContactAdapter", s => Module1.DeleteContactAdapter((mu*)s)),
-                ("DeleteAppointmentAdapter", s => Module1.DeleteAppointmentAdapter((mv*)s)),
-                ("DeleteTaskAdapter", s => Module1.DeleteTaskAdapter((mw*)s)),
-                ("DeleteEmailAdapter", s => Module1.DeleteEmailAdapter((mx*)s)),
+                ("DeleteMessageAdapterHandle", s => Module1.DeleteMessageAdapterHandle((MessageHandleOwner*)s)),
+                ("DeleteMessageAdapterPointer", s => Module1.DeleteMessageAdapterPointer((PostItemHandleOwner*)s)),
+                ("DeletePersonaAdapter", s => Module1.DeletePersonaAdapter((PersonaHandleOwner*)s)),
+                ("DeleteContactGroupAdapter", s => Module1.DeleteContactGroupAdapter((ContactGroupAdapterOwner*)s)),
+                ("DeleteContactAdapter", s => Module1.DeleteContactAdapter((ContactAdapterOwner*)s)),
+                ("DeleteAppointmentAdapter", s => Module1.DeleteAppointmentAdapter((AppointmentAdapterOwner*)s)),
+                ("DeleteTaskAdapter", s => Module1.DeleteTaskAdapter((TaskAdapterOwner*)s)),
+                ("DeleteEmailAdapter", s => Module1.DeleteEmailAdapter((EmailAdapterOwner*)s)),
             };
             foreach (var deleter in deleters)
             {

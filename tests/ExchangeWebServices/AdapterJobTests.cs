@@ -288,20 +288,20 @@ namespace Valnenix.Tests.ExchangeWebServices
             byte* twenty = EngineMemory.InsertIdNode(tree, 20);
             EngineMemory.InitTree(twenty + 24, 44);
             EngineMemory.InsertScopeNode(twenty + 24, 2, "a token for the default scope");
-            Module1.DestroyTreeNodes((nt*)tree, (nz*)twenty);
-            Assert.True(twenty == (byte*)Module1.AllocateTreeNodes((ok*)tree, 1));
+            Module1.DestroyTreeNodes((IdTree*)tree, (IdTreeNode*)twenty);
+            Assert.True(twenty == (byte*)Module1.AllocateTreeNodes((IdTreeNodeAllocator*)tree, 1));
 
             // The wide-string helpers on a string in its own buffer, the FileAsMapping handle and the reference attachment.
             byte* text = EngineMemory.NewWideString("mailbox@contoso.example");
             int begin, end;
-            Module1.GetStringBeginPointer((br*)text, (o*)&begin);
-            Module1.GetStringEndPointer((br*)text, (o*)&end);
+            Module1.GetStringBeginPointer((WideString*)text, (WideStringIterator*)&begin);
+            Module1.GetStringEndPointer((WideString*)text, (WideStringIterator*)&end);
             Assert.Equal(46, end - begin);
-            Assert.Equal(0, Module1.CompareWideString((br*)text, EngineMemory.NewCString("mailbox@contoso.example")));
+            Assert.Equal(0, Module1.CompareWideString((WideString*)text, EngineMemory.NewCString("mailbox@contoso.example")));
 
             byte* mapping = EngineMemory.NewHandleObject(4, 0, new Dictionary<uint, FileAsMapping>());
             Dictionary<uint, FileAsMapping> replacement = new Dictionary<uint, FileAsMapping>();
-            Module1.ReplaceFileAsMappingDictionary((ng*)mapping, replacement);
+            Module1.ReplaceFileAsMappingDictionary((FileAsMappingSlot*)mapping, replacement);
             Assert.Same(replacement, Module1.GetFileAsMappingDictionary((FileAsMappingHandle*)mapping));
 
             RefAttachment* reference = (RefAttachment*)EnginePieceJobs.NewReferenceAttachment(new Item(Service).Attachments.AddReferenceAttachment("budget.xlsx"));

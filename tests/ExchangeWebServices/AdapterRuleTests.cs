@@ -88,10 +88,10 @@ namespace Valnenix.Tests.ExchangeWebServices
         {
             uint size = 10;
             Assert.Equal(EngineResult.EngineInvalidArgument, Module1.CopyWideStringToBuffer(null, null, &size));
-            Assert.Equal(EngineResult.EngineInvalidArgument, Module1.CopyWideStringToBuffer((br*)EngineMemory.NewWideString(""), null, &size));
+            Assert.Equal(EngineResult.EngineInvalidArgument, Module1.CopyWideStringToBuffer((WideString*)EngineMemory.NewWideString(""), null, &size));
             Assert.Equal(10u, size);
 
-            br* text = (br*)EngineMemory.NewWideString("abcde");
+            WideString* text = (WideString*)EngineMemory.NewWideString("abcde");
             size = 5;
             Assert.Equal(EngineResult.EngineBufferTooSmall, Module1.CopyWideStringToBuffer(text, null, &size));
             Assert.Equal(6u, size);
@@ -239,16 +239,16 @@ namespace Valnenix.Tests.ExchangeWebServices
             foreach (var (key, expected) in new (ulong, ulong)[] { (0, 10), (20, 20), (21, 25), (26, 30) })
             {
                 ulong k = key;
-                Assert.Equal(expected, *(ulong*)((byte*)Module1.FindLowerBoundNode((nt*)tree, &k) + 16));
+                Assert.Equal(expected, *(ulong*)((byte*)Module1.FindLowerBoundNode((IdTree*)tree, &k) + 16));
             }
             ulong past = 31;
-            Assert.True(head == (byte*)Module1.FindLowerBoundNode((nt*)tree, &past));
+            Assert.True(head == (byte*)Module1.FindLowerBoundNode((IdTree*)tree, &past));
 
             byte* scopes = EngineMemory.NewTree(44);
             EngineMemory.InsertScopeNode(scopes, 2, "default");
             Scope user = Scope.ExchangeUser, after = (Scope)3;
-            Assert.Equal("default", EngineMemory.ReadWideString((byte*)Module1.FindScopeLowerBound((nv*)scopes, &user) + 20));
-            Assert.True((byte*)*(uint*)scopes == (byte*)Module1.FindScopeLowerBound((nv*)scopes, &after));
+            Assert.Equal("default", EngineMemory.ReadWideString((byte*)Module1.FindScopeLowerBound((ScopeTree*)scopes, &user) + 20));
+            Assert.True((byte*)*(uint*)scopes == (byte*)Module1.FindScopeLowerBound((ScopeTree*)scopes, &after));
         }
 
         [Fact]
@@ -267,11 +267,11 @@ namespace Valnenix.Tests.ExchangeWebServices
             byte* tree = EngineMemory.NewTree(44);
             byte* head = (byte*)*(uint*)tree;
             byte* node = EngineMemory.InsertScopeNode(tree, 1, "a token long enough for its own buffer");
-            Module1.ClearTreeEntries((nu*)tree);
+            Module1.ClearTreeEntries((ScopeMap*)tree);
             var reused = new HashSet<IntPtr> { (IntPtr)EngineMemory.Allocate(44), (IntPtr)EngineMemory.Allocate(44) };
             Assert.Contains((IntPtr)head, reused);
             Assert.Contains((IntPtr)node, reused);
-            Module1.ClearTreeEntries((nu*)EngineMemory.Allocate(8));
+            Module1.ClearTreeEntries((ScopeMap*)EngineMemory.Allocate(8));
         }
 
         [Fact]
@@ -279,19 +279,19 @@ namespace Valnenix.Tests.ExchangeWebServices
         {
             byte* inline = EngineMemory.NewWideString("Inbox");
             int begin, end;
-            Module1.GetStringBeginPointer((br*)inline, (o*)&begin);
-            Module1.GetStringEndPointer((br*)inline, (o*)&end);
+            Module1.GetStringBeginPointer((WideString*)inline, (WideStringIterator*)&begin);
+            Module1.GetStringEndPointer((WideString*)inline, (WideStringIterator*)&end);
             Assert.Equal(EngineMemory.Word(inline), begin);
             Assert.Equal(10, end - begin);
 
-            Assert.True(Module1.CompareWideString((br*)inline, EngineMemory.NewCString("Inbox2")) < 0);
-            Assert.True(Module1.CompareWideString((br*)inline, EngineMemory.NewCString("Inb")) > 0);
-            Assert.True(Module1.CompareWideString((br*)inline, EngineMemory.NewCString("Junk")) < 0);
+            Assert.True(Module1.CompareWideString((WideString*)inline, EngineMemory.NewCString("Inbox2")) < 0);
+            Assert.True(Module1.CompareWideString((WideString*)inline, EngineMemory.NewCString("Inb")) > 0);
+            Assert.True(Module1.CompareWideString((WideString*)inline, EngineMemory.NewCString("Junk")) < 0);
 
             byte* text = EngineMemory.NewWideString("abcabcabc");
-            Assert.Equal(3u, Module1.FindWideString((br*)text, EngineMemory.NewCString("abc"), 1));
-            Assert.Equal(uint.MaxValue, Module1.FindWideString((br*)text, EngineMemory.NewCString("abc"), 7));
-            Assert.Equal(4u, Module1.FindWideString((br*)text, EngineMemory.NewCString(""), 4));
+            Assert.Equal(3u, Module1.FindWideString((WideString*)text, EngineMemory.NewCString("abc"), 1));
+            Assert.Equal(uint.MaxValue, Module1.FindWideString((WideString*)text, EngineMemory.NewCString("abc"), 7));
+            Assert.Equal(4u, Module1.FindWideString((WideString*)text, EngineMemory.NewCString(""), 4));
         }
 
         [Fact]
@@ -310,7 +310,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         {
             Dictionary<uint, FileAsMapping> mapping = new Dictionary<uint, FileAsMapping> { { 1u, new FileAsMapping() } };
             byte* slot = EngineMemory.NewHandleObject(4, 0, mapping);
-            Module1.ReplaceFileAsMappingDictionary((ng*)slot, mapping);
+            Module1.ReplaceFileAsMappingDictionary((FileAsMappingSlot*)slot, mapping);
             Assert.Same(mapping, Module1.GetFileAsMappingDictionary((FileAsMappingHandle*)slot));
             Assert.Single(mapping);
             Module1.FreeFileAsMappingHandle((FileAsMappingHandle*)slot);
@@ -322,10 +322,10 @@ namespace Valnenix.Tests.ExchangeWebServices
         {
             var deleters = new Action<IntPtr>[]
             {
-                s => Module1.DeleteMessageAdapterHandle((mq*)s), s => Module1.DeleteMessageAdapterPointer((mr*)s),
-                s => Module1.DeletePersonaAdapter((ms*)s), s => Module1.DeleteContactGroupAdapter((mt*)s),
-                s => Module1.DeleteContactAdapter((mu*)s), s => Module1.DeleteAppointmentAdapter((mv*)s),
-                s => Module1.DeleteEmailAdapter((mx*)s), s => Module1.DeleteTaskAdapter((mw*)s),
+                s => Module1.DeleteMessageAdapterHandle((MessageHandleOwner*)s), s => Module1.DeleteMessageAdapterPointer((PostItemHandleOwner*)s),
+                s => Module1.DeletePersonaAdapter((PersonaHandleOwner*)s), s => Module1.DeleteContactGroupAdapter((ContactGroupAdapterOwner*)s),
+                s => Module1.DeleteContactAdapter((ContactAdapterOwner*)s), s => Module1.DeleteAppointmentAdapter((AppointmentAdapterOwner*)s),
+                s => Module1.DeleteEmailAdapter((EmailAdapterOwner*)s), s => Module1.DeleteTaskAdapter((TaskAdapterOwner*)s),
             };
             foreach (Action<IntPtr> delete in deleters)
             {

@@ -4,7 +4,7 @@ namespace MSAL
 {
     /// <summary>
     /// The engine's token helper: two 32-bit words, each zero or a pointer to a 24-byte wide string
-    /// (std.br): the access token at +0 and its expiry at +4.
+    /// (std.WideString): the access token at +0 and its expiry at +4.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 8)]
     internal struct MSALHelpers

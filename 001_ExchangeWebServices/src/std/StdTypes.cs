@@ -1,13 +1,13 @@
 using System.Runtime.InteropServices;
 
 // Standard-library values that the engine's native routines in Module1.cs take and give, beside
-// the wide string (br) in ShortNamedTypes.cs. The adapter's managed code only passes pointers to
-// them.
+// the wide string (WideString) in ContainerTypes.cs. The adapter's managed code only passes
+// pointers to them.
 namespace std
 {
     /// <summary>A property's data value. Its size is not shown by the adapter's code.</summary>
     [StructLayout(LayoutKind.Sequential, Size = 1)]
-    internal struct lk
+    internal struct PropertyData
     {
     }
 
