@@ -284,7 +284,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal static unsafe void FreeGcHandleA(AdapterGCHandle* e)
+	internal static unsafe void FreeAdapterHandle(AdapterGCHandle* e)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)e);
 		GCHandle handle = (GCHandle)intPtr;
@@ -294,7 +294,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal static unsafe void FreeGcHandleB(CachedValueGCHandle* e)
+	internal static unsafe void FreeCachedValueHandle(CachedValueGCHandle* e)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)e);
 		GCHandle handle = (GCHandle)intPtr;
@@ -302,12 +302,12 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal static unsafe void ReleaseNestedHandleA(ContactHandleHolder* e)
+	internal static unsafe void ReleaseNestedContactHandle(ContactHandleHolder* e)
 	{
 		ReleaseContactHandle((ContactGCHandle*)((byte*)e + 4));
 	}
 
-	internal static unsafe void ReleaseNestedHandleB(ContactGroupHandleHolder* e)
+	internal static unsafe void ReleaseNestedContactGroupHandle(ContactGroupHandleHolder* e)
 	{
 		ReleaseContactGroupHandle((ContactGroupGCHandle*)((byte*)e + 4));
 	}
@@ -1079,7 +1079,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseContactHandle(ContactGCHandle* e)
 	{
-		FreeGcHandleA((AdapterGCHandle*)e);
+		FreeAdapterHandle((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
@@ -1087,7 +1087,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseContactGroupHandle(ContactGroupGCHandle* e)
 	{
-		FreeGcHandleA((AdapterGCHandle*)e);
+		FreeAdapterHandle((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
@@ -1111,7 +1111,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseAppointmentHandle(AppointmentGCHandle* e)
 	{
-		FreeGcHandleA((AdapterGCHandle*)e);
+		FreeAdapterHandle((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
@@ -1119,7 +1119,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseEmailMessageHandle(EmailMessageGCHandle* e)
 	{
-		FreeGcHandleA((AdapterGCHandle*)e);
+		FreeAdapterHandle((AdapterGCHandle*)e);
 	}
 
 	/// <summary>
@@ -1127,7 +1127,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseMessageHandle(MessageGCHandle* e)
 	{
-		FreeGcHandleA((AdapterGCHandle*)e);
+		FreeAdapterHandle((AdapterGCHandle*)e);
 	}
 
 	/// <summary>

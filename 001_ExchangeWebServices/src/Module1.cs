@@ -982,7 +982,7 @@ internal unsafe partial class Module1
 		// A cached property is its tag (+0) and the GCHandle of its value (+4, zero for none).
 		if (*(int*)((byte*)prop + 4) != 0)
 		{
-			FreeGcHandleB((std.CachedValueGCHandle*)((byte*)prop + 4));
+			FreeCachedValueHandle((std.CachedValueGCHandle*)((byte*)prop + 4));
 		}
 	}
 
