@@ -17,7 +17,7 @@ internal partial class Module1
 	internal static unsafe EngineResult CountRecipientsForItem(ItemHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
 	{
 		*(int*)count = 0;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe PropertySet GetPropertySetForItem(ItemHandle* e)
@@ -38,7 +38,7 @@ internal partial class Module1
 
 	internal static unsafe EngineResult ApplyPropertyMapForItem(ItemHandle* e, IPropertyMap* propMap)
 	{
-		return (EngineResult)7u;
+		return EngineResult.EngineNotImplemented;
 	}
 
 	/// <summary>
@@ -57,13 +57,13 @@ internal partial class Module1
 		{
 			GetItemFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe EngineResult CountRecipientsForTask(TaskHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
 	{
 		*(int*)count = 0;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe PropertySet GetPropertySetForTask(TaskHandle* e)
@@ -84,7 +84,7 @@ internal partial class Module1
 
 	internal static unsafe EngineResult ApplyPropertyMapForTask(TaskHandle* e, IPropertyMap* propMap)
 	{
-		return (EngineResult)7u;
+		return EngineResult.EngineNotImplemented;
 	}
 
 	internal static unsafe EngineResult SaveOrUpdateForTask(TaskHandle* e, FolderId parentFolderId)
@@ -98,13 +98,13 @@ internal partial class Module1
 		{
 			GetTaskFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe EngineResult CountRecipientsForPersona(PersonaHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
 	{
 		*(int*)count = 0;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe PropertySet GetPropertySetForPersona(PersonaHandle* e)
@@ -125,7 +125,7 @@ internal partial class Module1
 
 	internal static unsafe EngineResult ApplyPropertyMapForPersona(PersonaHandle* e, IPropertyMap* propMap)
 	{
-		return (EngineResult)7u;
+		return EngineResult.EngineNotImplemented;
 	}
 
 	internal static unsafe EngineResult SaveOrUpdateForPersona(PersonaHandle* e, FolderId parentFolderId)
@@ -139,13 +139,13 @@ internal partial class Module1
 		{
 			GetPersonaFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe EngineResult CountRecipientsForPostItem(PostItemHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
 	{
 		*(int*)count = 0;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe PropertySet GetPropertySetForPostItem(PostItemHandle* e)
@@ -166,7 +166,7 @@ internal partial class Module1
 
 	internal static unsafe EngineResult ApplyPropertyMapForPostItem(PostItemHandle* e, IPropertyMap* propMap)
 	{
-		return (EngineResult)7u;
+		return EngineResult.EngineNotImplemented;
 	}
 
 	internal static unsafe EngineResult SaveOrUpdateForPostItem(PostItemHandle* e, FolderId parentFolderId)
@@ -180,13 +180,13 @@ internal partial class Module1
 		{
 			GetPostItemFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe EngineResult CountRecipientsForMessage(MessageHandle* e, uint* count, [MarshalAs(UnmanagedType.U1)] bool includeBcc)
 	{
 		*(int*)count = 0;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe PropertySet GetPropertySetForMessage(MessageHandle* e)
@@ -207,7 +207,7 @@ internal partial class Module1
 
 	internal static unsafe EngineResult ApplyPropertyMapForMessage(MessageHandle* e, IPropertyMap* propMap)
 	{
-		return (EngineResult)7u;
+		return EngineResult.EngineNotImplemented;
 	}
 
 	internal static unsafe EngineResult SaveOrUpdateForMessage(MessageHandle* e, FolderId parentFolderId)
@@ -221,7 +221,7 @@ internal partial class Module1
 		{
 			GetMessageFromHandle(ptr).Update(ConflictResolutionMode.AutoResolve);
 		}
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	[SecuritySafeCritical]
@@ -626,7 +626,7 @@ internal partial class Module1
 
 	internal static unsafe EngineResult ExportReferenceAttachment(ExchangeWebServices.ReferenceAttachment* e, ushort* filePath, CopyOptions exportFlags)
 	{
-		return (EngineResult)9u;
+		return EngineResult.EngineExportFailed;
 	}
 
 	internal static unsafe IMessage* GetReferenceMessage(ExchangeWebServices.ReferenceAttachment* e)
@@ -637,12 +637,12 @@ internal partial class Module1
 	internal static unsafe EngineResult GetReferenceSize(ExchangeWebServices.ReferenceAttachment* e, uint* size)
 	{
 		*(int*)size = 0;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	internal static unsafe EngineResult ReadReferenceContent(ExchangeWebServices.ReferenceAttachment* e, byte* data, uint size)
 	{
-		return (EngineResult)6u;
+		return EngineResult.EngineReadFailed;
 	}
 
 	/// <summary>
@@ -741,15 +741,15 @@ internal partial class Module1
 						CopyWideString(outChar, num3, ptr);
 						*(short*)((byte*)outChar + (nint)((num2 << 1) - 2)) = 0;
 						*(int*)size = (int)num2;
-						return (EngineResult)0u;
+						return EngineResult.EngineSuccess;
 					}
-					return (EngineResult)2u;
+					return EngineResult.EngineInvalidArgument;
 				}
 				*(int*)size = (int)num2;
-				return (EngineResult)3u;
+				return EngineResult.EngineBufferTooSmall;
 			}
 		}
-		return (EngineResult)2u;
+		return EngineResult.EngineInvalidArgument;
 	}
 
 	/// <summary>
@@ -776,18 +776,18 @@ internal partial class Module1
 		// Null IDs are rejected with 2 before any token request is made.
 		if (clientId != null && tenantId != null)
 		{
-			return AcquireScopeToken(e, clientId, tenantId, (Scope)1);
+			return AcquireScopeToken(e, clientId, tenantId, Scope.ExchangeUser);
 		}
-		return (EngineResult)2u;
+		return EngineResult.EngineInvalidArgument;
 	}
 
 	internal static unsafe EngineResult AcquireSecondScopeToken(MSALHelpers* e, ushort* clientId, ushort* tenantId)
 	{
 		if (clientId != null && tenantId != null)
 		{
-			return AcquireScopeToken(e, clientId, tenantId, (Scope)2);
+			return AcquireScopeToken(e, clientId, tenantId, Scope.ExchangeDefault);
 		}
-		return (EngineResult)2u;
+		return EngineResult.EngineInvalidArgument;
 	}
 
 	internal static unsafe EngineResult GetAccessToken(MSALHelpers* e, ushort* outToken, uint* size)
@@ -807,9 +807,9 @@ internal partial class Module1
 		if (0uL < LastAppKey)
 		{
 			*(long*)keyIndex = (long)LastAppKey;
-			return (EngineResult)0u;
+			return EngineResult.EngineSuccess;
 		}
-		return (EngineResult)1u;
+		return EngineResult.EngineFailure;
 	}
 
 	internal static void EnableTls11And12()
@@ -1172,13 +1172,13 @@ internal partial class Module1
 		catch (MsalException ex)
 		{
 			Trace.WriteLine("MSAL: no token for " + scope + ": " + ex.Message);
-			return (EngineResult)1u;
+			return EngineResult.EngineFailure;
 		}
 		ReleaseTokenStrings(e);
 		*(int*)e = (int)NewWideString(result.AccessToken);
 		*(int*)((byte*)e + 4) = (int)NewWideString(result.ExpiresOn.UtcDateTime.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
 		LastAppKey = appKey;
-		return (EngineResult)0u;
+		return EngineResult.EngineSuccess;
 	}
 
 	/// <summary>

@@ -129,7 +129,7 @@ namespace EngineStandIn
             byte* none = (byte*)Module1.FindLowerBoundNode((IdTree*)tree, &past);
             print($"id tree: lower bound of 15 is {*(ulong*)(found + 16)}; lower bound of 31 is {(none == head ? "the head (none)" : "a node")}");
 
-            Scope scope = (Scope)2;
+            Scope scope = Scope.ExchangeDefault;
             byte* entry = (byte*)Module1.FindScopeLowerBound((ScopeTree*)(found + 24), &scope);
             print($"scope tree of id 20: lower bound of Scope 2 holds \"{EngineMemory.ReadWideString(entry + 20)}\"");
 
