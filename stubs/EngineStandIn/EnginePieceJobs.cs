@@ -1,5 +1,5 @@
 // Stands in for the native mail engine that loads the Exchange adapter (001_ExchangeWebServices):
-// job 9, the engine-side pieces that the adapter keeps. The engine's containers (vectors, trees,
+// the engine-side pieces that the adapter keeps. The engine's containers (vectors, trees,
 // wide strings, handle slots) are laid out in their 32-bit layouts below 4 GB (EngineMemory), the
 // adapter's functions are called on them as the engine would, and each result is printed.
 using System;

@@ -1,5 +1,5 @@
 // Stands in for the native mail engine that loads the Exchange adapter (001_ExchangeWebServices):
-// jobs 1 to 5, run the way the engine runs them. The engine's message, folder and adapter objects
+// the mailbox side, run the way the engine runs it. The engine's message, folder and adapter objects
 // are laid out in memory below 4 GB (EngineMemory) with GCHandle words at the offsets the adapter
 // reads, and the adapter's functions are called on them against the EWS replacement's in-memory
 // mailbox; each result is printed.
@@ -51,7 +51,7 @@ namespace EngineStandIn
             return item.TryGetProperty(Subject, out string subject) ? subject : "(none)";
         }
 
-        /// <summary>Job 1: each SaveOrUpdate creates a new object under its parent, then updates it.</summary>
+        /// <summary>Each SaveOrUpdate creates a new object under its parent, then updates it.</summary>
         public static void Saving(ExchangeService service, Action<string> print)
         {
             FolderId inbox = new FolderId(WellKnownFolderName.Inbox);
@@ -83,7 +83,7 @@ namespace EngineStandIn
             print($"SaveOrUpdateFor{(kind == "EmailMessage" ? "Message" : kind)}: created {created} as {item.Id}, updated {updated}; loaded {loaded.GetType().Name}: \"{SubjectOf(loaded)}\" in {ParentOf(loaded)}");
         }
 
-        /// <summary>Job 2: a draft is not sent to the mailbox, a saved item is hard-deleted; root folders are emptied.</summary>
+        /// <summary>A draft is not sent to the mailbox, a saved item is hard-deleted; root folders are emptied.</summary>
         public static void Deleting(ExchangeService service, Action<string> print)
         {
             FolderId drafts = new FolderId(WellKnownFolderName.Drafts);
@@ -128,7 +128,7 @@ namespace EngineStandIn
             print($"DeleteSpecialFolder on a new folder: left alone, still new: {unsaved.IsNew}");
         }
 
-        /// <summary>Job 3: the item and folder states that the engine asks about, and SetFolderId.</summary>
+        /// <summary>The item and folder states that the engine asks about, and SetFolderId.</summary>
         public static void State(ExchangeService service, Action<string> print)
         {
             EmailMessage message = new EmailMessage(service);
@@ -159,7 +159,7 @@ namespace EngineStandIn
             print($"SetFolderId: slot now holds {Module1.GCHandleTarget(slot)} (was {inbox}), same handle kept: {handle == *(int*)slot}");
         }
 
-        /// <summary>Job 4: the adapter's property sets, used to load items and folders from the mailbox.</summary>
+        /// <summary>The adapter's property sets, used to load items and folders from the mailbox.</summary>
         public static void PropertySets(ExchangeService service, Action<string> print)
         {
             EmailMessage message = new EmailMessage(service);
@@ -184,7 +184,7 @@ namespace EngineStandIn
             print($"BuildFolderPropertySet: Inbox loaded as {inbox.WellKnownFolderName} in {ParentOf(inbox)}, {inbox.TotalCount} items, {children} child folders, has subfolders {subfolders}");
         }
 
-        /// <summary>Job 5: CopyAttachments loads a message's attachments when they are not loaded and walks them.</summary>
+        /// <summary>CopyAttachments loads a message's attachments when they are not loaded and walks them.</summary>
         public static void Attachments(ExchangeService service, Action<string> print)
         {
             EmailMessage message = new EmailMessage(service);

@@ -1,5 +1,5 @@
 // Stands in for the native mail engine that loads the Exchange adapter (001_ExchangeWebServices):
-// jobs 6 to 8, the sign-in side. The engine's MSAL helper object (two 32-bit string-pointer words)
+// the sign-in side. The engine's MSAL helper object (two 32-bit string-pointer words)
 // is laid out below 4 GB (EngineMemory) and the adapter's token functions are called on it as the
 // engine would; MSAL reaches the sign-in stand-in (stubs/SignIn) through the settings in this
 // program's App.config, which point at this machine. Each result is printed.
@@ -18,7 +18,7 @@ namespace EngineStandIn
         public const string ClientId = "3f2d6c1e-5b7a-4e0f-9a61-2c8e4d7b1a90";
         public const string TenantId = "5d1c8f3e-27a4-4b9e-a0c6-7e2f9b413d58";
 
-        /// <summary>The key of the client application that job 6 signed in through, for job 7.</summary>
+        /// <summary>The key of the client application that Tokens signed in through, for Refresher.</summary>
         private static ulong s_appKey;
 
         /// <summary>Reads a string the adapter keeps through one of its getters, as the engine does: size first, then the text.</summary>
@@ -46,7 +46,7 @@ namespace EngineStandIn
             return text.Length <= 40 ? text : text.Substring(0, 37) + "...";
         }
 
-        /// <summary>Job 6: tokens for both scopes through the sign-in stand-in, read back into the engine's buffers.</summary>
+        /// <summary>Tokens for both scopes through the sign-in stand-in, read back into the engine's buffers.</summary>
         public static void Tokens(Action<string> print)
         {
             byte* helpers = EngineMemory.Allocate(8);
@@ -77,7 +77,7 @@ namespace EngineStandIn
             print($"ResetMsalHelpers: slots {*(int*)helpers}/{*(int*)(helpers + 4)}; GetAccessToken now: {Module1.GetAccessToken(e, null, &size)}");
         }
 
-        /// <summary>Job 7: the refresher keeps the service's OAuth credentials fresh until it is disposed.</summary>
+        /// <summary>The refresher keeps the service's OAuth credentials fresh until it is disposed.</summary>
         public static void Refresher(ExchangeService service, Action<string> print)
         {
             TimeSpan lifetime = TimeSpan.FromMilliseconds(400);
@@ -96,7 +96,7 @@ namespace EngineStandIn
             print($"TokenRefresher.Dispose: no token renewed since: {ReferenceEquals(stopped, service.Credentials)}");
         }
 
-        /// <summary>Job 8: the logger that MSAL writes through passes entries by level.</summary>
+        /// <summary>The logger that MSAL writes through passes entries by level.</summary>
         public static void Logger(Action<string> print)
         {
             MSALLogger logger = new MSALLogger(EventLogLevel.Warning);

@@ -62,11 +62,11 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
     }
 
-    /// <summary>One test a job of the stand-in engine (stubs/EngineStandIn, jobs 1-9), each run as it runs it.</summary>
+    /// <summary>One test for each part that the stand-in engine (stubs/EngineStandIn) runs, each run as it runs it.</summary>
     public unsafe class AdapterJobTests : AdapterTestBase
     {
         [Fact]
-        public void Job1_SaveOrUpdateCreatesUnderTheParentThenUpdates()
+        public void SaveOrUpdateCreatesUnderTheParentThenUpdates()
         {
             var kinds = new (Item Item, Func<IntPtr, FolderId, EngineResult> Save)[]
             {
@@ -104,7 +104,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job2_DeleteItemIfSavedAndDeleteSpecialFolder()
+        public void DeleteItemIfSavedAndDeleteSpecialFolder()
         {
             Assert.True(Module1.DeleteItemIfSaved(Message(new EmailMessage(Service), 3)));
 
@@ -123,7 +123,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job3_StateOfItemsAndFolders()
+        public void StateOfItemsAndFolders()
         {
             EmailMessage message = new EmailMessage(Service) { IsAssociated = true };
             Assert.False(Module1.IsExistingNonAttachment(Message(message)));
@@ -144,7 +144,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job4_PropertySetsLoadWhatTheEngineReads()
+        public void PropertySetsLoadWhatTheEngineReads()
         {
             EmailMessage message = new EmailMessage(Service);
             message.SetExtendedProperty(Subject, "Status");
@@ -174,7 +174,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job5_CopyAttachmentsLoadsAndTraversesThem()
+        public void CopyAttachmentsLoadsAndTraversesThem()
         {
             EmailMessage message = new EmailMessage(Service);
             message.Attachments.AddFileAttachment("agenda.txt", new byte[] { 1 });
@@ -189,7 +189,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job6_TokensThroughTheSignInStandIn()
+        public void TokensThroughTheSignInStandIn()
         {
             MSALHelpers* helpers = Module1.InitializeMsalHelpers((MSALHelpers*)EngineMemory.Allocate(8));
             ushort* clientId = EngineMemory.NewCString(TokenJobs.ClientId);
@@ -219,7 +219,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job7_TokenRefresherKeepsCredentialsFreshUntilDisposed()
+        public void TokenRefresherKeepsCredentialsFreshUntilDisposed()
         {
             SignedIn();
             ulong key = Module1.LastAppKey;
@@ -246,7 +246,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job8_MsalLoggerPassesEntriesByLevel()
+        public void MsalLoggerPassesEntriesByLevel()
         {
             MSALLogger logger = new MSALLogger(EventLogLevel.Warning);
             Assert.True(logger.IsEnabled(EventLogLevel.Critical));
@@ -267,7 +267,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void Job9_EngineSidePiecesKeptByTheAdapter()
+        public void EngineSidePiecesKeptByTheAdapter()
         {
             // The cached-property vector and the node list are reset to 0/0/0, releasing what they hold.
             byte* props = EngineMemory.NewVector(8, 1);
