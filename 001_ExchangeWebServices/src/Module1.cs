@@ -62,19 +62,19 @@ internal unsafe partial class Module1
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static App.PropertyMapRef QueuePropertyMap;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static Native2.Progress ProgressReporter;
+	internal static Native.Progress ProgressReporter;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static int ProgressStepCount;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static Native2.Progress ProgressTracker;
+	internal static Native.Progress ProgressTracker;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static int ProgressTotalCount;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static Native2.Progress ProgressCallback;
+	internal static Native.Progress ProgressCallback;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static bool ProgressCompleted;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static Native2.Progress ProgressNotifier;
+	internal static Native.Progress ProgressNotifier;
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static unsafe delegate*<void>* __onexitend_app_domain;
 	[System.Runtime.CompilerServices.FixedAddressValueType]

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Native2
+namespace Native
 {
 	/// <summary>
 	/// The engine's progress reporter, kept in Module1's fixed-address statics. Its size is not
