@@ -16,7 +16,7 @@ partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsExistingNonAttachment(EWSMessage* e)
     {
-        return !EWSMessage_Value((ItemHandle2*)((byte*)e + 8)).IsNew && !EWSMessage_Value((ItemHandle2*)((byte*)e + 8)).IsAttachment;
+        return !EWSMessage_Value((ItemPointer*)((byte*)e + 8)).IsNew && !EWSMessage_Value((ItemPointer*)((byte*)e + 8)).IsAttachment;
     }
 
     /// <summary>
@@ -33,21 +33,21 @@ partial class Module1
         EWSMessage* pMessage = (EWSMessage*)((byte*)e + 8);
         // Must run before Attachments is read, so that the collection is loaded on the message at
         // e + 8.
-        EWSMessage_HaveAttachmentProperty((ItemHandle2*)pMessage);
+        EWSMessage_HaveAttachmentProperty((ItemPointer*)pMessage);
 
         // traverse through all attachments
         global::Microsoft.Exchange.WebServices.Data.AttachmentCollection pAttachments;
         // Options are read from the word at e + 12 and passed through unchanged to the attachment
         // traversal.
         int opts = *(int*)((byte*)e + 12);
-        pAttachments = EWSMessage_Value((ItemHandle2*)pMessage).Attachments;
+        pAttachments = EWSMessage_Value((ItemPointer*)pMessage).Attachments;
         return MessageBase_Traverse(srcAttachment, pAttachments, opts, depthLevel);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsAssociatedItem(EWSMessage* e)
     {
-        return EWSMessage_Value((ItemHandle2*)((byte*)e + 8)).IsAssociated;
+        return EWSMessage_Value((ItemPointer*)((byte*)e + 8)).IsAssociated;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -61,7 +61,7 @@ partial class Module1
 
             // A null Id means the item was never saved on the server, so there is nothing to
             // delete and the call still reports success.
-            if (EWSMessage_Value((ItemHandle2*)pMessage).Id == null)
+            if (EWSMessage_Value((ItemPointer*)pMessage).Id == null)
             {
                 // draft message, not even saved. ignore it.
                 return true;
@@ -69,7 +69,7 @@ partial class Module1
 
             // HardDelete removes the item permanently rather than moving it to Deleted Items.
             // Errors from the service propagate to the caller.
-            EWSMessage_Value((ItemHandle2*)pMessage).Delete(DeleteMode.HardDelete);
+            EWSMessage_Value((ItemPointer*)pMessage).Delete(DeleteMode.HardDelete);
 
             return true;
         }
@@ -673,7 +673,7 @@ partial class Module1
     /// The slot's word is the GCHandle of the item. The cast throws InvalidCastException if the
     /// target is not an Item.
     /// </summary>
-    internal static unsafe Item EWSMessage_Value(ItemHandle2* e)
+    internal static unsafe Item EWSMessage_Value(ItemPointer* e)
     {
         return (Item)GCHandleTarget(e);
     }
@@ -701,7 +701,7 @@ partial class Module1
     /// A saved item whose attachment collection was not loaded is loaded again with the attachment
     /// property set, so that Attachments can be read. A new item keeps the collection it has.
     /// </summary>
-    internal static unsafe void EWSMessage_HaveAttachmentProperty(ItemHandle2* e)
+    internal static unsafe void EWSMessage_HaveAttachmentProperty(ItemPointer* e)
     {
         Item pItem = EWSMessage_Value(e);
         AttachmentCollection pAttachments;

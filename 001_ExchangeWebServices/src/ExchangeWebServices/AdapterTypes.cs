@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace ExchangeWebServices
 {
     /// <summary>
-    /// The engine's message object: the item's handle slot (ItemHandle2) at +8 and the word at +12
+    /// The engine's message object: the item's handle slot (ItemPointer) at +8 and the word at +12
     /// that chooses the locker and carries the traversal options.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 16)]
@@ -24,12 +24,6 @@ namespace ExchangeWebServices
         internal struct MsgCachedProp
         {
         }
-    }
-
-    /// <summary>The GCHandle word of an item (Item).</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct ItemHandle2
-    {
     }
 
     /// <summary>
