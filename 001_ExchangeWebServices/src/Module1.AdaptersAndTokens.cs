@@ -449,19 +449,10 @@ internal partial class Module1
 		uint num = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
 		uint num2 = (uint)*(int*)((byte*)e + 16);
 		ushort* ptr2 = (ushort*)e;
-		int num3;
 		// When the capacity word at offset 20 is 8 or more, offset 0 holds a pointer to the
 		// characters. Below that, the characters sit inline from offset 0. The length is at offset
 		// 16.
 		if (8u <= (uint)*(int*)((byte*)e + 20))
-		{
-			num3 = 1;
-		}
-		else
-		{
-			num3 = 0;
-		}
-		if ((byte)num3 != 0)
 		{
 			ptr2 = (ushort*)*(int*)e;
 		}
@@ -531,16 +522,7 @@ internal partial class Module1
 	internal static unsafe WideStringIterator* GetStringEndPointer(WideString* e, WideStringIterator* p)
 	{
 		ushort* ptr = (ushort*)e;
-		int num;
 		if (8u <= (uint)*(int*)((byte*)e + 20))
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		if ((byte)num != 0)
 		{
 			ptr = (ushort*)*(int*)e;
 		}
@@ -551,16 +533,7 @@ internal partial class Module1
 	internal static unsafe WideStringIterator* GetStringBeginPointer(WideString* e, WideStringIterator* p)
 	{
 		ushort* ptr = (ushort*)e;
-		int num;
 		if (8u <= (uint)*(int*)((byte*)e + 20))
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		if ((byte)num != 0)
 		{
 			ptr = (ushort*)*(int*)e;
 		}
@@ -595,8 +568,7 @@ internal partial class Module1
 	{
 		if ((object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) != (object)_new_ptr)
 		{
-			int num = ((GetFileAsMappingDictionary((FileAsMappingHandle*)e) != null) ? 1 : 0);
-			if ((byte)num != 0 && (object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) is IDisposable disposable)
+			if (GetFileAsMappingDictionary((FileAsMappingHandle*)e) != null && (object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) is IDisposable disposable)
 			{
 				disposable.Dispose();
 			}
@@ -685,16 +657,7 @@ internal partial class Module1
 		uint num = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
 		uint num2 = (uint)*(int*)((byte*)e + 16);
 		ushort* ptr2 = (ushort*)e;
-		int num3;
 		if (8u <= (uint)*(int*)((byte*)e + 20))
-		{
-			num3 = 1;
-		}
-		else
-		{
-			num3 = 0;
-		}
-		if ((byte)num3 != 0)
 		{
 			ptr2 = (ushort*)*(int*)e;
 		}
@@ -710,7 +673,7 @@ internal partial class Module1
 		if (inString != null)
 		{
 			uint num = (uint)*(int*)((byte*)inString + 16);
-			if ((byte)((num == 0) ? 1 : 0) == 0)
+			if (num != 0)
 			{
 				// The room needed includes the terminator, so a 5-character string needs 6.
 				uint num2 = num + 1;
@@ -723,16 +686,7 @@ internal partial class Module1
 					if (outChar != null)
 					{
 						ushort* ptr = (ushort*)inString;
-						int num4;
 						if (8u <= (uint)*(int*)((byte*)inString + 20))
-						{
-							num4 = 1;
-						}
-						else
-						{
-							num4 = 0;
-						}
-						if ((byte)num4 != 0)
 						{
 							ptr = (ushort*)*(int*)inString;
 						}
@@ -958,18 +912,9 @@ internal partial class Module1
 			ulong num = (ulong)(*(long*)_Keyval);
 			do
 			{
-				int num2;
 				// A key below the target sends the search right. Otherwise this node becomes the
 				// best candidate and the search continues left.
-				if ((ulong)(*(long*)((byte*)ptr2 + 16)) >= num)
-				{
-					num2 = 0;
-				}
-				else
-				{
-					num2 = 1;
-				}
-				if ((byte)num2 != 0)
+				if ((ulong)(*(long*)((byte*)ptr2 + 16)) < num)
 				{
 					ptr2 = (IdTreeNode*)*(int*)((byte*)ptr2 + 8);
 					continue;

@@ -448,16 +448,7 @@ partial class Module1
     internal static unsafe NativeHandle* AppendNode(NodeList* e, NativeHandle* p)
     {
         uint last = (uint)(*(int*)((byte*)e + 4));
-        bool flag;
-        if (*(int*)((byte*)e + 8) == (int)last)
-        {
-            flag = false;
-        }
-        else
-        {
-            flag = true;
-        }
-        if (flag)
+        if (*(int*)((byte*)e + 8) != (int)last)
         {
             return AllocateNode(e, p);
         }
@@ -514,16 +505,7 @@ partial class Module1
     internal static unsafe EWSFolder.MsgCachedProp* InsertCachedProp(CachedPropVector* e, EWSFolder.MsgCachedProp* p)
     {
         uint last = (uint)(*(int*)((byte*)e + 4));
-        bool flag;
-        if (*(int*)((byte*)e + 8) == (int)last)
-        {
-            flag = false;
-        }
-        else
-        {
-            flag = true;
-        }
-        if (flag)
+        if (*(int*)((byte*)e + 8) != (int)last)
         {
             return EmplaceCachedPropAtEnd(e, p);
         }
@@ -580,16 +562,7 @@ partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsNullIterator(VectorIterator* _Left, void* _Right)
     {
-        bool flag;
-        if (*(int*)_Left == 0)
-        {
-            flag = false;
-        }
-        else
-        {
-            flag = true;
-        }
-        return flag;
+        return *(int*)_Left != 0;
     }
 
     /// <summary>
