@@ -560,7 +560,7 @@ partial class Module1
     /// Returns true when the iterator's first word is non-zero; _Right is not read.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNullIterator(VectorIterator* _Left, void* _Right)
+    internal static unsafe bool IsIteratorNotNull(VectorIterator* _Left, void* _Right)
     {
         return *(int*)_Left != 0;
     }
