@@ -229,8 +229,7 @@ internal partial class Module1
 	{
 		// The handle is stored as a 32-bit int. The cast throws InvalidCastException if the target
 		// is another type.
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (PostItem)handle.Target;
 	}
 
@@ -240,8 +239,7 @@ internal partial class Module1
 	{
 		// After Free the slot is zeroed, so it no longer reads as the released handle. Converting
 		// a zero value to GCHandle throws InvalidOperationException.
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -249,8 +247,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe Persona GetPersonaFromHandle(PersonaPointer* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (Persona)handle.Target;
 	}
 
@@ -258,8 +255,7 @@ internal partial class Module1
 	[SecurityCritical]
 	internal static unsafe void FreePersonaHandle(PersonaPointer* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -267,8 +263,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe Task GetTaskFromHandle(TaskPointer* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (Task)handle.Target;
 	}
 
@@ -276,8 +271,7 @@ internal partial class Module1
 	[SecurityCritical]
 	internal static unsafe void FreeTaskHandle(TaskPointer* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -286,8 +280,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeAdapterHandle(AdapterGCHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -296,8 +289,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeCachedValueHandle(CachedValueGCHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -544,8 +536,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe Dictionary<uint, FileAsMapping> GetFileAsMappingDictionary(FileAsMappingHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (Dictionary<uint, FileAsMapping>)handle.Target;
 	}
 
@@ -553,8 +544,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeFileAsMappingHandle(FileAsMappingHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -583,8 +573,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe FileAsMappingHandle* SetFileAsMappingDictionary(FileAsMappingHandle* e, Dictionary<uint, FileAsMapping> t)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Target = t;
 		return e;
 	}
@@ -628,8 +617,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe Microsoft.Exchange.WebServices.Data.ReferenceAttachment GetReferenceAttachmentFromHandle(ReferenceAttachmentPointer* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (Microsoft.Exchange.WebServices.Data.ReferenceAttachment)handle.Target;
 	}
 
@@ -637,8 +625,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeReferenceAttachmentHandle(ReferenceAttachmentPointer* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -796,8 +783,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe IAccount GetAccountFromHandle(AccountHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (IAccount)handle.Target;
 	}
 
@@ -805,8 +791,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeAccountHandle(AccountHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -814,8 +799,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe IClientApplicationBase GetClientApplicationFromHandle(ClientApplicationHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return (IClientApplicationBase)handle.Target;
 	}
 
@@ -823,8 +807,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeClientApplicationHandle(ClientApplicationHandle* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		handle.Free();
 		*(int*)e = 0;
 	}
@@ -875,8 +858,7 @@ internal partial class Module1
 		}
 		// Requests of 4096 bytes or more go through AllocateRawBlock and smaller ones through
 		// AllocateMemory. A count of zero yields null.
-		void* result = ((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
-		return (IdTreeNode*)result;
+		return (IdTreeNode*)((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
 	}
 
 	internal static unsafe ScopeTreeIterator* CreateMapIterator(ScopeTreeIterator* e, ScopeTreeNode* _Pnode, ScopeTreeContainer* _Plist)
@@ -894,8 +876,7 @@ internal partial class Module1
 		{
 			num = uint.MaxValue;
 		}
-		void* result = ((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
-		return (ScopeTreeNode*)result;
+		return (ScopeTreeNode*)((num >= 4096) ? AllocateRawBlock(num) : ((num != 0) ? AllocateMemory(num) : null));
 	}
 
 	/// <summary>
@@ -1004,8 +985,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe object GCHandleTarget(void* e)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
-		GCHandle handle = (GCHandle)intPtr;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
 		return handle.Target;
 	}
 

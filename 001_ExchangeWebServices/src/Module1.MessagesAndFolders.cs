@@ -354,9 +354,8 @@ partial class Module1
     {
         // The slot's first word must hold an already allocated GCHandle. Only its target is
         // replaced; the handle itself is neither freed nor reallocated.
-        IntPtr value = new IntPtr(*(int*)e);
-        GCHandle gCHandle = (GCHandle)value;
-        gCHandle.Target = t;
+        GCHandle handle = (GCHandle)new IntPtr(*(int*)e);
+        handle.Target = t;
         return e;
     }
 
