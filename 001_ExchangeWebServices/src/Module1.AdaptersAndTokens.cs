@@ -438,17 +438,17 @@ internal partial class Module1
 		}
 		// Halving the byte distance to the zero gives the character count. For "abc" that is 6
 		// bytes, so 3; the terminator is not counted.
-		uint num = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
-		uint num2 = (uint)*(int*)((byte*)e + 16);
-		ushort* ptr2 = (ushort*)e;
+		uint patternLength = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
+		uint textLength = (uint)*(int*)((byte*)e + 16);
+		ushort* chars = (ushort*)e;
 		// When the capacity word at offset 20 is 8 or more, offset 0 holds a pointer to the
 		// characters. Below that, the characters sit inline from offset 0. The length is at offset
 		// 16.
 		if (8u <= (uint)*(int*)((byte*)e + 20))
 		{
-			ptr2 = (ushort*)*(int*)e;
+			chars = (ushort*)*(int*)e;
 		}
-		return FindWideCharacters(ptr2, num2, _Off, _Ptr, num);
+		return FindWideCharacters(chars, textLength, _Off, _Ptr, patternLength);
 	}
 
 	internal static unsafe void ReleaseTaskSlot(TaskHandle* e)
@@ -641,14 +641,14 @@ internal partial class Module1
 			}
 			while (*(short*)ptr != 0);
 		}
-		uint num = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
-		uint num2 = (uint)*(int*)((byte*)e + 16);
-		ushort* ptr2 = (ushort*)e;
+		uint otherLength = (uint)((int)((byte*)ptr - (byte*)_Ptr) >> 1);
+		uint length = (uint)*(int*)((byte*)e + 16);
+		ushort* chars = (ushort*)e;
 		if (8u <= (uint)*(int*)((byte*)e + 20))
 		{
-			ptr2 = (ushort*)*(int*)e;
+			chars = (ushort*)*(int*)e;
 		}
-		return CompareWideCharacters(ptr2, num2, _Ptr, num);
+		return CompareWideCharacters(chars, length, _Ptr, otherLength);
 	}
 
 	/// <summary>
@@ -659,34 +659,34 @@ internal partial class Module1
 	{
 		if (inString != null)
 		{
-			uint num = (uint)*(int*)((byte*)inString + 16);
-			if (num != 0)
+			uint length = (uint)*(int*)((byte*)inString + 16);
+			if (length != 0)
 			{
 				// The room needed includes the terminator, so a 5-character string needs 6.
-				uint num2 = num + 1;
-				uint num3 = (uint)*(int*)size;
+				uint needed = length + 1;
+				uint room = (uint)*(int*)size;
 				// If *size is too small, *size is set to the needed count and 3 is returned, so
 				// the caller can allocate that much and call again.
-				if (num2 <= num3)
+				if (needed <= room)
 				{
 					// A null buffer with enough room returns 2 and leaves *size unchanged.
 					if (outChar != null)
 					{
-						ushort* ptr = (ushort*)inString;
+						ushort* chars = (ushort*)inString;
 						if (8u <= (uint)*(int*)((byte*)inString + 20))
 						{
-							ptr = (ushort*)*(int*)inString;
+							chars = (ushort*)*(int*)inString;
 						}
 						// CopyWideString is bounded by the caller's stated size. The terminator is then
 						// written at index length, and *size becomes length + 1.
-						CopyWideString(outChar, num3, ptr);
-						*(short*)((byte*)outChar + (nint)((num2 << 1) - 2)) = 0;
-						*(int*)size = (int)num2;
+						CopyWideString(outChar, room, chars);
+						*(short*)((byte*)outChar + (nint)((needed << 1) - 2)) = 0;
+						*(int*)size = (int)needed;
 						return EngineResult.EngineSuccess;
 					}
 					return EngineResult.EngineInvalidArgument;
 				}
-				*(int*)size = (int)num2;
+				*(int*)size = (int)needed;
 				return EngineResult.EngineBufferTooSmall;
 			}
 		}
