@@ -741,7 +741,7 @@ internal partial class Module1
 		return CopyWideStringToBuffer((WideString*)*(int*)((byte*)e + 4), outExpiration, size);
 	}
 
-	internal static unsafe EngineResult GetCpuCount(MSALHelpers* e, ulong* keyIndex)
+	internal static unsafe EngineResult GetLastAppKey(MSALHelpers* e, ulong* keyIndex)
 	{
 		// keyIndex is written only when LastAppKey is nonzero. Otherwise it is left as it was and 1 is
 		// returned.

@@ -68,9 +68,9 @@ namespace EngineStandIn
             print($"AcquireSecondScopeToken: {second}, a new token: {secondToken != firstToken}");
 
             ulong key = 0;
-            EngineResult keyResult = Module1.GetCpuCount(e, &key);
+            EngineResult keyResult = Module1.GetLastAppKey(e, &key);
             s_appKey = key;
-            print($"GetCpuCount: {keyResult}, key {key}");
+            print($"GetLastAppKey: {keyResult}, key {key}");
 
             Module1.ResetMsalHelpers(e);
             size = 16;

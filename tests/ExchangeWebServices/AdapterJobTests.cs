@@ -210,7 +210,7 @@ namespace Valnenix.Tests.ExchangeWebServices
             Assert.True(DateTime.Parse(new string((char*)expiry)).ToUniversalTime() > DateTime.UtcNow);
 
             ulong key = 0;
-            Assert.Equal(EngineResult.EngineSuccess, Module1.GetCpuCount(helpers, &key));
+            Assert.Equal(EngineResult.EngineSuccess, Module1.GetLastAppKey(helpers, &key));
             Assert.NotEqual(0uL, key);
 
             Module1.ResetMsalHelpers(helpers);

@@ -104,14 +104,14 @@ namespace Valnenix.Tests.ExchangeWebServices
         }
 
         [Fact]
-        public void GetCpuCountLeavesTheKeyWithoutAnApplication()
+        public void GetLastAppKeyLeavesTheKeyWithoutAnApplication()
         {
             ulong saved = Module1.LastAppKey;
             try
             {
                 Module1.LastAppKey = 0;
                 ulong key = 77;
-                Assert.Equal(EngineResult.EngineFailure, Module1.GetCpuCount(null, &key));
+                Assert.Equal(EngineResult.EngineFailure, Module1.GetLastAppKey(null, &key));
                 Assert.Equal(77uL, key);
             }
             finally
