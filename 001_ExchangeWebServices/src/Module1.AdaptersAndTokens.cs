@@ -556,9 +556,9 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReplaceFileAsMappingDictionary(FileAsMappingSlot* e, Dictionary<uint, FileAsMapping> _new_ptr)
 	{
-		if ((object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) != (object)_new_ptr)
+		if (GetFileAsMappingDictionary((FileAsMappingHandle*)e) != _new_ptr)
 		{
-			if (GetFileAsMappingDictionary((FileAsMappingHandle*)e) != null && (object)GetFileAsMappingDictionary((FileAsMappingHandle*)e) is IDisposable disposable)
+			if (GetFileAsMappingDictionary((FileAsMappingHandle*)e) != null && GetFileAsMappingDictionary((FileAsMappingHandle*)e) is IDisposable disposable)
 			{
 				disposable.Dispose();
 			}

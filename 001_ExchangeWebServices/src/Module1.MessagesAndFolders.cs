@@ -36,7 +36,7 @@ partial class Module1
         EWSMessage_HaveAttachmentProperty((ItemPointer*)pMessage);
 
         // traverse through all attachments
-        global::Microsoft.Exchange.WebServices.Data.AttachmentCollection pAttachments;
+        AttachmentCollection pAttachments;
         // Options are read from the word at e + 12 and passed through unchanged to the attachment
         // traversal.
         int opts = *(int*)((byte*)e + 12);
@@ -338,7 +338,7 @@ partial class Module1
         }
     }
 
-    internal static unsafe void SetFolderId(FolderIdSlot* e, global::Microsoft.Exchange.WebServices.Data.FolderId _new_ptr)
+    internal static unsafe void SetFolderId(FolderIdSlot* e, FolderId _new_ptr)
     {
         // The write only happens when the new FolderId is a different object reference.
         if ((object)GCHandleSlot_Value((GCHandleSlot*)e) != (object)_new_ptr)
@@ -350,7 +350,7 @@ partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe GCHandleSlot* WriteFolderIdTarget(GCHandleSlot* e, global::Microsoft.Exchange.WebServices.Data.FolderId t)
+    internal static unsafe GCHandleSlot* WriteFolderIdTarget(GCHandleSlot* e, FolderId t)
     {
         // The slot's first word must hold an already allocated GCHandle. Only its target is
         // replaced; the handle itself is neither freed nor reallocated.
@@ -421,8 +421,8 @@ partial class Module1
         // updated in place. Service errors propagate, so reaching the return always means success.
         if (EWSFolder_Value((FolderHandle*)((byte*)e + 8)).IsNew)
         {
-            global::Microsoft.Exchange.WebServices.Data.Folder pFolder = EWSFolder_Value((FolderHandle*)((byte*)e + 8));
-            global::Microsoft.Exchange.WebServices.Data.FolderId pParentId = EWSFolder_ParentId((FolderHandle*)((byte*)e + 8));
+            Folder pFolder = EWSFolder_Value((FolderHandle*)((byte*)e + 8));
+            FolderId pParentId = EWSFolder_ParentId((FolderHandle*)((byte*)e + 8));
             pFolder.Save(pParentId);
         }
         else
