@@ -324,7 +324,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void DeleteMessageAdapterPointer(PostItemHandleOwner* e)
+	internal static unsafe void DeletePostItemAdapter(PostItemHandleOwner* e)
 	{
 		int num = *(int*)e;
 		if (num != 0)

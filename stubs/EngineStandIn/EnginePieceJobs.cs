@@ -197,7 +197,7 @@ namespace EngineStandIn
             var deleters = new (string Name, Action<IntPtr> Delete)[]
             {
                 ("DeleteMessageAdapterHandle", s => Module1.DeleteMessageAdapterHandle((MessageHandleOwner*)s)),
-                ("DeleteMessageAdapterPointer", s => Module1.DeleteMessageAdapterPointer((PostItemHandleOwner*)s)),
+                ("DeletePostItemAdapter", s => Module1.DeletePostItemAdapter((PostItemHandleOwner*)s)),
                 ("DeletePersonaAdapter", s => Module1.DeletePersonaAdapter((PersonaHandleOwner*)s)),
                 ("DeleteContactGroupAdapter", s => Module1.DeleteContactGroupAdapter((ContactGroupAdapterOwner*)s)),
                 ("DeleteContactAdapter", s => Module1.DeleteContactAdapter((ContactAdapterOwner*)s)),

@@ -322,7 +322,7 @@ namespace Valnenix.Tests.ExchangeWebServices
         {
             var deleters = new Action<IntPtr>[]
             {
-                s => Module1.DeleteMessageAdapterHandle((MessageHandleOwner*)s), s => Module1.DeleteMessageAdapterPointer((PostItemHandleOwner*)s),
+                s => Module1.DeleteMessageAdapterHandle((MessageHandleOwner*)s), s => Module1.DeletePostItemAdapter((PostItemHandleOwner*)s),
                 s => Module1.DeletePersonaAdapter((PersonaHandleOwner*)s), s => Module1.DeleteContactGroupAdapter((ContactGroupAdapterOwner*)s),
                 s => Module1.DeleteContactAdapter((ContactAdapterOwner*)s), s => Module1.DeleteAppointmentAdapter((AppointmentAdapterOwner*)s),
                 s => Module1.DeleteEmailAdapter((EmailAdapterOwner*)s), s => Module1.DeleteTaskAdapter((TaskAdapterOwner*)s),
